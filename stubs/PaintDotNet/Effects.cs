@@ -54,11 +54,11 @@ namespace PaintDotNet.Effects
     {
         private readonly ColorBgra primaryColor;
         private readonly ColorBgra secondaryColor;
-        private readonly float brushWidth;
+        private readonly int brushWidth;
         private readonly PdnRegion selection;
         private readonly Surface sourceSurface;
 
-        public EffectEnvironmentParameters(ColorBgra primaryColor, ColorBgra secondaryColor, float brushWidth, PdnRegion selection, Surface sourceSurface)
+        public EffectEnvironmentParameters(ColorBgra primaryColor, ColorBgra secondaryColor, int brushWidth, PdnRegion selection, Surface sourceSurface)
         {
             this.primaryColor = primaryColor;
             this.secondaryColor = secondaryColor;
@@ -70,12 +70,12 @@ namespace PaintDotNet.Effects
         /// <summary>Black on white, no selection (the whole bounds), brush width 2.</summary>
         public static EffectEnvironmentParameters DefaultParameters
         {
-            get { return new EffectEnvironmentParameters(ColorBgra.Black, ColorBgra.White, 2.0f, null, null); }
+            get { return new EffectEnvironmentParameters(ColorBgra.Black, ColorBgra.White, 2, null, null); }
         }
 
         public ColorBgra PrimaryColor { get { return primaryColor; } }
         public ColorBgra SecondaryColor { get { return secondaryColor; } }
-        public float BrushWidth { get { return brushWidth; } }
+        public int BrushWidth { get { return brushWidth; } }
         public Surface SourceSurface { get { return sourceSurface; } }
 
         /// <summary>The selection, or the given bounds where nothing is selected.</summary>
@@ -116,6 +116,9 @@ namespace PaintDotNet.Effects
         private readonly EffectFlags effectFlags;
         private EffectEnvironmentParameters environmentParameters = EffectEnvironmentParameters.DefaultParameters;
         private bool setRenderInfoCalled;
+        private EffectConfigToken lastToken;
+        private RenderArgs lastDstArgs;
+        private RenderArgs lastSrcArgs;
 
         protected Effect(string name, Image image)
             : this(name, image, null, EffectFlags.None)
@@ -176,7 +179,16 @@ namespace PaintDotNet.Effects
         public void SetRenderInfo(EffectConfigToken parameters, RenderArgs dstArgs, RenderArgs srcArgs)
         {
             setRenderInfoCalled = true;
+            lastToken = parameters;
+            lastDstArgs = dstArgs;
+            lastSrcArgs = srcArgs;
             OnSetRenderInfo(parameters, dstArgs, srcArgs);
+        }
+
+        /// <summary>Renders with the token and surfaces the last SetRenderInfo call gave.</summary>
+        public void Render(Rectangle[] rois, int startIndex, int length)
+        {
+            Render(lastToken, lastDstArgs, lastSrcArgs, rois, startIndex, length);
         }
 
         protected virtual void OnSetRenderInfo(EffectConfigToken parameters, RenderArgs dstArgs, RenderArgs srcArgs)

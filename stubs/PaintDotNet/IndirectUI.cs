@@ -64,7 +64,7 @@ namespace PaintDotNet.IndirectUI
     }
 
     /// <summary>Which control shows one property, and its control values.</summary>
-    public sealed class PropertyControlInfo
+    public sealed class PropertyControlInfo : ControlInfo
     {
         private readonly Property property;
         private readonly Dictionary<ControlInfoPropertyNames, ControlInfoPropertyValue> controlProperties = new Dictionary<ControlInfoPropertyNames, ControlInfoPropertyValue>();
@@ -96,6 +96,8 @@ namespace PaintDotNet.IndirectUI
         }
 
         public IDictionary<ControlInfoPropertyNames, ControlInfoPropertyValue> ControlProperties { get { return controlProperties; } }
+
+        public override IEnumerable<PropertyControlInfo> Controls { get { return new[] { this }; } }
 
         /// <summary>The text a choice is shown with (for list choices and their radio buttons).</summary>
         public void SetValueDisplayName(object value, string displayName)
@@ -131,16 +133,16 @@ namespace PaintDotNet.IndirectUI
             return info;
         }
 
-        public IEnumerable<PropertyControlInfo> Controls { get { return controls; } }
+        public virtual IEnumerable<PropertyControlInfo> Controls { get { return controls; } }
 
         /// <summary>The control for the property, or null where no property has that name.</summary>
         public PropertyControlInfo FindControlForPropertyName(object propertyName)
         {
             string name = propertyName.ToString();
-            return controls.FirstOrDefault(c => c.Property.Name == name);
+            return Controls.FirstOrDefault(c => c.Property.Name == name);
         }
 
-        public void SetPropertyControlValue(object propertyName, ControlInfoPropertyNames controlPropertyName, object propertyValue)
+        public void SetPropertyControlValue<T>(object propertyName, ControlInfoPropertyNames controlPropertyName, T propertyValue)
         {
             Find(propertyName)[controlPropertyName].Value = propertyValue;
         }

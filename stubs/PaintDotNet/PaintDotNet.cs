@@ -88,7 +88,7 @@ namespace PaintDotNet
             return c;
         }
 
-        public static uint BgraToUInt32(byte b, byte g, byte r, byte a)
+        public static uint BgraToUInt32(int b, int g, int r, int a)
         {
             return (uint)b | ((uint)g << 8) | ((uint)r << 16) | ((uint)a << 24);
         }
@@ -337,6 +337,18 @@ namespace PaintDotNet
             }
         }
 
+        /// <summary>Fills the surface with the grey and white checks that stand for transparency.</summary>
+        public void ClearWithCheckerboardPattern()
+        {
+            for (int y = 0; y < height; y++)
+            {
+                for (int x = 0; x < width; x++)
+                {
+                    this[x, y] = ((x ^ y) & 8) == 0 ? ColorBgra.White : ColorBgra.FromBgr(191, 191, 191);
+                }
+            }
+        }
+
         public void CopySurface(Surface source)
         {
             CopySurface(source, Point.Empty, source.Bounds);
@@ -574,6 +586,11 @@ namespace PaintDotNet
         public static PdnRegion CreateEmpty()
         {
             return new PdnRegion();
+        }
+
+        public RegionData GetRegionData()
+        {
+            return region.GetRegionData();
         }
 
         public Region GetRegionReadOnly()
@@ -942,6 +959,18 @@ namespace PaintDotNet
         public static void GetRgssOffsets(PointF[] samples, int sampleCount, int quality)
         {
             if (sampleCount < 1 || sampleCount > samples.Length) throw new ArgumentOutOfRangeException("sampleCount");
+            unsafe
+            {
+                fixed (PointF* p = samples)
+                {
+                    GetRgssOffsets(p, sampleCount, quality);
+                }
+            }
+        }
+
+        public static unsafe void GetRgssOffsets(PointF* samples, int sampleCount, int quality)
+        {
+            if (sampleCount < 1) throw new ArgumentOutOfRangeException("sampleCount");
             if (sampleCount == 1)
             {
                 samples[0] = new PointF(0, 0);
@@ -954,6 +983,47 @@ namespace PaintDotNet
                 x -= (int)x;
                 samples[i] = new PointF((float)(x - 0.5), (float)(y - 0.5));
             }
+        }
+    }
+
+    /// <summary>Integer helpers.</summary>
+    public static class Int32Util
+    {
+        public static int Clamp(int x, int min, int max)
+        {
+            return x < min ? min : x > max ? max : x;
+        }
+
+        public static byte ClampToByte(int x)
+        {
+            return Utility.ClampToByte(x);
+        }
+    }
+
+    /// <summary>Double helpers, as static calls and as extensions.</summary>
+    public static class DoubleExtensions
+    {
+        public static double Clamp(this double x, double min, double max)
+        {
+            return x < min ? min : x > max ? max : x;
+        }
+    }
+
+    /// <summary>An image handed to the generated UI (for a control's underlay).</summary>
+    public sealed class ImageResource
+    {
+        private readonly Image image;
+
+        private ImageResource(Image image)
+        {
+            this.image = image;
+        }
+
+        public Image Reference { get { return image; } }
+
+        public static ImageResource FromImage(Image image)
+        {
+            return new ImageResource(image);
         }
     }
 

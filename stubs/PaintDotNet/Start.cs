@@ -23,7 +23,7 @@ namespace PaintDotNet
     {
         public ColorBgra PrimaryColor = ColorBgra.Black;
         public ColorBgra SecondaryColor = ColorBgra.White;
-        public float BrushWidth = 2.0f;
+        public int BrushWidth = 2;
         /// <summary>The selection; null selects the whole image.</summary>
         public Rectangle? Selection;
         /// <summary>Show the effect's own config dialog, and render with the token it hands back on OK.</summary>
@@ -46,7 +46,10 @@ namespace PaintDotNet
         {
             try
             {
-                return Run(args, Console.Out);
+                // With a display, the job runs as in the host: off the main window's thread while
+                // that window's message loop runs.
+                if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY"))) return Run(args, Console.Out);
+                return RunWithMainForm(() => Run(args, Console.Out));
             }
             catch (Exception ex)
             {
@@ -98,12 +101,23 @@ namespace PaintDotNet
             string type = positional.Count == 4 ? positional[1] : null;
             string input = positional[positional.Count - 2];
             string outputPath = positional[positional.Count - 1];
+            FileType[] fileTypes = GetFileTypes(part);
 
-            using (Surface src = LoadImage(input))
-            using (Effect effect = CreateEffect(part, type))
-            using (Surface dst = RenderEffect(effect, src, options))
+            using (Surface src = LoadImage(input, fileTypes))
             {
-                SaveImage(dst, outputPath);
+                if (GetEffectTypes(part).Length == 0 && fileTypes.Length > 0)
+                {
+                    // A file-type part: convert, with the settings going to the save token.
+                    SaveImage(src, outputPath, fileTypes, options);
+                }
+                else
+                {
+                    using (Effect effect = CreateEffect(part, type))
+                    using (Surface dst = RenderEffect(effect, src, options))
+                    {
+                        SaveImage(dst, outputPath, fileTypes, new StartOptions());
+                    }
+                }
             }
             output.WriteLine("wrote " + outputPath);
             return 0;
@@ -213,13 +227,111 @@ namespace PaintDotNet
             return CreateEffect(LoadPart(part), typeName);
         }
 
-        /// <summary>Reads PNG, JPEG, BMP or GIF into a surface.</summary>
-        public static Surface LoadImage(string path)
+        /// <summary>The file types a part offers through its IFileTypeFactory classes.</summary>
+        public static FileType[] GetFileTypes(Assembly part)
         {
+            return GetLoadableTypes(part)
+                .Where(t => typeof(IFileTypeFactory).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface)
+                .SelectMany(t => ((IFileTypeFactory)Activator.CreateInstance(t, true)).GetFileTypeInstances())
+                .ToArray();
+        }
+
+        /// <summary>The file type claiming the path's extension, or null.</summary>
+        public static FileType FindFileType(FileType[] fileTypes, string path)
+        {
+            string ext = Path.GetExtension(path);
+            return fileTypes.FirstOrDefault(f => f.SupportsExtension(ext));
+        }
+
+        /// <summary>Reads an image: through the file type claiming its extension, else PNG, JPEG, BMP or GIF.</summary>
+        public static Surface LoadImage(string path, FileType[] fileTypes = null)
+        {
+            FileType fileType = FindFileType(fileTypes ?? new FileType[0], path);
+            if (fileType != null && fileType.SupportsLoading)
+            {
+                using (Document document = LoadDocument(fileType, path))
+                {
+                    Surface surface = new Surface(document.Size);
+                    document.Flatten(surface);
+                    return surface;
+                }
+            }
             using (Bitmap bitmap = new Bitmap(path))
             {
                 return Surface.CopyFromBitmap(bitmap);
             }
+        }
+
+        public static Document LoadDocument(FileType fileType, string path)
+        {
+            using (FileStream stream = File.OpenRead(path))
+            {
+                return fileType.Load(stream);
+            }
+        }
+
+        /// <summary>
+        /// Writes an image: through the file type claiming its extension (with its default save
+        /// token, the Name=Value settings applied, or the token its save widget hands back under
+        /// --dialog), else as PNG, JPEG, BMP or GIF.
+        /// </summary>
+        public static void SaveImage(Surface surface, string path, FileType[] fileTypes, StartOptions options)
+        {
+            FileType fileType = FindFileType(fileTypes ?? new FileType[0], path);
+            if (fileType != null && fileType.SupportsSaving)
+            {
+                using (Document document = new Document(surface.Size))
+                {
+                    document.Layers.Add(new BitmapLayer(surface.Clone()));
+                    SaveDocument(fileType, document, path, CreateSaveToken(fileType, options));
+                }
+                return;
+            }
+            SaveImage(surface, path);
+        }
+
+        public static void SaveDocument(FileType fileType, Document document, string path, SaveConfigToken token)
+        {
+            using (FileStream stream = File.Create(path))
+            using (Surface scratch = new Surface(document.Size))
+            {
+                fileType.Save(document, stream, token, scratch, null, false);
+            }
+        }
+
+        /// <summary>The file type's default save token with the settings applied, or the one its widget gives on OK.</summary>
+        public static SaveConfigToken CreateSaveToken(FileType fileType, StartOptions options)
+        {
+            SaveConfigToken token = fileType.CreateDefaultSaveConfigToken();
+            PropertyBasedSaveConfigToken propertyBased = token as PropertyBasedSaveConfigToken;
+            foreach (KeyValuePair<string, string> setting in options.Values)
+            {
+                if (propertyBased != null)
+                {
+                    Property property = propertyBased.Properties[setting.Key];
+                    property.Value = property.ParseValue(setting.Value);
+                }
+                else SetMember(token, setting.Key, setting.Value);
+            }
+            if (!options.Dialog) return token;
+            return RunOnStaThread(() =>
+            {
+                using (SaveConfigWidget widget = fileType.CreateSaveConfigWidget())
+                using (Form form = new Form())
+                {
+                    Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
+                    widget.Dock = DockStyle.Fill;
+                    form.Text = "Save Configuration: " + fileType.Name;
+                    form.Controls.Add(widget);
+                    form.Controls.Add(ok);
+                    form.AcceptButton = ok;
+                    form.ClientSize = new Size(Math.Max(widget.Width, 200), widget.Height + ok.Height);
+                    widget.Token = token;
+                    if (options.Accept) form.Shown += delegate { PressOk(form); };
+                    if (ShowModal(form) != DialogResult.OK) throw new OperationCanceledException("the save dialog was cancelled");
+                    return widget.Token;
+                }
+            });
         }
 
         /// <summary>Writes a surface as PNG, JPEG, BMP or GIF, by the file's extension.</summary>
@@ -311,7 +423,7 @@ namespace PaintDotNet
                 }
                 if (!options.Dialog) return token;
                 if (options.Accept) dialog.Shown += delegate { PressOk(dialog); };
-                DialogResult result = RunOnStaThread(() => dialog.ShowDialog());
+                DialogResult result = ShowModal(dialog);
                 if (result != DialogResult.OK) throw new OperationCanceledException("the dialog was cancelled");
                 return dialog.EffectToken;
             }
@@ -333,6 +445,48 @@ namespace PaintDotNet
                 yield return c;
                 foreach (Control child in AllControls(c)) yield return child;
             }
+        }
+
+        /// <summary>
+        /// Runs the job as the host runs effects: a MainForm's message loop runs on an STA thread
+        /// while the job runs on a worker thread; the form closes when the job ends.
+        /// </summary>
+        public static T RunWithMainForm<T>(Func<T> job)
+        {
+            T result = default(T);
+            Exception error = null;
+            RunOnStaThread(() =>
+            {
+                using (MainForm form = new MainForm(new string[0]))
+                {
+                    form.Shown += delegate
+                    {
+                        Thread worker = new Thread(() =>
+                        {
+                            try { result = job(); }
+                            catch (Exception ex) { error = ex; }
+                            finally { form.BeginInvoke((MethodInvoker)form.Close); }
+                        });
+                        worker.IsBackground = true;
+                        worker.Start();
+                    };
+                    Application.Run(form);
+                }
+                return 0;
+            });
+            if (error != null) throw new TargetInvocationException(error);
+            return result;
+        }
+
+        /// <summary>Shows a modal window on the main window's thread where there is one, else on an STA thread.</summary>
+        public static DialogResult ShowModal(Form dialog)
+        {
+            Form mainForm = Application.OpenForms["MainForm"];
+            if (mainForm != null && mainForm.InvokeRequired)
+            {
+                return (DialogResult)mainForm.Invoke((Func<DialogResult>)(() => dialog.ShowDialog(mainForm)));
+            }
+            return RunOnStaThread(() => dialog.ShowDialog());
         }
 
         /// <summary>Runs the function on an STA thread (as WinForms dialogs and the clipboard need), passing exceptions on.</summary>

@@ -239,8 +239,8 @@ namespace AutoChromeEffect
             tk3 = Tpurplek;
             for (int c = 0; c < q; ++c)
             {
-                Grain[c].cx = checked((int)(Rand.NextDouble() * MaxiX));
-                Grain[c].cy = checked((int)(Rand.NextDouble() * MaxiY));
+                Grain[c].cx = checked((int)(Rand.NextDouble() * MaxiX) + selection.Left);
+                Grain[c].cy = checked((int)(Rand.NextDouble() * MaxiY) + selection.Top);
                 Grain[c].cr = 0;
             }
             // Growth pass: each grain's radius becomes its distance to the nearest neighbour's

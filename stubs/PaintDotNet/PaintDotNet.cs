@@ -409,7 +409,12 @@ namespace PaintDotNet
             return Clone();
         }
 
-        /// <summary>A Bitmap drawing straight into this surface's memory.</summary>
+        /// <summary>
+        /// A Bitmap drawing straight into this surface's memory. It is made premultiplied-ARGB
+        /// (or RGB): for a straight-ARGB bitmap over outside memory, GDI+ under Mono draws into a
+        /// copy of its own and the surface would never see the drawing. Opaque pixels are the same
+        /// either way.
+        /// </summary>
         public Bitmap CreateAliasedBitmap()
         {
             return CreateAliasedBitmap(Bounds, true);
@@ -429,7 +434,7 @@ namespace PaintDotNet
         {
             unsafe
             {
-                return new Bitmap(bounds.Width, bounds.Height, stride, alpha ? PixelFormat.Format32bppArgb : PixelFormat.Format32bppRgb,
+                return new Bitmap(bounds.Width, bounds.Height, stride, alpha ? PixelFormat.Format32bppPArgb : PixelFormat.Format32bppRgb,
                     (IntPtr)GetPointAddress(bounds.X, bounds.Y));
             }
         }

@@ -342,8 +342,19 @@ namespace PaintDotNet
                 : ext == ".bmp" ? ImageFormat.Bmp
                 : ext == ".gif" ? ImageFormat.Gif
                 : ImageFormat.Png;
-            using (Bitmap bitmap = surface.CreateAliasedBitmap())
+            using (Bitmap bitmap = new Bitmap(surface.Width, surface.Height, PixelFormat.Format32bppArgb))
             {
+                BitmapData data = bitmap.LockBits(surface.Bounds, ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+                unsafe
+                {
+                    for (int y = 0; y < surface.Height; y++)
+                    {
+                        ColorBgra* d = (ColorBgra*)((byte*)data.Scan0 + (long)y * data.Stride);
+                        ColorBgra* s = surface.GetRowAddressUnchecked(y);
+                        for (int x = 0; x < surface.Width; x++) d[x] = s[x];
+                    }
+                }
+                bitmap.UnlockBits(data);
                 bitmap.Save(path, format);
             }
         }

@@ -101,7 +101,7 @@ namespace AlphaBlur
         {
             Surface dst = DstArgs.Surface;
             Surface src = SrcArgs.Surface;
-            Rectangle selection = EnvironmentParameters.GetSelection(SrcArgs.Bounds);
+            Rectangle selection = EnvironmentParameters.GetSelection(SrcArgs.Bounds).GetBoundsInt();
 
             // The whole image is blurred once into tempSurface, and every ROI then reads from that
             // cache.

@@ -1,3 +1,4 @@
+using System.IO;
 using PaintDotNet;
 using Xunit;
 
@@ -21,6 +22,19 @@ namespace Parts.Tests
                     Assert.Equal(0, dst[9, 10].A);
                 }
             }
+        }
+
+        [Fact]
+        public void OptionsPrintThePluginInfoAndTheThreeProperties()
+        {
+            StringWriter output = new StringWriter();
+            Assert.Equal(0, Start.Run(new[] { "001_AddDepthEffect", "--options" }, output));
+            string text = output.ToString();
+            Assert.Contains("Display name: Add Depth", text);
+            Assert.Contains("Author:       example_author", text);
+            Assert.Contains("Amount1 \"Depth\" Slider default 10 range 1..100", text);
+            Assert.Contains("Amount2 \"Angle\" AngleChooser default 45 range -180..180", text);
+            Assert.Contains("Amount3 \"\" CheckBox default False", text);
         }
     }
 }

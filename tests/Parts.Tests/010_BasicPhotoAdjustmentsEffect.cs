@@ -1,0 +1,27 @@
+using System.Drawing;
+using PaintDotNet;
+using Xunit;
+
+namespace Parts.Tests
+{
+    public class BasicPhotoAdjustmentsEffectTests
+    {
+        [Fact]
+        public void ZeroSaturationGivesGreysAndReviewGivesTheSource()
+        {
+            using (Surface src = Host.Filled(8, 8, ColorBgra.FromBgr(40, 120, 200)))
+            {
+                using (Surface dst = Host.Render("010_BasicPhotoAdjustmentsEffect", src, "Amount9=0"))
+                {
+                    ColorBgra c = dst[4, 4];
+                    Assert.InRange(c.R - c.G, -1, 1);
+                    Assert.InRange(c.G - c.B, -1, 1);
+                }
+                using (Surface dst = Host.Render("010_BasicPhotoAdjustmentsEffect", src, "Amount9=0", "Amount11=true"))
+                {
+                    Assert.Equal(src[4, 4], dst[4, 4]);
+                }
+            }
+        }
+    }
+}

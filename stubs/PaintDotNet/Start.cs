@@ -124,8 +124,8 @@ namespace PaintDotNet
         }
 
         /// <summary>
-        /// Loads a part: its folder (the DLL named like the folder, built under its bin folder) or a
-        /// DLL path. A folder name may be given relative to the current folder or to the project root.
+        /// Loads a part: its folder (the DLL or program named like the folder, built under its bin
+        /// folder) or a DLL path. A folder name may be given relative to the current folder or to the project root.
         /// </summary>
         public static Assembly LoadPart(string part)
         {
@@ -136,10 +136,14 @@ namespace PaintDotNet
                 string name = new AssemblyName(e.Name).Name;
                 Assembly loaded = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == name);
                 if (loaded != null) return loaded;
-                foreach (string ext in new[] { ".dll", ".exe" })
+                // Beside the part, or in the Effects folder where the host keeps plug-ins.
+                foreach (string dir in new[] { folder, Path.Combine(folder, "Effects") })
                 {
-                    string candidate = Path.Combine(folder, name + ext);
-                    if (File.Exists(candidate)) return Assembly.LoadFrom(candidate);
+                    foreach (string ext in new[] { ".dll", ".exe" })
+                    {
+                        string candidate = Path.Combine(dir, name + ext);
+                        if (File.Exists(candidate)) return Assembly.LoadFrom(candidate);
+                    }
                 }
                 return null;
             };
@@ -159,10 +163,11 @@ namespace PaintDotNet
                     dir = Directory.Exists(baseDir) ? Directory.GetDirectories(baseDir, part + "_*").FirstOrDefault() : null;
                     if (dir == null) continue;
                 }
-                string dllName = Path.GetFileName(dir.TrimEnd('/', '\\')) + ".dll";
+                string name = Path.GetFileName(dir.TrimEnd('/', '\\'));
                 string binDir = Path.Combine(dir, "bin");
                 if (!Directory.Exists(binDir)) continue;
-                string found = Directory.GetFiles(binDir, dllName, SearchOption.AllDirectories)
+                string found = Directory.GetFiles(binDir, name + ".*", SearchOption.AllDirectories)
+                    .Where(f => f.EndsWith(".dll") || f.EndsWith(".exe"))
                     .OrderByDescending(f => File.GetLastWriteTimeUtc(f)).FirstOrDefault();
                 if (found != null) return found;
             }

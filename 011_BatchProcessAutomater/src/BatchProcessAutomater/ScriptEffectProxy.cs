@@ -19,6 +19,12 @@ namespace BatchProcessAutomater
             effect = new pyrochild.effects.scriptlab.ScriptLab();
         }
 
+        protected override void OnSetRenderInfo(EffectConfigToken parameters, RenderArgs dstArgs, RenderArgs srcArgs)
+        {
+            effect.EnvironmentParameters = EnvironmentParameters;
+            effect.SetRenderInfo(OverrideEffectToken ?? parameters, dstArgs, srcArgs);
+        }
+
         public override void Render(EffectConfigToken parameters, RenderArgs dstArgs, RenderArgs srcArgs, Rectangle[] rois, int startIndex, int length)
         {
             // When the static token is null, the host's own parameters pass through unchanged.

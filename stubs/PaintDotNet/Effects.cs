@@ -280,7 +280,6 @@ namespace PaintDotNet.Effects
 
         public EffectConfigDialog()
         {
-            Name = "EffectConfigDialog";
             StartPosition = FormStartPosition.CenterParent;
         }
 

@@ -49,7 +49,7 @@ namespace PaintDotNet
                 // With a display, the job runs as in the host: off the main window's thread while
                 // that window's message loop runs.
                 if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY"))) return Run(args, Console.Out);
-                return RunWithMainForm(() => Run(args, Console.Out));
+                return RunWithMainForm(() => Run(args, Console.Out), args.Contains("--accept"));
             }
             catch (Exception ex)
             {
@@ -413,7 +413,14 @@ namespace PaintDotNet
             PropertyBasedEffect propertyBased = effect as PropertyBasedEffect;
             if (propertyBased != null)
             {
+                // The host builds the effect's UI (its controls and window settings) before it
+                // renders with the token.
                 PropertyCollection props = propertyBased.CreatePropertyCollection();
+                if (effect.CheckForEffectFlags(EffectFlags.Configurable))
+                {
+                    propertyBased.CreateConfigUI(props);
+                    propertyBased.CreateWindowProperties();
+                }
                 foreach (KeyValuePair<string, string> setting in options.Values)
                 {
                     Property property = props[setting.Key];
@@ -448,10 +455,15 @@ namespace PaintDotNet
         /// <summary>Clicks the form's OK button (its accept button, or the one that answers OK).</summary>
         public static void PressOk(Form form)
         {
-            IButtonControl ok = form.AcceptButton ?? AllControls(form).OfType<Button>()
-                .FirstOrDefault(b => b.DialogResult == DialogResult.OK || b.Text.Replace("&", "").Trim().Equals("OK", StringComparison.OrdinalIgnoreCase));
+            IButtonControl ok = FindOkButton(form);
             if (ok != null) ok.PerformClick();
             if (form.Visible && form.DialogResult == DialogResult.None) form.DialogResult = DialogResult.OK;
+        }
+
+        private static IButtonControl FindOkButton(Form form)
+        {
+            return form.AcceptButton ?? AllControls(form).OfType<Button>()
+                .FirstOrDefault(b => b.DialogResult == DialogResult.OK || b.Text.Replace("&", "").Trim().Equals("OK", StringComparison.OrdinalIgnoreCase));
         }
 
         public static IEnumerable<Control> AllControls(Control parent)
@@ -467,14 +479,31 @@ namespace PaintDotNet
         /// Runs the job as the host runs effects: a MainForm's message loop runs on an STA thread
         /// while the job runs on a worker thread; the form closes when the job ends.
         /// </summary>
-        public static T RunWithMainForm<T>(Func<T> job)
+        public static T RunWithMainForm<T>(Func<T> job, bool accept = false)
         {
             T result = default(T);
             Exception error = null;
             RunOnStaThread(() =>
             {
                 using (MainForm form = new MainForm(new string[0]))
+                using (System.Windows.Forms.Timer acceptTimer = new System.Windows.Forms.Timer { Interval = 250 })
                 {
+                    if (accept)
+                    {
+                        // Presses OK, once it is enabled, on each dialog the job shows.
+                        List<Form> pressed = new List<Form>();
+                        acceptTimer.Tick += delegate
+                        {
+                            foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f != form && f.Visible && f.Modal && f.DialogResult == DialogResult.None && !pressed.Contains(f)).ToArray())
+                            {
+                                IButtonControl ok = FindOkButton(dialog);
+                                if (ok is Control && !((Control)ok).Enabled) continue;
+                                pressed.Add(dialog);
+                                PressOk(dialog);
+                            }
+                        };
+                        acceptTimer.Start();
+                    }
                     form.Shown += delegate
                     {
                         Thread worker = new Thread(() =>

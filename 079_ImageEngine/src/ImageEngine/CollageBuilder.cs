@@ -187,7 +187,7 @@ namespace ImageEngine
 				ColorRGBI	matchError	= new ColorRGBI();
 				lock(targetBitmap) 
 				{
-					if (targetBitmap.GetPixel(filterX, filterY).A == 0xFF) continue;
+					if (targetBitmap.GetPixel(filterX, filterY).A != 0xFF) continue;
 				}
 
 				int imageIndex				= FindBestMatch(sourceBitmap, filterX, filterY, out matchError);
@@ -290,17 +290,17 @@ namespace ImageEngine
 			// w = 40, source width 100 and destX = -10, the result is min(40, 110) - 10 = 30.
 			int loopX = Math.Min(il.w, sourceBits.Width-destX);
 			if (destX<0) loopX += destX;
-			// Above the top edge, the thumb pointer starts -destY rows down so it lines up with
-			// source row 0.
-			if (destY<0) pSrc = (ColorBGRA *)(((int)il.pix.Scan0)-(il.pix.Stride*destY));
 			for (int loopY = 0; loopY < il.h; loopY ++)  
 			{
 				int tx = destX;
 				if (loopY + destY >= sourceBits.Height || loopY + destY < 0) continue;
+				// Each row starts at its own thumb row, so a thumb clipped at either edge (or above
+				// the top) is still read in step with the source.
+				pSrc = (ColorBGRA *)((byte *)il.pix.Scan0 + il.pix.Stride * loopY);
 				if (destX < 0) 
 				{
 					tx = 0;
-					pSrc = (ColorBGRA *)(((int)il.pix.Scan0)+(il.pix.Stride*loopY)-destX*4);
+					pSrc -= destX;
 				}
 				ColorBGRA *pDst = (ColorBGRA *)(&pDstBase[(loopY + destY) * sourceBits.Stride + tx * 4]);
 				for(int loopX2 = 0; loopX2 < loopX ; loopX2 ++) 

@@ -60,6 +60,16 @@ namespace TorreNex
     /// </summary>
     public class Thumbs : List<Thumb>
     {
+        /// <summary>How the thumbs are stacked, in the order of the Options dialog's Arrange list.</summary>
+        public enum arrangeTypes
+        {
+            arrRandom,
+            arrPyramid,
+            arrTop,
+            arrRight,
+            arrLeft,
+            arrBottom
+        }
 
         public bool Add(Thumb t)
         {

@@ -130,6 +130,16 @@ namespace PaintDotNet.Effects
         {
         }
 
+        protected Effect(string name, Image image, EffectFlags effectFlags)
+            : this(name, image, null, effectFlags)
+        {
+        }
+
+        protected Effect(string name, Image image, string subMenuName)
+            : this(name, image, subMenuName, EffectFlags.None)
+        {
+        }
+
         protected Effect(string name, Image image, string subMenuName, bool isConfigurable)
             : this(name, image, subMenuName, isConfigurable ? EffectFlags.Configurable : EffectFlags.None)
         {

@@ -202,6 +202,13 @@ namespace PaintDotNet
         }
     }
 
+    /// <summary>How Surface.FitSurface resamples.</summary>
+    public enum ResamplingAlgorithm
+    {
+        Bilinear,
+        SuperSampling,
+    }
+
     /// <summary>A bitmap of ColorBgra pixels held in unmanaged memory, so pointers to it stay put.</summary>
     public sealed class Surface : IDisposable, ICloneable
     {
@@ -407,6 +414,36 @@ namespace PaintDotNet
         object ICloneable.Clone()
         {
             return Clone();
+        }
+
+        /// <summary>
+        /// Scales source to fill this surface. SuperSampling averages the block of source pixels
+        /// under each pixel when shrinking; otherwise (and when growing) pixels are sampled bilinearly.
+        /// </summary>
+        public void FitSurface(ResamplingAlgorithm algorithm, Surface source)
+        {
+            float sx = (float)source.width / width, sy = (float)source.height / height;
+            bool average = algorithm == ResamplingAlgorithm.SuperSampling && sx >= 1 && sy >= 1;
+            List<ColorBgra> block = new List<ColorBgra>();
+            for (int y = 0; y < height; y++)
+            {
+                int y0 = (int)(y * sy), y1 = Math.Max(y0 + 1, Math.Min(source.height, (int)((y + 1) * sy)));
+                for (int x = 0; x < width; x++)
+                {
+                    if (!average)
+                    {
+                        this[x, y] = source.GetBilinearSampleClamped((x + 0.5f) * sx - 0.5f, (y + 0.5f) * sy - 0.5f);
+                        continue;
+                    }
+                    int x0 = (int)(x * sx), x1 = Math.Max(x0 + 1, Math.Min(source.width, (int)((x + 1) * sx)));
+                    block.Clear();
+                    for (int v = y0; v < y1; v++)
+                    {
+                        for (int u = x0; u < x1; u++) block.Add(source.GetPointUnchecked(u, v));
+                    }
+                    this[x, y] = ColorBgra.Blend(block.ToArray());
+                }
+            }
         }
 
         /// <summary>A Bitmap drawing straight into this surface's memory.</summary>

@@ -692,8 +692,8 @@ namespace TELSABEX
                     for (int i = 0; i < m_vcount; i++)
                     {
                         if (float.IsInfinity(m_verts[i].X) || float.IsNaN(m_verts[i].X) ||
-                            float.IsInfinity(m_verts[i].X) || float.IsNaN(m_verts[i].X) ||
-                            float.IsInfinity(m_verts[i].X) || float.IsNaN(m_verts[i].X))
+                            float.IsInfinity(m_verts[i].Y) || float.IsNaN(m_verts[i].Y) ||
+                            float.IsInfinity(m_verts[i].Z) || float.IsNaN(m_verts[i].Z))
                         {
                             continue;
                         }

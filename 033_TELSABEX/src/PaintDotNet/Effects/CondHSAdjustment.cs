@@ -50,8 +50,9 @@ namespace PaintDotNet.Effects
             // always fully written.
             if (!token.HaveAction())
             {
-                foreach (Rectangle roi in rois)
+                for (int i = startIndex; i < startIndex + length; ++i)
                 {
+                    Rectangle roi = rois[i];
                     for (int y = roi.Top; y < roi.Bottom; ++y)
                     {
                         ColorBgra* dstPtr = dst.GetPointAddress(roi.Left, y);
@@ -66,8 +67,9 @@ namespace PaintDotNet.Effects
                 return;
             }
 
-            foreach (Rectangle roi in rois)
+            for (int i = startIndex; i < startIndex + length; ++i)
             {
+                Rectangle roi = rois[i];
                 for (int y = roi.Top; y < roi.Bottom; ++y)
                 {
                     ColorBgra* dstPtr = dst.GetPointAddress(roi.Left, y);

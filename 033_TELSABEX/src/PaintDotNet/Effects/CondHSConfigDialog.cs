@@ -65,9 +65,10 @@ namespace PaintDotNet.Effects
         private void CondHSConfigDialog_Load(object sender, EventArgs e)
         {
             // These angles replace the 330 and 30 set in the designer so the wheel matches the
-            // initial token range of 0 to 90.
-            this.hueWheelControl1.LowerAngle = 0;
-            this.hueWheelControl1.UpperAngle = 90;
+            // token's hue range.
+            CondHSConfigToken token = (CondHSConfigToken)theEffectToken;
+            this.hueWheelControl1.LowerAngle = (float)token.LHueRange;
+            this.hueWheelControl1.UpperAngle = (float)token.UHueRange;
         }
 
         protected override void InitialInitToken()

@@ -132,5 +132,47 @@ namespace PaintDotNet.Effects
         {
             return new EOPTConfigDialog();
         }
+
+        /// <summary>
+        /// Scales each pixel's alpha by how much of it lies inside the polygon (the token's
+        /// vertices stretched over the image), or outside it when Invert is set. With Feather the
+        /// inside fades out towards the edges over FeatherRadius pixels.
+        /// </summary>
+        public override unsafe void Render(EffectConfigToken parameters, RenderArgs dstArgs, RenderArgs srcArgs, Rectangle[] rois, int startIndex, int length)
+        {
+            EOPTConfigToken token = (EOPTConfigToken)parameters;
+            Surface dst = dstArgs.Surface;
+            Surface src = srcArgs.Surface;
+
+            // A region of its own for each call, since the region caches the last scanline.
+            TELSABEX.PolygonalRegion2D region = new TELSABEX.PolygonalRegion2D();
+            foreach (PointF vert in token.Vertices)
+            {
+                region.AddPoint(vert.X * src.Width, vert.Y * src.Height);
+            }
+
+            double[] coverage = new double[src.Width];
+            for (int i = startIndex; i < startIndex + length; ++i)
+            {
+                Rectangle roi = rois[i];
+                for (int y = roi.Top; y < roi.Bottom; ++y)
+                {
+                    region.ArePointsIn(y, coverage);
+                    ColorBgra* dstPtr = dst.GetPointAddress(roi.Left, y);
+                    for (int x = roi.Left; x < roi.Right; ++x)
+                    {
+                        double inside = Math.Max(0.0, Math.Min(1.0, coverage[x]));
+                        if (token.Feather && inside > 0.0)
+                        {
+                            inside *= region.GetPointFeatherWeight(x, y, token.FeatherRadius);
+                        }
+                        double keep = token.Invert ? 1.0 - inside : inside;
+                        ColorBgra pixel = src.GetPoint(x, y);
+                        *dstPtr = pixel.NewAlpha((byte)(pixel.A * keep + 0.5));
+                        ++dstPtr;
+                    }
+                }
+            }
+        }
     }
 }

@@ -601,7 +601,10 @@ namespace PaintDotNet
             foreach (Type type in shown)
             {
                 using (Effect effect = (Effect)Activator.CreateInstance(type))
+                using (Surface blank = new Surface(100, 100))
                 {
+                    // The environment a run without an image gets: a blank source, nothing selected.
+                    effect.EnvironmentParameters = new EffectEnvironmentParameters(ColorBgra.Black, ColorBgra.White, 2, null, blank);
                     text.AppendLine(type.FullName + ": \"" + effect.Name + "\"" + (effect.SubMenuName != null ? " in " + effect.SubMenuName : "")
                         + " (" + effect.Category + ", " + effect.EffectFlags + ")");
                     AppendSupportInfo(text, type);

@@ -84,6 +84,7 @@ namespace PnmPropertyBasedFileTypes
 		{
 			TuplTypeEnum variant;
 
+			unread = false;
 			int Pxx = input.ReadByte();
 			int numberChar = input.ReadByte();
 
@@ -275,7 +276,7 @@ namespace PnmPropertyBasedFileTypes
 
 			for (int y = 0; y < height; y++)
 			{
-				if (input.Read(readLine, 0, bytesPerLine) != bytesPerLine)
+				if (ReadRaster(input, readLine) != bytesPerLine)
 					throw new System.IO.FileFormatException("Not enough values in raster. At " + input.Position);
 				int lineIndex = 0;
 				for (int x = 0; x < width; x++)
@@ -352,7 +353,7 @@ namespace PnmPropertyBasedFileTypes
 
 			for (int y = 0; y < height; y++)
 			{
-				if (input.Read(readLine, 0, bytesPerLine) != bytesPerLine)
+				if (ReadRaster(input, readLine) != bytesPerLine)
 					throw new System.IO.FileFormatException("Not enough values in raster. At " + input.Position);
 
 				for (int x = 0; x < width; x++)
@@ -425,6 +426,21 @@ namespace PnmPropertyBasedFileTypes
 			}
 
 			return b;
+		}
+
+		/// <summary>
+		/// Read raster bytes into the buffer, starting with the byte read ahead after a lone \r
+		/// </summary>
+		/// <returns>The number of bytes read</returns>
+		private int ReadRaster(Stream input, byte[] buffer)
+		{
+			int offset = 0;
+			if (unread)
+			{
+				buffer[offset++] = (byte)unreadByte;
+				unread = false;
+			}
+			return offset + input.Read(buffer, offset, buffer.Length - offset);
 		}
 
 		/// <summary>
@@ -796,7 +812,7 @@ namespace PnmPropertyBasedFileTypes
 
 		private byte ColorBgraToGray(ColorBgra bgra)
 		{
-			return (byte)(0.2126 * bgra.R + 0.7152 * bgra.G + 0.0722 * bgra.B);
+			return (byte)(0.2126 * bgra.R + 0.7152 * bgra.G + 0.0722 * bgra.B + 0.5);
 		}
 
 		byte[] decimalBuffer = new byte[20];

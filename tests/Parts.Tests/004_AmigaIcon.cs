@@ -154,6 +154,23 @@ namespace Parts.Tests
         }
 
         [Fact]
+        public void ResavingALoadedIconKeepsItsHeaderSettings()
+        {
+            // As in the host, the save widget exists before the save that hands it the merged token.
+            FileType type = IconType();
+            Start.RunOnStaThread(() => { type.CreateSaveConfigWidget().Dispose(); return 0; });
+            string path = TempPath(), again = TempPath();
+            Start.SaveDocument(type, TwoLayers(), path, Token(type, "IconType=Project", "Stacksize=8192"));
+            using (Document loaded = Start.LoadDocument(type, path))
+            {
+                Start.SaveDocument(type, loaded, again, Token(type));
+            }
+            byte[] data = File.ReadAllBytes(again);
+            Assert.Equal(4, data[48]);
+            Assert.Equal(new byte[] { 0, 0, 0x20, 0 }, data.Skip(74).Take(4));
+        }
+
+        [Fact]
         public void FindsTheAmigaOS35ImagesAfterTheDefaultToolAndToolTypes()
         {
             // A saved icon gets a default tool and two tool types spliced in before its FORM chunk.

@@ -1,0 +1,33 @@
+using System.Drawing;
+using PaintDotNet;
+using Xunit;
+
+namespace Parts.Tests
+{
+    public class DotAtCenterTests
+    {
+        [Fact]
+        public void DrawsAPrimaryDotOfOneToFourPixelsAtTheSelectionsCentre()
+        {
+            using (Surface src = Host.Filled(20, 20, ColorBgra.White))
+            {
+                // Even sides (10x6 at 2,2): the 2x2 block around (7,5).
+                StartOptions even = new StartOptions { PrimaryColor = ColorBgra.Red, Selection = new Rectangle(2, 2, 10, 6) };
+                using (Surface dst = Host.Render("043_PaintDotNetEffects", null, src, even))
+                {
+                    Assert.Equal(ColorBgra.Red, dst[7, 5]);
+                    Assert.Equal(ColorBgra.Red, dst[6, 4]);
+                    Assert.Equal(ColorBgra.White, dst[8, 5]);
+                }
+                // Odd sides (9x5 at 2,2): one pixel.
+                StartOptions odd = new StartOptions { PrimaryColor = ColorBgra.Red, Selection = new Rectangle(2, 2, 9, 5) };
+                using (Surface dst = Host.Render("043_PaintDotNetEffects", null, src, odd))
+                {
+                    Assert.Equal(ColorBgra.Red, dst[6, 4]);
+                    Assert.Equal(ColorBgra.White, dst[5, 4]);
+                    Assert.Equal(ColorBgra.White, dst[6, 3]);
+                }
+            }
+        }
+    }
+}

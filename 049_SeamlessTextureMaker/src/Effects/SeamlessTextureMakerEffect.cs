@@ -313,15 +313,15 @@ namespace SeamlessTextureMaker.Effects
                         // ratio so the reflection fits a non-square selection. With the 200x100
                         // example, the pixel (x1=40, y1=30) reads from x2=60, y2=20. The +0.5f
                         // rounds to the nearest pixel before truncation.
-                        x2 = (int)((float)y1 * oXY + 0.5f);
-                        y2 = (int)((float)x1 * oYX + 0.5f);
+                        x2 = (int)((float)(y1 - rectOrigin.Top) * oXY + 0.5f) + rectOrigin.Left;
+                        y2 = (int)((float)(x1 - rectOrigin.Left) * oYX + 0.5f) + rectOrigin.Top;
                     }
 
 
                     if (vAxis == 4)
                     {
-                        x2 = (int)((float)y1 * oXY + 0.5f);
-                        y2 = (int)((float)(rect.Right - (x1 + 1)) * oYX + 0.5f);
+                        x2 = (int)((float)(y1 - rectOrigin.Top) * oXY + 0.5f) + rectOrigin.Left;
+                        y2 = (int)((float)(rectOrigin.Right - (x1 + 1)) * oYX + 0.5f) + rectOrigin.Top;
                     }
 
                     x = x2;
@@ -428,11 +428,11 @@ namespace SeamlessTextureMaker.Effects
                         // A flip mirrors the sampled position inside the selection bounds. It is
                         // applied after all other remapping, so it flips the finished pattern
                         // rather than the source.
-                        y=rectOrigin.Bottom - 1 - y;
+                        y=rectOrigin.Bottom - 1 - y + rectOrigin.Top;
                     }
                     if (vFlip == 2 || vFlip == 3)
                     {
-                        x= rectOrigin.Right - 1 - x;
+                        x= rectOrigin.Right - 1 - x + rectOrigin.Left;
                     }
 
                     //Get the choice pixel (if in the selection get from original) else always get from original image)

@@ -184,7 +184,7 @@ namespace ClipWarpNew
                             System.Windows.Forms.IDataObject dataObject = System.Windows.Forms.Clipboard.GetDataObject();
                             if (dataObject != null)
                             {
-                                bitmap = dataObject.GetData<System.Drawing.Bitmap>();
+                                bitmap = (System.Drawing.Bitmap)dataObject.GetData(typeof(System.Drawing.Bitmap));
                             }
                         }
                         catch (Exception)
@@ -740,7 +740,7 @@ namespace ClipWarpNew
                 System.Windows.Forms.IDataObject dataObject = System.Windows.Forms.Clipboard.GetDataObject();
                 if (dataObject != null)
                 {
-                    bitmap = dataObject.GetData<System.Drawing.Bitmap>();
+                    bitmap = (System.Drawing.Bitmap)dataObject.GetData(typeof(System.Drawing.Bitmap));
                 }
             }
             catch (Exception)

@@ -22,23 +22,24 @@ namespace PaintDotNet.Effects
         public PhotoFloodFillEffectConfigDialog()
         {
             Text = "Alpha-Displacement";
-            Button browse = new Button { Text = "...", Size = new Size(30, 23), Location = new Point(255, 9) };
-            Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(130, 165), Size = new Size(75, 23) };
-            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(210, 165), Size = new Size(75, 23) };
-            fileName.SetBounds(10, 10, 240, 20);
-            alphaMode.SetBounds(10, 40, 100, 20);
-            moveMode.SetBounds(150, 40, 100, 20);
-            invert.SetBounds(10, 65, 100, 20);
-            alphaMix.SetBounds(150, 65, 130, 20);
+            Button browse = new Button { Text = "...", Size = new Size(30, 23), Location = new Point(255, 29) };
+            Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(130, 185), Size = new Size(75, 23) };
+            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(210, 185), Size = new Size(75, 23) };
+            fileName.SetBounds(10, 30, 240, 20);
+            alphaMode.SetBounds(10, 60, 100, 20);
+            moveMode.SetBounds(150, 60, 100, 20);
+            invert.SetBounds(10, 85, 100, 20);
+            alphaMix.SetBounds(150, 85, 130, 20);
             Label[] labels =
             {
-                new Label { Text = "X %", Bounds = new Rectangle(10, 100, 40, 20) },
-                new Label { Text = "Y %", Bounds = new Rectangle(100, 100, 40, 20) },
-                new Label { Text = "Neutral", Bounds = new Rectangle(190, 100, 95, 20) },
+                new Label { Text = "Pattern image (none: the canvas)", Bounds = new Rectangle(10, 10, 275, 20) },
+                new Label { Text = "X %", Bounds = new Rectangle(10, 120, 40, 20) },
+                new Label { Text = "Y %", Bounds = new Rectangle(100, 120, 40, 20) },
+                new Label { Text = "Neutral", Bounds = new Rectangle(190, 120, 95, 20) },
             };
-            xa.SetBounds(10, 120, 80, 20);
-            ya.SetBounds(100, 120, 80, 20);
-            neu.SetBounds(190, 120, 95, 20);
+            xa.SetBounds(10, 140, 80, 20);
+            ya.SetBounds(100, 140, 80, 20);
+            neu.SetBounds(190, 140, 95, 20);
             browse.Click += delegate
             {
                 using (OpenFileDialog open = new OpenFileDialog())
@@ -52,7 +53,7 @@ namespace PaintDotNet.Effects
             Controls.AddRange(labels);
             AcceptButton = ok;
             CancelButton = cancel;
-            ClientSize = new Size(295, 200);
+            ClientSize = new Size(295, 220);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = false;
             MinimizeBox = false;

@@ -409,7 +409,12 @@ namespace PaintDotNet
             return Clone();
         }
 
-        /// <summary>A Bitmap drawing straight into this surface's memory.</summary>
+        /// <summary>
+        /// A Bitmap drawing straight into this surface's memory. It is made premultiplied-ARGB
+        /// (or RGB): for a straight-ARGB bitmap over outside memory, GDI+ under Mono draws into a
+        /// copy of its own and the surface would never see the drawing. Opaque pixels are the same
+        /// either way.
+        /// </summary>
         public Bitmap CreateAliasedBitmap()
         {
             return CreateAliasedBitmap(Bounds, true);
@@ -429,7 +434,7 @@ namespace PaintDotNet
         {
             unsafe
             {
-                return new Bitmap(bounds.Width, bounds.Height, stride, alpha ? PixelFormat.Format32bppArgb : PixelFormat.Format32bppRgb,
+                return new Bitmap(bounds.Width, bounds.Height, stride, alpha ? PixelFormat.Format32bppPArgb : PixelFormat.Format32bppRgb,
                     (IntPtr)GetPointAddress(bounds.X, bounds.Y));
             }
         }
@@ -704,6 +709,7 @@ namespace PaintDotNet
     {
         private readonly Surface surface;
         private Bitmap bitmap;
+        private Bitmap graphicsBitmap;
         private Graphics graphics;
 
         public RenderArgs(Surface surface)
@@ -726,11 +732,21 @@ namespace PaintDotNet
             }
         }
 
+        /// <summary>
+        /// Draws straight into the surface's pixels. GDI+ here draws into a private copy of a
+        /// straight-alpha bitmap and never writes it back, so this goes through a premultiplied
+        /// alias of the same pixels: opaque drawing is exact, translucent pixels drawn over
+        /// transparent ones are stored premultiplied.
+        /// </summary>
         public Graphics Graphics
         {
             get
             {
-                if (graphics == null) graphics = Graphics.FromImage(Bitmap);
+                if (graphics == null)
+                {
+                    graphicsBitmap = new Bitmap(Width, Height, surface.Stride, PixelFormat.Format32bppPArgb, surface.Scan0);
+                    graphics = Graphics.FromImage(graphicsBitmap);
+                }
                 return graphics;
             }
         }
@@ -738,8 +754,10 @@ namespace PaintDotNet
         public void Dispose()
         {
             if (graphics != null) graphics.Dispose();
+            if (graphicsBitmap != null) graphicsBitmap.Dispose();
             if (bitmap != null) bitmap.Dispose();
             graphics = null;
+            graphicsBitmap = null;
             bitmap = null;
         }
     }

@@ -24,6 +24,12 @@ namespace PaintDotNet
         {
             Apply(dst, src, roi.GetRegionScansReadOnlyInt());
         }
+
+        /// <summary>The alpha of a pixel of alpha rhs put over one of alpha lhs.</summary>
+        public static byte ComputeAlpha(byte lhs, byte rhs)
+        {
+            return (byte)(rhs + lhs * (255 - rhs) / 255);
+        }
     }
 
     /// <summary>An op on one pixel.</summary>

@@ -342,8 +342,19 @@ namespace PaintDotNet
                 : ext == ".bmp" ? ImageFormat.Bmp
                 : ext == ".gif" ? ImageFormat.Gif
                 : ImageFormat.Png;
-            using (Bitmap bitmap = surface.CreateAliasedBitmap())
+            using (Bitmap bitmap = new Bitmap(surface.Width, surface.Height, PixelFormat.Format32bppArgb))
             {
+                BitmapData data = bitmap.LockBits(surface.Bounds, ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
+                unsafe
+                {
+                    for (int y = 0; y < surface.Height; y++)
+                    {
+                        ColorBgra* d = (ColorBgra*)((byte*)data.Scan0 + (long)y * data.Stride);
+                        ColorBgra* s = surface.GetRowAddressUnchecked(y);
+                        for (int x = 0; x < surface.Width; x++) d[x] = s[x];
+                    }
+                }
+                bitmap.UnlockBits(data);
                 bitmap.Save(path, format);
             }
         }
@@ -556,7 +567,10 @@ namespace PaintDotNet
             foreach (Type type in shown)
             {
                 using (Effect effect = (Effect)Activator.CreateInstance(type))
+                using (Surface image = new Surface(64, 64))
                 {
+                    // The host always has an image open; some config UIs show it as an underlay.
+                    effect.EnvironmentParameters = new EffectEnvironmentParameters(ColorBgra.Black, ColorBgra.White, 2, null, image);
                     text.AppendLine(type.FullName + ": \"" + effect.Name + "\"" + (effect.SubMenuName != null ? " in " + effect.SubMenuName : "")
                         + " (" + effect.Category + ", " + effect.EffectFlags + ")");
                     AppendSupportInfo(text, type);

@@ -14,6 +14,11 @@ namespace PaintDotNet.Effects {
 
         private PaintDotNet.Effects.LightRaysConfigToken token;
 
+        /// <summary>
+        /// The default settings: the dialog's first token, and what Reset restores.
+        /// </summary>
+        private readonly LightRaysConfigToken FunctionToken = new LightRaysConfigToken();
+
         private Label label1;
         private Label label2;
         private Label label3;
@@ -562,6 +567,10 @@ namespace PaintDotNet.Effects {
             ver.Text = "v " + LightRaysResource.ver;
         }
 
+
+        protected override void InitialInitToken() {
+            theEffectToken = (LightRaysConfigToken)FunctionToken.Clone();
+        }
 
         /// <summary>
         /// Trackbar.Value throws if a token value lies outside the control's range. Tokens must

@@ -1,5 +1,6 @@
 using PaintDotNet;
 using PaintDotNet.Effects;
+using PaintDotNet.IndirectUI;
 using PaintDotNet.PropertySystem;
 using PaintDotNet.Rendering;
 using System;
@@ -226,8 +227,8 @@ namespace ManualColorCorrectionEffect
             // stored in the token.
             if (Amount1)
             {
-                colBgra0 = ColorBgra.FromColor(base.EnvironmentParameters.PrimaryColor);
-                colBgra255 = ColorBgra.FromColor(base.EnvironmentParameters.SecondaryColor);
+                colBgra0 = ColorBgra.FromColor(base.EnvironmentParameters.PrimaryColor.ToColor());
+                colBgra255 = ColorBgra.FromColor(base.EnvironmentParameters.SecondaryColor.ToColor());
             }
             else
             {

@@ -129,8 +129,9 @@ namespace NormalizerEffect
         unsafe private void Render(Surface dst, Surface src, Rectangle rect)
         {
             Rectangle sel = EnvironmentParameters.GetSelection(src.Bounds).GetBoundsInt();
-            // Stops one row short of the selection because every pass reads row y + 1.
-            for (int y = rect.Top; y < sel.Bottom - 1; ++y)
+            // Stops at the rectangle's bottom, and one row short of the selection's because every
+            // pass reads row y + 1.
+            for (int y = rect.Top; y < rect.Bottom && y < sel.Bottom - 1; ++y)
             {
 
                 // srcP is the pixel itself, srcP2 its right neighbour, srcP3 the pixel below and
@@ -149,7 +150,7 @@ namespace NormalizerEffect
                 srcP4++;
                 dstP2++;
 
-                for (int x = rect.Left; x < sel.Right; ++x)
+                for (int x = rect.Left; x < rect.Right; ++x)
                 {
                     byte flg1, flg2;
 

@@ -173,7 +173,6 @@ namespace OptionControls
             tscp.ChooseColor += tscp_ChooseColor;
 
             cms.Items.Add(tscp);
-            cms.Items.Add(new ToolStripControlHost(new System.Windows.Forms.Label() { Text = "Test" }));
             cms.Show(this, new Point(_colorRectangle.Right, _colorRectangle.Top));
         }
 

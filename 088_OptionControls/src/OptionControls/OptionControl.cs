@@ -265,8 +265,11 @@ namespace OptionControls
             add => _onValueChanged += value;
             remove => _onValueChanged -= value;
         }
+        public event OptionValueEventHandler PreValueChanged;
         protected virtual void OnValueChanged()
         {
+            if (PreValueChanged != null)
+                PreValueChanged(this, new OptionValueEventArgs());
             if (_onValueChanged != null)
                 _onValueChanged(this, EventArgs.Empty);
         }

@@ -110,6 +110,7 @@ namespace OptionControls
         public OptionEnumRadioButtons(Enum optId, OptionContext optContext, TEnum defaultValue) : base(optId, optContext)
         {
             _defaultValue = defaultValue;
+            _value = defaultValue;
             this.SuspendLayout();
 
             string[] names = Enum.GetNames(typeof (TEnum));

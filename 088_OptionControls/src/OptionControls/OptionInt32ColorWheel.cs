@@ -101,9 +101,10 @@ namespace OptionControls
 
         private void SetupComboBox()
         {
-           // Clearing and rebuilding resets the index fields only for the kinds that are in the
-           // set; the others keep their earlier values.
+           // Clearing and rebuilding gives an index only to the kinds that are in the set; the
+           // others get one that matches no item and no empty selection (-1).
            _comboBox.Items.Clear();
+           _selectAnyIndex = _selectPrimaryIndex = _selectSecondaryIndex = -2;
 
            // Add selecteted colors in this order Any, Primary, Secondary
            // this allows ColorSelectSet = Any | Primary for GreenScreen   
@@ -125,7 +126,7 @@ namespace OptionControls
  
            if ((_colorSelectSet & ColorSelect.Secondary) != 0)
            {
-              _comboBox.Items.Add(Ui.GetTranslatedText("ColorWheel.SelectSecondary")); 
+              _comboBox.Items.Add(Ui.GetTranslatedText("ColorWheel.Select.Secondary")); 
               _selectSecondaryIndex = _comboBox.Items.Count - 1;
            }
 

@@ -187,7 +187,9 @@ namespace OptionBasedFileTypes {
 		static Form GetMainForm() {
 			Process p = Process.GetCurrentProcess();
 			IntPtr handle = p.MainWindowHandle;
-			Control ctl = Control.FromHandle(handle);
+			// Where the process gives no main window handle (as under Mono), the host's main form
+			// is found by its name.
+			Control ctl = handle != IntPtr.Zero ? Control.FromHandle(handle) : Application.OpenForms["MainForm"];
 			if (ctl != null) {
 				return ctl as Form;
 			} else {
@@ -316,24 +318,25 @@ namespace OptionBasedFileTypes {
 				
 				DialogResult dr = DialogResult.None;
 				Form mainForm = GetMainForm();
-				// The dialog runs through Invoke on the main form's thread; dr is filled in before
-				// Invoke returns.
-				mainForm.Invoke( (MethodInvoker)delegate {
+				// The dialog runs through Invoke on the main form's thread, or on this thread where
+				// there is no main form; dr is filled in before Invoke returns.
+				MethodInvoker showDialog = delegate {
 					OptionBasedDialog optDlg = new OptionBasedDialog("LoadDialog", options, optItems, this.Context);
 					dr = optDlg.ShowDialog(mainForm);
-				});
+				};
+				if (mainForm != null) mainForm.Invoke(showDialog); else showDialog();
                	
 				if (dr != DialogResult.OK) {
                     // Cancellation is rethrown untouched below, so no error box appears.
                     throw new OperationCanceledException("Canceled by user");
                 }
 				
-				this._optCanvasWidth = OptionTypeVectorEditBox<int>.GetOptionValueX(OptionNames.Canvas, optItems);
-				this._optCanvasHeight = OptionTypeVectorEditBox<int>.GetOptionValueY(OptionNames.Canvas, optItems);
-                this._optCanvasDpi = (float)OptionTypeEditBox<double>.GetOptionValue(OptionNames.Resolution, optItems);
-                backgroundDefaultValue = OptionEnumDropDown<BackgroundEnum>.GetOptionValue(OptionNames.Background, optItems);
-                layersDefaultValue = OptionEnumDropDown<LayersEnum>.GetOptionValue(OptionNames.Layers, optItems);
-                folderDefaultValue = OptionFileFolderSelector.GetOptionValue(OptionNames.Folder, optItems);
+				this._optCanvasWidth = OptionTypeVectorEditBox<int>.GetItemValueX(OptionNames.Canvas, optItems);
+				this._optCanvasHeight = OptionTypeVectorEditBox<int>.GetItemValueY(OptionNames.Canvas, optItems);
+                this._optCanvasDpi = (float)OptionTypeEditBox<double>.GetItemValue(OptionNames.Resolution, optItems);
+                backgroundDefaultValue = OptionEnumDropDown<BackgroundEnum>.GetItemValue(OptionNames.Background, optItems);
+                layersDefaultValue = OptionEnumDropDown<LayersEnum>.GetItemValue(OptionNames.Layers, optItems);
+                folderDefaultValue = OptionFileFolderSelector.GetItemValue(OptionNames.Folder, optItems);
                 
                 // Only the dpi, background, layers and folder choices are remembered; the canvas
                 // size is recomputed from the file every time.

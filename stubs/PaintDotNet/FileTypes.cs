@@ -146,6 +146,14 @@ namespace PaintDotNet
         }
     }
 
+    /// <summary>The unit a document's resolution is given in.</summary>
+    public enum MeasurementUnit
+    {
+        Pixel = 1,
+        Inch = 2,
+        Centimeter = 3,
+    }
+
     /// <summary>An image of layers, bottom first, with its metadata.</summary>
     public class Document : IDisposable
     {
@@ -158,6 +166,9 @@ namespace PaintDotNet
         {
             this.width = width;
             this.height = height;
+            DpuUnit = MeasurementUnit.Inch;
+            DpuX = 96;
+            DpuY = 96;
         }
 
         public Document(Size size)
@@ -171,6 +182,10 @@ namespace PaintDotNet
         public Rectangle Bounds { get { return new Rectangle(0, 0, width, height); } }
         public Collection<Layer> Layers { get { return layers; } }
         public Metadata Metadata { get { return metadata; } }
+        /// <summary>The resolution: dots per DpuUnit across (DpuX) and down (DpuY).</summary>
+        public MeasurementUnit DpuUnit { get; set; }
+        public double DpuX { get; set; }
+        public double DpuY { get; set; }
 
         /// <summary>A one-layer document holding the image's pixels.</summary>
         public static Document FromImage(Image image)

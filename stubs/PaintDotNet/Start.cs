@@ -103,6 +103,8 @@ namespace PaintDotNet
             string outputPath = positional[positional.Count - 1];
             FileType[] fileTypes = GetFileTypes(part);
 
+            // A file type may ask for its load options in a dialog of its own.
+            if (options.Accept) AcceptDialogs();
             using (Surface src = LoadImage(input, fileTypes))
             {
                 if (GetEffectTypes(part).Length == 0 && fileTypes.Length > 0)
@@ -427,6 +429,27 @@ namespace PaintDotNet
                 if (result != DialogResult.OK) throw new OperationCanceledException("the dialog was cancelled");
                 return dialog.EffectToken;
             }
+        }
+
+        /// <summary>
+        /// From now on presses OK on each modal dialog as it shows, also those a part shows by
+        /// itself: a timer on the main window's thread (or, without a main window, on this
+        /// thread) looks for them.
+        /// </summary>
+        public static void AcceptDialogs()
+        {
+            MethodInvoker start = delegate
+            {
+                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+                timer.Tick += delegate
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray()) PressOk(form);
+                };
+                timer.Start();
+            };
+            Form mainForm = Application.OpenForms["MainForm"];
+            if (mainForm != null) mainForm.Invoke(start);
+            else start();
         }
 
         /// <summary>Clicks the form's OK button (its accept button, or the one that answers OK).</summary>

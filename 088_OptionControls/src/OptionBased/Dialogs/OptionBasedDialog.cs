@@ -29,7 +29,7 @@ namespace OptionBased.Dialogs
             MinimizeBox = false;
             MaximizeBox = false;
             ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
+            StartPosition = FormStartPosition.CenterScreen;
 
             var ok = new Button { Name = "okButton", Text = Ui.GetTranslatedText("Command.OK", "OK"), DialogResult = DialogResult.OK };
             var cancel = new Button { Name = "cancelButton", Text = Ui.GetTranslatedText("Command.Cancel", "Cancel"), DialogResult = DialogResult.Cancel };
@@ -45,13 +45,17 @@ namespace OptionBased.Dialogs
             };
             buttons.Controls.AddRange(new Control[] { cancel, ok });
 
-            _panel = new OptionPanel { Dock = DockStyle.Fill, AutoScroll = true, Padding = new Padding(Ui.hMargin) };
+            _panel = new OptionPanel { Dock = DockStyle.Fill, AutoScroll = true };
             _panel.Controls.AddRange(options.ToArray());
             Controls.Add(_panel);
             Controls.Add(buttons);
 
+            // The options are measured at the dialog's width with the panel's layout held, so
+            // that resizing them does not lay the panel out again at its old width meanwhile.
             int width = Ui.ScaleWidth(460);
+            _panel.SuspendLayout();
             int height = _panel.CalcIdealHeight(width) + buttons.GetPreferredSize(Size.Empty).Height;
+            _panel.ResumeLayout(false);
             ClientSize = new Size(width, Math.Min(height, Screen.PrimaryScreen.WorkingArea.Height * 4 / 5));
             ResumeLayout(false);
         }

@@ -2,9 +2,9 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
-using Microsoft.Win32;
 using PaintDotNet;
 using Xunit;
 
@@ -18,8 +18,8 @@ namespace Parts.Tests
             "<rect id='square' x='0' y='0' width='10' height='20' fill='#ff0000'/>" +
             "<circle id='disc' cx='30' cy='10' r='6' fill='#0000ff' opacity='0.5'/></svg>";
 
-        /// <summary>Writes the SVG (gzipped for .svgz) and sets the load options the file type remembers.</summary>
-        private static string Write(string name, string svg, string layers, string dpi = "90")
+        /// <summary>Writes the SVG, gzipped for .svgz.</summary>
+        private static string Write(string name, string svg)
         {
             string path = Path.Combine(Path.GetTempPath(), name);
             byte[] bytes = Encoding.UTF8.GetBytes(svg);
@@ -28,24 +28,27 @@ namespace Parts.Tests
             {
                 output.Write(bytes, 0, bytes.Length);
             }
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\Paint.NET\\OptionBasedFileTypes\\SvgFileType"))
-            {
-                key.SetValue("DPI", dpi);
-                key.SetValue("Background", "White");
-                key.SetValue("Layers", layers);
-                key.SetValue("Folder", "");
-            }
             return path;
         }
 
-        /// <summary>Loads through the start with a main window; the load dialog is edited (if asked) and accepted.</summary>
-        private static Document Load(string path, Action<Form> edit = null)
+        /// <summary>Sets the value of the dialog's option with the id (an enum value by its name).</summary>
+        private static void Set(Form dialog, string id, object value)
+        {
+            Control option = Start.AllControls(dialog).First(c => (c.GetType().GetProperty("Id")?.GetValue(c) as string) == id);
+            PropertyInfo property = option.GetType().GetProperty("Value");
+            property.SetValue(option, property.PropertyType.IsEnum ? Enum.Parse(property.PropertyType, (string)value) : value);
+        }
+
+        /// <summary>
+        /// Loads through the start with a main window; in the load dialog the layers, a white
+        /// background and the dpi are chosen (over the choices the part remembers), then OK.
+        /// </summary>
+        private static Document Load(string path, string layers, double dpi = 90, Action<Form> edit = null)
         {
             FileType svg = Start.FindFileType(Start.GetFileTypes(Start.LoadPart("061_OptionBasedFileTypes")), path);
             return Start.RunWithMainForm(() =>
             {
-                if (edit == null) Start.AcceptDialogs();
-                else Application.OpenForms["MainForm"].Invoke((MethodInvoker)delegate
+                Application.OpenForms["MainForm"].Invoke((MethodInvoker)delegate
                 {
                     Timer timer = new Timer { Interval = 100 };
                     timer.Tick += delegate
@@ -53,7 +56,10 @@ namespace Parts.Tests
                         Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible);
                         if (dialog == null) return;
                         timer.Stop();
-                        edit(dialog);
+                        Set(dialog, "Layers", layers);
+                        Set(dialog, "Background", "White");
+                        Set(dialog, "Resolution", dpi);
+                        if (edit != null) edit(dialog);
                         Start.PressOk(dialog);
                     };
                     timer.Start();
@@ -65,7 +71,7 @@ namespace Parts.Tests
         [Fact]
         public void LoadsFlatOntoWhite()
         {
-            using (Document doc = Load(Write("flat.svg", Shapes, "Flat")))
+            using (Document doc = Load(Write("flat.svg", Shapes), "Flat"))
             using (Surface flat = new Surface(doc.Size))
             {
                 doc.Flatten(flat);
@@ -81,7 +87,7 @@ namespace Parts.Tests
         [Fact]
         public void LoadsGzippedWithOneLayerPerTopLevelElement()
         {
-            using (Document doc = Load(Write("layers.svgz", Shapes, "TopLevelElements")))
+            using (Document doc = Load(Write("layers.svgz", Shapes), "TopLevelElements"))
             {
                 Assert.Equal(new[] { "Viewport", "square", "disc" }, doc.Layers.Select(l => l.Name));
                 BitmapLayer disc = (BitmapLayer)doc.Layers[2];
@@ -93,13 +99,13 @@ namespace Parts.Tests
         }
 
         [Fact]
-        public void RemembersDpiAndScalesInchesToIt()
+        public void DpiChosenInTheDialogSetsTheCanvasOfInches()
         {
-            // 2in x 1in at the remembered 180 dpi is 360x180; without a viewBox the user units
+            // 2in x 1in at 180 dpi is 360x180; without a viewBox the user units
             // (pixels at 90 dpi) are scaled along, so the 90 wide square covers 180 pixels.
             string svg = "<svg xmlns='http://www.w3.org/2000/svg' width='2in' height='1in'>" +
                 "<rect x='0' y='0' width='90' height='90' fill='#ff0000'/></svg>";
-            using (Document doc = Load(Write("inches.svg", svg, "Flat", "180")))
+            using (Document doc = Load(Write("inches.svg", svg), "Flat", 180))
             {
                 Assert.Equal(new System.Drawing.Size(360, 180), doc.Size);
                 Surface layer = ((BitmapLayer)doc.Layers[0]).Surface;
@@ -112,7 +118,7 @@ namespace Parts.Tests
         public void CanvasWidthEditedInTheDialogKeepsTheAspectRatio()
         {
             Form owner = null;
-            using (Document doc = Load(Write("aspect.svg", Shapes, "Flat"), dialog =>
+            using (Document doc = Load(Write("aspect.svg", Shapes), "Flat", 90, dialog =>
             {
                 owner = dialog.Owner;
                 dynamic canvas = Start.AllControls(dialog).First(c => c.GetType().Name == "OptionInt32VectorEditBox");
@@ -129,7 +135,7 @@ namespace Parts.Tests
         public void WithoutMainWindowTheDialogShowsOnTheLoadingThread()
         {
             FileType svg = Start.FindFileType(Start.GetFileTypes(Start.LoadPart("061_OptionBasedFileTypes")), "x.svg");
-            string path = Write("nomain.svg", Shapes, "Flat");
+            string path = Write("nomain.svg", Shapes);
             using (Document doc = Start.RunOnStaThread(() =>
             {
                 Start.AcceptDialogs();

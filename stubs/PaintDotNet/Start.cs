@@ -104,7 +104,7 @@ namespace PaintDotNet
             FileType[] fileTypes = GetFileTypes(part);
 
             // A file type may ask for its load options in a dialog of its own.
-            if (options.Accept) AcceptDialogs();
+            if (options.Accept && FindFileType(fileTypes, input) != null) AcceptDialogs();
             using (Surface src = LoadImage(input, fileTypes))
             {
                 if (GetEffectTypes(part).Length == 0 && fileTypes.Length > 0)

@@ -82,7 +82,7 @@ namespace OptionControls
             _comboBox.Location = new Point(left, top);
             _comboBox.Width = Math.Max(Ui.ComboBoxItemsWidth(_comboBox), right - left);
             _resetButton.Height = _comboBox.Height;
-            OptionTypeVectorViewBox<int>.LayoutPrefix(_prefix, top, _comboBox.Height, left);
+            OptionPrefix.Layout(_prefix, top, _comboBox.Height, left);
             EndLayout(_prefix.Bottom, _comboBox.Bottom, _resetButton.Bottom);
             base.OnLayout(levent);
         }

@@ -91,7 +91,7 @@ namespace OptionControls
             int left = Ui.indent + (string.IsNullOrEmpty(_prefix.Text) ? 0 : Ui.basePrefixWidth + Ui.hMargin);
             _textBox.Bounds = new Rectangle(left, top, Math.Max(1, _browseButton.Left - Ui.hMargin - left), _textBox.Height);
             _resetButton.Height = _textBox.Height;
-            OptionTypeVectorViewBox<int>.LayoutPrefix(_prefix, top, _textBox.Height, left);
+            OptionPrefix.Layout(_prefix, top, _textBox.Height, left);
             EndLayout(_prefix.Bottom, _textBox.Bottom, _browseButton.Bottom, _resetButton.Bottom);
             base.OnLayout(levent);
         }

@@ -143,7 +143,7 @@ namespace OptionControls
             _valueNud.PerformLayout();
             _valueNud.Bounds = new Rectangle(right - Ui.baseNudWidth, top, Ui.baseNudWidth, _valueNud.Height);
             _resetButton.Height = _valueNud.Height;
-            OptionTypeVectorViewBox<int>.LayoutPrefix(_prefix, top, _valueNud.Height, _valueNud.Left);
+            OptionPrefix.Layout(_prefix, top, _valueNud.Height, _valueNud.Left);
             int left = Ui.indent + (string.IsNullOrEmpty(_prefix.Text) ? 0 : Math.Max(_prefix.Width, Ui.basePrefixWidth) + Ui.hMargin);
             _slider.Bounds = Ui.GetGoodSliderBounds(_slider, left, top, Math.Max(1, _valueNud.Left - Ui.hMargin - left));
             EndLayout(_slider.Bottom, _valueNud.Bottom, _resetButton.Bottom);

@@ -50,7 +50,7 @@ namespace OptionControls
             int top = BeginLayout();
             int right = ClientSize.Width - (OptionShowResetButton() ? Ui.baseIconButtonWidth + Ui.hMargin : 0);
             _valueBox.Bounds = new Rectangle(right - Ui.baseNudWidth, top, Ui.baseNudWidth, _valueBox.Height);
-            OptionTypeVectorViewBox<TValue>.LayoutPrefix(_prefix, top, _valueBox.Height, _valueBox.Left);
+            OptionPrefix.Layout(_prefix, top, _valueBox.Height, _valueBox.Left);
             EndLayout(_prefix.Bottom, _valueBox.Bottom);
             base.OnLayout(levent);
         }
@@ -172,17 +172,9 @@ namespace OptionControls
             Size infix = _infix.GetPreferredSize(new Size(1, 1));
             _infix.Bounds = new Rectangle(new Point(_yBox.Left - infix.Width, top + (_yBox.Height - infix.Height) / 2), infix);
             _xBox.Bounds = new Rectangle(_infix.Left - Ui.baseNudWidth, top, Ui.baseNudWidth, _xBox.Height);
-            LayoutPrefix(_prefix, top, _xBox.Height, _xBox.Left);
+            OptionPrefix.Layout(_prefix, top, _xBox.Height, _xBox.Left);
             EndLayout(_prefix.Bottom, _yBox.Bottom);
             base.OnLayout(levent);
-        }
-
-        /// <summary>Puts the prefix at the indent, centred on a row of the given height, up to right.</summary>
-        internal static void LayoutPrefix(Label prefix, int top, int rowHeight, int right)
-        {
-            bool empty = string.IsNullOrEmpty(prefix.Text);
-            Size size = empty ? Size.Empty : prefix.GetPreferredSize(new Size(Math.Max(2, right - Ui.hMargin - Ui.indent), 1));
-            prefix.Bounds = new Rectangle(new Point(Ui.indent, top + (rowHeight - size.Height) / 2), size);
         }
 
         protected override void OnReset()
@@ -203,7 +195,19 @@ namespace OptionControls
         public override void ValuesToOption(OptionDictionary values)
         {
             _valueX = (TValue)values[Id + ".X"];
-            ValueY = (TValue)values[Id + ".Y"];
+            _valueY = (TValue)values[Id + ".Y"];
+            OnValueChanged();
+        }
+    }
+
+    internal static class OptionPrefix
+    {
+        /// <summary>Puts the prefix at the indent, centred on a row of the given height, up to right.</summary>
+        internal static void Layout(Label prefix, int top, int rowHeight, int right)
+        {
+            bool empty = string.IsNullOrEmpty(prefix.Text);
+            Size size = empty ? Size.Empty : prefix.GetPreferredSize(new Size(Math.Max(2, right - Ui.hMargin - Ui.indent), 1));
+            prefix.Bounds = new Rectangle(new Point(Ui.indent, top + (rowHeight - size.Height) / 2), size);
         }
     }
 }

@@ -103,8 +103,6 @@ namespace PaintDotNet
             string outputPath = positional[positional.Count - 1];
             FileType[] fileTypes = GetFileTypes(part);
 
-            // A file type may ask for its load options in a dialog of its own.
-            if (options.Accept && FindFileType(fileTypes, input) != null) AcceptDialogs();
             using (Surface src = LoadImage(input, fileTypes))
             {
                 if (GetEffectTypes(part).Length == 0 && fileTypes.Length > 0)
@@ -455,18 +453,24 @@ namespace PaintDotNet
         }
 
         /// <summary>
-        /// From now on presses OK on each modal dialog as it shows, also those a part shows by
-        /// itself: a timer on the main window's thread (or, without a main window, on this
-        /// thread) looks for them.
+        /// Presses OK, once it is enabled, on each modal dialog as it shows (as nobody is at the
+        /// screen): a timer on the main window's thread, or on the current thread where there is none.
         /// </summary>
         public static void AcceptDialogs()
         {
+            List<Form> pressed = new List<Form>();
             MethodInvoker start = delegate
             {
                 System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
                 timer.Tick += delegate
                 {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray()) PressOk(form);
+                    foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && f.DialogResult == DialogResult.None && !pressed.Contains(f)).ToArray())
+                    {
+                        IButtonControl ok = FindOkButton(dialog);
+                        if (ok is Control && !((Control)ok).Enabled) continue;
+                        pressed.Add(dialog);
+                        PressOk(dialog);
+                    }
                 };
                 timer.Start();
             };
@@ -509,24 +513,8 @@ namespace PaintDotNet
             RunOnStaThread(() =>
             {
                 using (MainForm form = new MainForm(new string[0]))
-                using (System.Windows.Forms.Timer acceptTimer = new System.Windows.Forms.Timer { Interval = 250 })
                 {
-                    if (accept)
-                    {
-                        // Presses OK, once it is enabled, on each dialog the job shows.
-                        List<Form> pressed = new List<Form>();
-                        acceptTimer.Tick += delegate
-                        {
-                            foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f != form && f.Visible && f.Modal && f.DialogResult == DialogResult.None && !pressed.Contains(f)).ToArray())
-                            {
-                                IButtonControl ok = FindOkButton(dialog);
-                                if (ok is Control && !((Control)ok).Enabled) continue;
-                                pressed.Add(dialog);
-                                PressOk(dialog);
-                            }
-                        };
-                        acceptTimer.Start();
-                    }
+                    if (accept) form.Shown += delegate { AcceptDialogs(); };
                     form.Shown += delegate
                     {
                         Thread worker = new Thread(() =>

@@ -289,8 +289,8 @@ namespace InputToOutputEffect
           double g = ToRgb(input.G);
           double blue = ToRgb(input.B);
           // Alpha is held as transparency (1 - alpha) so that every "Alpha (inv.)" option reads
-          // and writes the same quantity. It goes through the same sRGB curve as colour, and line
-          // 432 undoes it symmetrically.
+          // and writes the same quantity. It goes through the same sRGB curve as colour, and the
+          // write of A below undoes it symmetrically.
           double transparency = 1d - ToRgb(input.A);
 
           double value = 0;
@@ -477,7 +477,7 @@ namespace InputToOutputEffect
           input.B = ToSrgb(blue);
           // Reverses the transparency form. Output "Alpha (inv.)" therefore writes value as
           // transparency, so a higher value is more transparent.
-          input.A = (byte)(255 - ToSrgb(transparency));
+          input.A = ToSrgb(1d - transparency);
           dst[x, y] = input;
         }
       }

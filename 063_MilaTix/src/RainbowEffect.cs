@@ -53,10 +53,10 @@ namespace MilaTix
                                     // For example, intensity 0.5 adds 127.5, so a blue of 100
                                     // becomes (byte)227.5, which truncates to 227.
                                     intensity = intensity * 255;
-                                    a.B = token.allowBlueChannel ? (byte)(a.B + intensity) : a.B;
-                                    a.G = token.allowGreenChannel ? (byte)(a.G + intensity) : a.G;
-                                    a.R = token.allowRedChannel ? (byte)(a.R + intensity) : a.R;
-                                    a.A = token.allowAlphaChannel ? (byte)(a.A + intensity) : a.A;
+                                    a.B = token.allowBlueChannel ? Utility.ClampToByte(a.B + intensity) : a.B;
+                                    a.G = token.allowGreenChannel ? Utility.ClampToByte(a.G + intensity) : a.G;
+                                    a.R = token.allowRedChannel ? Utility.ClampToByte(a.R + intensity) : a.R;
+                                    a.A = token.allowAlphaChannel ? Utility.ClampToByte(a.A + intensity) : a.A;
                                 }
                                 break;
                             // Mirrors addition with the same 0..255 scaling, but subtracts the
@@ -64,10 +64,10 @@ namespace MilaTix
                             case IntensityEffectMode.Subtraction:
                                 {
                                     intensity = intensity * 255;
-                                    a.B = token.allowBlueChannel ? (byte)(a.B - intensity) : a.B;
-                                    a.G = token.allowGreenChannel ? (byte)(a.G - intensity) : a.G;
-                                    a.R = token.allowRedChannel ? (byte)(a.R - intensity) : a.R;
-                                    a.A = token.allowAlphaChannel ? (byte)(a.A - intensity) : a.A;
+                                    a.B = token.allowBlueChannel ? Utility.ClampToByte(a.B - intensity) : a.B;
+                                    a.G = token.allowGreenChannel ? Utility.ClampToByte(a.G - intensity) : a.G;
+                                    a.R = token.allowRedChannel ? Utility.ClampToByte(a.R - intensity) : a.R;
+                                    a.A = token.allowAlphaChannel ? Utility.ClampToByte(a.A - intensity) : a.A;
                                 }
                                 break;
                             case IntensityEffectMode.Multiplication:
@@ -84,10 +84,10 @@ namespace MilaTix
                                 {
                                     // Dividing by an intensity below 1 brightens the channel. At
                                     // intensity 0.5, a green of 60 becomes 120.
-                                    a.B = token.allowBlueChannel ? (byte)(a.B / intensity) : a.B;
-                                    a.G = token.allowGreenChannel ? (byte)(a.G / intensity) : a.G;
-                                    a.R = token.allowRedChannel ? (byte)(a.R / intensity) : a.R;
-                                    a.A = token.allowAlphaChannel ? (byte)(a.A / intensity) : a.A;
+                                    a.B = token.allowBlueChannel ? Utility.ClampToByte(a.B / intensity) : a.B;
+                                    a.G = token.allowGreenChannel ? Utility.ClampToByte(a.G / intensity) : a.G;
+                                    a.R = token.allowRedChannel ? Utility.ClampToByte(a.R / intensity) : a.R;
+                                    a.A = token.allowAlphaChannel ? Utility.ClampToByte(a.A / intensity) : a.A;
                                 }
                                 break;
                             default:

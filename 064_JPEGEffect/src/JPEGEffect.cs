@@ -79,8 +79,7 @@ namespace JPEGEffect
             ImageCodecInfo jgpici = GetCodecFromMimeType("image/jpeg");
             if (jgpici == null)
             {
-                this.resultImageSurface.CopySurface(gSrcArgs.Surface);
-                return null;
+                return input;
             }
             else
             {

@@ -44,8 +44,8 @@ namespace KaleidoGen
         public static Random rand;
         /// <summary>
         /// tk1..tk7, tkS and tkb1..tkb4 hold the token values used to build tbTri. The draw methods
-        /// read tk6 as alpha, tk7 as the line width limit, tkb2 as the gradient switch and tkb3 as
-        /// the border switch.
+        /// read tk6 as alpha, tk7 as the line width limit, tkb1 as the anti-alias switch, tkb2 as
+        /// the gradient switch and tkb3 as the border switch.
         /// </summary>
         public int br, bg, bb, b1r, b1g, b1b, b2r, b2g, b2b, CenterX, CenterY, x1, x2, x3, x4, y1, y2, y3, y4, tm, sav, bw,
             tk1, tk2, tk3, tk4, tk5, tk6, tk7, tkS;
@@ -388,7 +388,7 @@ namespace KaleidoGen
             // regions only touch pixels of this one. The other regions draw their own part.
             var args = new RenderArgs(dst);
             var g = args.Graphics;
-            g.SmoothingMode = SmoothingMode.AntiAlias;
+            g.SmoothingMode = tkb1 ? SmoothingMode.AntiAlias : SmoothingMode.None;
             g.Clip = new Region(rect);
 
             Point p1;
@@ -522,7 +522,7 @@ namespace KaleidoGen
 
         var args = new RenderArgs(dst);
         var g = args.Graphics;
-        g.SmoothingMode = SmoothingMode.AntiAlias;
+        g.SmoothingMode = tkb1 ? SmoothingMode.AntiAlias : SmoothingMode.None;
         g.Clip = new Region(rect);
 
         Point p1;
@@ -673,7 +673,7 @@ namespace KaleidoGen
 
         var args = new RenderArgs(dst);
         var g = args.Graphics;
-        g.SmoothingMode = SmoothingMode.AntiAlias;
+        g.SmoothingMode = tkb1 ? SmoothingMode.AntiAlias : SmoothingMode.None;
         g.Clip = new Region(rect);
 
         Point p1;
@@ -732,7 +732,7 @@ namespace KaleidoGen
 
         var args = new RenderArgs(dst);
         var g = args.Graphics;
-        g.SmoothingMode = SmoothingMode.AntiAlias;
+        g.SmoothingMode = tkb1 ? SmoothingMode.AntiAlias : SmoothingMode.None;
         g.Clip = new Region(rect);
 
         int X = 0;

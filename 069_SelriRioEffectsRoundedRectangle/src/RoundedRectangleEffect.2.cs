@@ -10,7 +10,7 @@ using PaintDotNet.Effects;
 namespace SelriRio.Effects.RoundedRectangle
 {
     [PluginSupportInfo(typeof(PluginSupportInfo))]
-    internal class RoundedRectangleEffect
+    internal partial class RoundedRectangleEffect
         : Effect
     {
         /// <summary>
@@ -161,15 +161,8 @@ namespace SelriRio.Effects.RoundedRectangle
                 {
                     return;
                 }
-                // The token is recorded before the fill/outline check, so the early return below
-                // leaves the last buffer as it was.
+                // With fill and outline both off the buffer is rebuilt as the plain source.
                 this.parameters = parameters;
-                // If everything's switched off then there can be no
-                // changes so just exit
-                if (!parameters.fill && !parameters.outline)
-                {
-                    return;
-                }
                 try
                 {
                     // Release the previous buffer before replacing it.

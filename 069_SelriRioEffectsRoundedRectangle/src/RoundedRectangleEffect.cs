@@ -9,6 +9,7 @@ namespace SelriRio.Effects.RoundedRectangle
 
     partial class RoundedRectangleEffect : Effect
     {
+        private Gradient_grow gradient_grow = Gradient_grow.SizeOnly;
 
         /// <summary>
         /// Widens the span by the canvas width and height in each axis with a nonzero span, one
@@ -50,12 +51,12 @@ namespace SelriRio.Effects.RoundedRectangle
         /// With a gradient brush and two different colours, the bounds are snapped to whole pixels
         /// and clipped to 0..width and 0..height, since they also span the gradient.
         /// </summary>
-        private static RectangleF GetNewRoundedRectangleBounds(PointF ul, PointF lr, float width, float height, BrushType fill_brush_type, BrushType outline_brush_type)
+        private RectangleF GetNewRoundedRectangleBounds(PointF ul, PointF lr, float width, float height, BrushType fill_brush_type, BrushType outline_brush_type)
         {
             // Gradients only matter when primary and secondary colours differ; otherwise the plain
             // rounding path below is used.
-            if ((((fill_brush_type == BrushType.LinearGradient) || (fill_brush_type == BrushType.RadialGradient)) && EnvironmentParameters.GetPrimaryColor() != EnvironmentParameters.GetSecondaryColor()) ||
-                    (((outline_brush_type == BrushType.LinearGradient) || (outline_brush_type == BrushType.RadialGradient)) && EnvironmentParameters.GetPrimaryColor() != EnvironmentParameters.GetSecondaryColor()))
+            if (((fill_brush_type == BrushType.LinearGradient) && EnvironmentParameters.PrimaryColor != EnvironmentParameters.SecondaryColor) ||
+                    ((outline_brush_type == BrushType.LinearGradient) && EnvironmentParameters.PrimaryColor != EnvironmentParameters.SecondaryColor))
             {
                 float lgc_lrLenX = lr.X - ul.X;
                 float lgc_lrLenY = lr.Y - ul.Y;

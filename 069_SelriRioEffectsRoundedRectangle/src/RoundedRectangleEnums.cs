@@ -11,6 +11,15 @@ namespace SelriRio.Effects.RoundedRectangle
         LinearGradient
     }
 
+    /// <summary>
+    /// How a gradient's bounds follow a rectangle of another size than the canvas.
+    /// </summary>
+    internal enum Gradient_grow
+    {
+        SizeOnly,
+        PositionAndSize
+    }
+
     internal enum FilterType
     {
         INT,

@@ -161,7 +161,7 @@ namespace TreeGen
 				
 				// Branching needs the node inside the selection and a random draw below the
 				// branching chance; otherwise the leaf goes on as one child.
-				if((Math.Abs(nx - current.x) > 1.0f) && (Math.Abs(nx - current.x) > 1.0f) && (current.x >= Sx0) && (current.y >= Sy0) && (current.x < Sx9) && (current.y < Sy9) && (kChanceOfBranchPoint > rand.NextDouble()))
+				if(((Math.Abs(nx - current.x) > 1.0f) || (Math.Abs(ny - current.y) > 1.0f)) && (current.x >= Sx0) && (current.y >= Sy0) && (current.x < Sx9) && (current.y < Sy9) && (kChanceOfBranchPoint > rand.NextDouble()))
 				{
 						// One child stays near the parent's direction, with a jitter of ±kScaleD
 						// times dis, and the other is pushed further off; the coin decides which

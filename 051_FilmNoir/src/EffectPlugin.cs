@@ -43,7 +43,7 @@ namespace FilmNoir
         /// </summary>
         public override void Render(EffectConfigToken parameters, RenderArgs dstArgs, RenderArgs srcArgs, Rectangle[] rois, int startIndex, int length)
         {
-            Rectangle rectangle = EnvironmentParameters.GetSelection(srcArgs.Bounds);
+            Rectangle rectangle = EnvironmentParameters.GetSelection(srcArgs.Bounds).GetBoundsInt();
 
             // Inverting before and after sepia applies the toning to the inverted image, which
             // gives the dark black-and-white look.

@@ -38,8 +38,9 @@ namespace FilmNoir
         }
 
         /// <summary>
-        /// Runs four stages in place on the destination, each over the same rois slice, so each
-        /// stage sees the previous stage's output and the order decides the result.
+        /// Runs four stages into the destination, the first reading the source and the others the
+        /// destination in place, each over the same rois slice, so each stage sees the previous
+        /// stage's output and the order decides the result.
         /// </summary>
         public override void Render(EffectConfigToken parameters, RenderArgs dstArgs, RenderArgs srcArgs, Rectangle[] rois, int startIndex, int length)
         {
@@ -48,7 +49,7 @@ namespace FilmNoir
             // Inverting before and after sepia applies the toning to the inverted image, which
             // gives the dark black-and-white look.
             InvertColorsEffect invertColorsEffect1 = new InvertColorsEffect();
-            invertColorsEffect1.SetRenderInfo(parameters, dstArgs, dstArgs);
+            invertColorsEffect1.SetRenderInfo(parameters, dstArgs, srcArgs);
             invertColorsEffect1.Render(rois, startIndex, length);
 
             SepiaEffect sepiaEffect = new SepiaEffect();

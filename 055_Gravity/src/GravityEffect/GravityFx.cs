@@ -270,8 +270,9 @@ namespace GravityEffect
                                 }
                                 // The step back toward the right edge comes after the write here,
                                 // unlike left gravity, because last moves in the opposite
-                                // direction. The guard keeps last inside the selection.
-                                if (sim && sims[x - selection.Left] && last < selection.Right - 1) last++;
+                                // direction. The guard keeps last inside the selection and skips
+                                // the first column, which has no neighbour to match.
+                                if (sim && x > selection.Left && sims[x - selection.Left] && last < selection.Right - 1) last++;
                             }
                             // This starts at last, the first slot not written during packing, and
                             // fills toward the left edge.
@@ -319,7 +320,7 @@ namespace GravityEffect
                                     dst[x, last] = oldPix;
                                     last--;
                                 }
-                                if (sim && sims[y - selection.Top] && last < selection.Bottom - 1) last++;
+                                if (sim && y > selection.Top && sims[y - selection.Top] && last < selection.Bottom - 1) last++;
                             }
                             for (int y = last; y >= selection.Top; y--)
                             {

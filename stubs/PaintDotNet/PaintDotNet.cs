@@ -409,7 +409,12 @@ namespace PaintDotNet
             return Clone();
         }
 
-        /// <summary>A Bitmap drawing straight into this surface's memory.</summary>
+        /// <summary>
+        /// A Bitmap drawing straight into this surface's memory. It is made premultiplied-ARGB
+        /// (or RGB): for a straight-ARGB bitmap over outside memory, GDI+ under Mono draws into a
+        /// copy of its own and the surface would never see the drawing. Opaque pixels are the same
+        /// either way.
+        /// </summary>
         public Bitmap CreateAliasedBitmap()
         {
             return CreateAliasedBitmap(Bounds, true);
@@ -429,7 +434,7 @@ namespace PaintDotNet
         {
             unsafe
             {
-                return new Bitmap(bounds.Width, bounds.Height, stride, alpha ? PixelFormat.Format32bppArgb : PixelFormat.Format32bppRgb,
+                return new Bitmap(bounds.Width, bounds.Height, stride, alpha ? PixelFormat.Format32bppPArgb : PixelFormat.Format32bppRgb,
                     (IntPtr)GetPointAddress(bounds.X, bounds.Y));
             }
         }
@@ -717,11 +722,16 @@ namespace PaintDotNet
         public Size Size { get { return surface.Size; } }
         public Rectangle Bounds { get { return surface.Bounds; } }
 
+        /// <summary>
+        /// Premultiplied: GDI+ under Mono draws on a straight-alpha bitmap over outside memory
+        /// through a copy of its pixels that reaches the memory only on LockBits, so drawings
+        /// would not reach the surface. Opaque pixels are the same in both forms.
+        /// </summary>
         public Bitmap Bitmap
         {
             get
             {
-                if (bitmap == null) bitmap = surface.CreateAliasedBitmap();
+                if (bitmap == null) bitmap = new Bitmap(surface.Width, surface.Height, surface.Stride, PixelFormat.Format32bppPArgb, surface.Scan0);
                 return bitmap;
             }
         }

@@ -117,7 +117,7 @@ namespace StringAndPinColourEffect
             props.Add(new DoubleVectorProperty(PropertyNames.Amount2, Pair.Create(0.0, 1.0), Pair.Create(-2.0, -2.0), Pair.Create(2.0, 2.0)));
             props.Add(new DoubleVectorProperty(PropertyNames.Amount3, Pair.Create(1.0, -1.0), Pair.Create(-2.0, -2.0), Pair.Create(2.0, 2.0)));
             // The allowed range is 1 to 500 lines. The spacing in Render divides by one less than
-            // this count.
+            // this count, but by at least 1.
             props.Add(new Int32Property(PropertyNames.Amount4, 50, 1, 500));
             props.Add(StaticListChoiceProperty.CreateForEnum<Amount5Options>(PropertyNames.Amount5, Amount5Options.Amount5Option1, false));
             props.Add(new Int32Property(PropertyNames.Amount6, 1, 1, 50));
@@ -262,6 +262,8 @@ namespace StringAndPinColourEffect
             double centerY = height / 2;
             double TWO_PI = Math.PI * 2;
             int numberLines = Amount4;
+            // One line has no spacing to divide: it runs from point 1 to point 2.
+            double steps = Math.Max(1, numberLines - 1);
             double percentX1 = Amount1.First;
             double percentY1 = Amount1.Second;
             double percentX2 = Amount2.First;
@@ -291,15 +293,15 @@ namespace StringAndPinColourEffect
 
             for (int i = 0; i < numberLines; ++i)
             {
-                // Line i starts i/(numberLines - 1) of the way from point 1 to point 2. With 50
+                // Line i starts i/steps of the way from point 1 to point 2. With 50
                 // lines, i = 0 sits on point 1 and i = 49 on point 2.
-                float p2X = (float)((x2 - x1) / (double)(numberLines - 1) * i) + x1;
-                float p2Y = (float)((y2 - y1) / (double)(numberLines - 1) * i) + y1;
+                float p2X = (float)((x2 - x1) / steps * i) + x1;
+                float p2Y = (float)((y2 - y1) / steps * i) + y1;
                 PointF p1b = new PointF(p2X, p2Y);
                 // The end of line i moves from point 2 to point 3 in the same steps. Joining
                 // matching steps on the two segments produces the curve.
-                float p3X = (float)((x3 - x2) / (double)(numberLines - 1) * i) + x2;
-                float p3Y = (float)((y3 - y2) / (double)(numberLines - 1) * i) + y2;
+                float p3X = (float)((x3 - x2) / steps * i) + x2;
+                float p3Y = (float)((y3 - y2) / steps * i) + y2;
                 PointF p3b = new PointF(p3X, p3Y);
 
                 // This runs from 1/numberLines up to exactly 1, so the last line completes one

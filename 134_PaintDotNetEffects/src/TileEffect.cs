@@ -106,8 +106,8 @@ namespace PaintDotNet.Effects
             }
             configUI.SetPropertyControlType(PropertyNames.RotationX, PropertyControlType.AngleChooser);
             configUI.SetPropertyControlType(PropertyNames.RotationY, PropertyControlType.AngleChooser);
-            configUI.SetPropertyControlValue(PropertyNames.SizeX, ControlInfoPropertyNames.ShowUpDownControl, true);
-            configUI.SetPropertyControlValue(PropertyNames.SizeY, ControlInfoPropertyNames.ShowUpDownControl, true);
+            configUI.SetPropertyControlValue(PropertyNames.SizeX, ControlInfoPropertyNames.ShowUpDown, true);
+            configUI.SetPropertyControlValue(PropertyNames.SizeY, ControlInfoPropertyNames.ShowUpDown, true);
             // The checkbox has no caption of its own; its Description text gives the label.
             configUI.SetPropertyControlValue(PropertyNames.SizeEqual, ControlInfoPropertyNames.DisplayName, string.Empty);
             return configUI;

@@ -709,6 +709,7 @@ namespace PaintDotNet
     {
         private readonly Surface surface;
         private Bitmap bitmap;
+        private Bitmap drawingBitmap;
         private Graphics graphics;
 
         public RenderArgs(Surface surface)
@@ -722,25 +723,30 @@ namespace PaintDotNet
         public Size Size { get { return surface.Size; } }
         public Rectangle Bounds { get { return surface.Bounds; } }
 
-        /// <summary>
-        /// Premultiplied: GDI+ under Mono draws on a straight-alpha bitmap over outside memory
-        /// through a copy of its pixels that reaches the memory only on LockBits, so drawings
-        /// would not reach the surface. Opaque pixels are the same in both forms.
-        /// </summary>
         public Bitmap Bitmap
         {
             get
             {
-                if (bitmap == null) bitmap = new Bitmap(surface.Width, surface.Height, surface.Stride, PixelFormat.Format32bppPArgb, surface.Scan0);
+                if (bitmap == null) bitmap = surface.CreateAliasedBitmap();
                 return bitmap;
             }
         }
 
+        /// <summary>
+        /// Draws through a premultiplied bitmap over the surface: GDI+ under Mono draws on a
+        /// straight-alpha bitmap over outside memory through a copy of its pixels that reaches
+        /// the memory only on LockBits, so drawings would not reach the surface. Opaque pixels
+        /// are the same in both forms.
+        /// </summary>
         public Graphics Graphics
         {
             get
             {
-                if (graphics == null) graphics = Graphics.FromImage(Bitmap);
+                if (graphics == null)
+                {
+                    drawingBitmap = new Bitmap(surface.Width, surface.Height, surface.Stride, PixelFormat.Format32bppPArgb, surface.Scan0);
+                    graphics = Graphics.FromImage(drawingBitmap);
+                }
                 return graphics;
             }
         }
@@ -748,8 +754,10 @@ namespace PaintDotNet
         public void Dispose()
         {
             if (graphics != null) graphics.Dispose();
+            if (drawingBitmap != null) drawingBitmap.Dispose();
             if (bitmap != null) bitmap.Dispose();
             graphics = null;
+            drawingBitmap = null;
             bitmap = null;
         }
     }

@@ -522,7 +522,7 @@ namespace JalteVik
             buttonOK.Enabled = false;
             maskEnable.Checked = true;
             saver = true;
-            Bmp.Save(Path.GetTempPath() + "DraleVoAC.bmp");
+            Bmp.Save(Path.GetTempPath() + "TRsAC.bmp");
             FinishTokenUpdate();
             DialogResult = DialogResult.OK;
             this.Close();

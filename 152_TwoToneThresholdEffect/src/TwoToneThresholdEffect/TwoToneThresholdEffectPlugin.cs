@@ -18,7 +18,7 @@ namespace TwoToneThresholdEffect {
 
         public static Image StaticIcon {
             get {
-                return Properties.Resources.TwoToneThreshold;
+                return TwoToneThreshold.Properties.Resources.TwoToneThreshold;
             }
         }
 

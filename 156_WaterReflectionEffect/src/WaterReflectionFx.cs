@@ -217,7 +217,7 @@ namespace WaterReflectionEffect
                 // the other direction instead.
                 float LbsRBlur = (float) (Sour + Power);
                 if (LbsRBlur < 0f) LbsRBlur = (float) (Sour - Power);
-                if (LbsRBlur >= RSel.Bottom) LbsRBlur = (float) (Sour - Power);
+                if (LbsRBlur >= RSel.Right) LbsRBlur = (float) (Sour - Power);
                 // The sample is clamped and bilinear, so fractional and slightly outside
                 // coordinates are still valid. This is why the horizontal blur window is not
                 // clamped.
@@ -235,7 +235,7 @@ namespace WaterReflectionEffect
             if (iFormula) Factor = (Alpha * Bord - y) / Bord;
             // Colour sums are averaged over the CBlur samples and rounded by adding 0.5 before
             // truncation.
-            dst[x, y] = ColorBgra.FromBgra(Int32Util.ClampToByte((int)((double)KR / CBlur + 0.5)), Int32Util.ClampToByte((int)((double)KG / CBlur + 0.5)), Int32Util.ClampToByte((int)((double)KB / CBlur + 0.5)), Int32Util.ClampToByte((int)(KA * Factor)));
+            dst[x, y] = ColorBgra.FromBgra(Int32Util.ClampToByte((int)((double)KR / CBlur + 0.5)), Int32Util.ClampToByte((int)((double)KG / CBlur + 0.5)), Int32Util.ClampToByte((int)((double)KB / CBlur + 0.5)), Int32Util.ClampToByte((int)((double)KA / CBlur * Factor)));
           }else{
             // Above the shore the source pixel is copied unchanged.
             dst[x, y] = src[x, y];

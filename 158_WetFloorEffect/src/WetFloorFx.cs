@@ -137,7 +137,7 @@ namespace WetFloorEffect
         unsafe protected override void 
             OnRender(System.Drawing.Rectangle[] rois, int startIndex, int length)
         {
-            Selection selection = EnvironmentParameters.GetSelection(SrcArgs.Bounds);
+            PdnRegion selection = EnvironmentParameters.GetSelection(SrcArgs.Bounds);
             Rectangle bounds = EnvironmentParameters.GetSelection(SrcArgs.Bounds).GetBoundsInt();
             ColorBgra px = ColorBgra.Blue;
             ColorBgra primaryCol = EnvironmentParameters.PrimaryColor;

@@ -116,7 +116,7 @@ namespace Bidirectional_Blur
             Surface src = SrcArgs.Surface;
             // The selection is not used below; every requested rectangle is filled from the cached
             // blur.
-            Rectangle selection = EnvironmentParameters.GetSelection(SrcArgs.Bounds);
+            Rectangle selection = EnvironmentParameters.GetSelection(SrcArgs.Bounds).GetBoundsInt();
 
             // The whole image is blurred once per settings change, because a blur reaches beyond
             // any single tile. Later calls only copy from the cache.

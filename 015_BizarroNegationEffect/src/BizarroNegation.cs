@@ -203,7 +203,7 @@ namespace BizarroNegationEffect
                         }
                     }
                     hsvTH1 = new HsvColor(hue, hsvTH1.Saturation, hsvTH1.Value);
-                    sourceTopHue = ColorBgra.FromColor(hsvTH1.ToColor());
+                    sourceTopHue = ColorBgra.FromColor(hsvTH1.ToColor()).NewAlpha(sourceTopHue.A);
 
                     // The R, G and B channels are read into topBlue, topGreen and topRed. The
                     // final FromBgra call passes topRed as blue and topBlue as red, so each
@@ -281,7 +281,7 @@ namespace BizarroNegationEffect
                         }
                     }
                     hsvFH1 = new HsvColor(hueLast, hsvFH1.Saturation, hsvFH1.Value);
-                    dst[i, j] = ColorBgra.FromColor(hsvFH1.ToColor());
+                    dst[i, j] = ColorBgra.FromColor(hsvFH1.ToColor()).NewAlpha(dst[i, j].A);
                 }
             }
 

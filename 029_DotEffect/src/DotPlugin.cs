@@ -250,7 +250,7 @@ namespace DotEffect
         #region Create a thread safe Random() object
         private void Render(Surface dst, Surface src, Rectangle rect)
         {
-            Random random = GetRandom(rect); //random number generator
+            Random random = RandomNumber; //random number generator, seeded in OnRender
             
             // Fields are copied into locals once, before the per-pixel loops.
             int amount4 = Amount4; 

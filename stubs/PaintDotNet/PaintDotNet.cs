@@ -103,7 +103,7 @@ namespace PaintDotNet
             return Color.FromArgb(A, R, G, B);
         }
 
-        public static explicit operator Color(ColorBgra c)
+        public static implicit operator Color(ColorBgra c)
         {
             return c.ToColor();
         }

@@ -121,10 +121,9 @@ namespace EdgeFaderEffect {
 //find transparent edges within the selection
       for (int x = rect.Left; x < rect.Right; ++x)
       {
-        // The scan runs only over rows from the selection top down to this rect's top, stopping at
-        // the first pixel with nonzero alpha. If rect.Top is not below selection.Top, the loop
-        // body never runs and Top[x] stays 0.
-        for (int y = selection.Top; y < rect.Top; ++y)
+        // The scan runs down from the selection top and stops at the first pixel with nonzero
+        // alpha, so every rect sees the same top edge.
+        for (int y = selection.Top; y < selection.Bottom; ++y)
         {
           Top[x] = y; //first solid pixel
           pix = src.GetBilinearSample(x, y);
@@ -135,9 +134,9 @@ namespace EdgeFaderEffect {
 
       for (int x = rect.Left; x < rect.Right; ++x)
       {
-        // The scan runs from this rect's bottom to the selection bottom and stops at the first
-        // fully transparent pixel. If rect.Bottom reaches selection.Bottom, Bottom[x] stays 0.
-        for (int y = rect.Bottom; y < selection.Bottom; ++y)
+        // The scan runs down from that top edge to the selection bottom and stops at the first
+        // fully transparent pixel.
+        for (int y = Top[x]; y < selection.Bottom; ++y)
         {
           Bottom[x] = y;
           pix = src.GetBilinearSample(x, y);
@@ -154,14 +153,14 @@ namespace EdgeFaderEffect {
           pix = src[x, y];
           // Each distance maps linearly onto 0..255 inside the fade width and clamps to 255 beyond
           // it. For example, with Amount1 = 30, a distance of 15 gives 15 * 255 / 30 = 127.
-          left = Math.Abs(x - rect.Left);
+          left = Math.Abs(x - selection.Left);
             if (left < Amount1)
               left = left * 255 / Amount1;
             else
               left = 255;
 
-          // rect.Right is exclusive, so the last column gets a distance of 1, not 0.
-          right = Math.Abs(rect.Right - x);
+          // selection.Right is exclusive, so the last column gets a distance of 1, not 0.
+          right = Math.Abs(selection.Right - x);
             if (right < Amount1)
               right = right * 255 / Amount1;
             else

@@ -71,7 +71,7 @@ namespace IxriVia.ImageProcessing
         {
         }
 
-        public PlanarBitmap(int planeCount, float gamma)
+        public PlanarBitmap(int planeCount, float gamma = 2.2f)
             : this()
         {
             New(planeCount, gamma);

@@ -15,6 +15,27 @@ namespace IxriVia.ImageProcessing.Operations
         private int _width,_height, _h;
         private float _meanScale;
 
+        /// <summary>
+        /// Builds the table of the plane: each entry holds the sum of all pixels above and left
+        /// of it, itself included.
+        /// </summary>
+        public BitmapRectSumLookup(BitmapPlane plane, int filterSize)
+        {
+            FilterSize = filterSize;
+            _width = plane.Width;
+            _height = plane.Height;
+            _sumLUT = new BitmapPlaneDouble(_width, _height);
+            for (int y = 0; y < _height; y++)
+            {
+                double rowSum = 0;
+                for (int x = 0; x < _width; x++)
+                {
+                    rowSum += plane[x, y];
+                    _sumLUT[x, y] = rowSum + (y > 0 ? _sumLUT[x, y - 1] : 0);
+                }
+            }
+        }
+
         public int FilterSize
         {
             get { return _h * 2 + 1; }
@@ -69,6 +90,24 @@ namespace IxriVia.ImageProcessing.Operations
             if (_sumLUT == null)
                 _sumLUT = new BitmapRectSumLookup[SrcBitmap.PlaneCount];
             base.Apply();
+        }
+
+        /// <summary>
+        /// Mean of the FilterSize x FilterSize window; the plane's sum table is built once per
+        /// source.
+        /// </summary>
+        protected override void ApplyToPlane(BitmapPlane srcPlane, BitmapPlane dstPlane, int planeIndex)
+        {
+            if (_sumLUT[planeIndex] == null)
+                _sumLUT[planeIndex] = new BitmapRectSumLookup(srcPlane, FilterSize);
+            BitmapRectSumLookup lookup = _sumLUT[planeIndex];
+            lookup.FilterSize = FilterSize;
+            dstPlane.New(srcPlane.Width, srcPlane.Height);
+            Parallel.For(0, dstPlane.Height, y =>
+            {
+                for (int x = 0; x < dstPlane.Width; x++)
+                    dstPlane[x, y] = lookup.LocalMean(x, y);
+            });
         }
     }
 

@@ -109,6 +109,23 @@ namespace IxriVia.ImageProcessing.Operations
 		public float FilterStrength = 1;
 		public float FilterSize = 1;
 		public float Threshold=0;
+
+        /// <summary>
+        /// Adds the highpass of the source, scaled by FilterStrength, wherever it is larger than
+        /// Threshold.
+        /// </summary>
+        protected override void ApplyToPlane(BitmapPlane srcPlane, BitmapPlane dstPlane)
+        {
+            BitmapPlane detail = new BitmapPlane(srcPlane);
+            detail.IIRHighpass(FilterSize, FilterStrength, 0);
+            dstPlane.Assign(srcPlane);
+            Parallel.For(0, dstPlane.Height, y =>
+            {
+                for (int x = 0; x < dstPlane.Width; x++)
+                    if (Math.Abs(detail[x, y]) > Threshold)
+                        dstPlane[x, y] += detail[x, y];
+            });
+        }
 	}
 
 	public partial class IIRMinMaxOperation : InPlaceBitmapOperation

@@ -152,11 +152,42 @@ namespace IxriVia.ImageProcessing.Operations
         {
             _grayPlane = null;
         }
+
+        /// <summary>
+        /// Without per-pixel vibrance every colour moves away from its grey by Saturation,
+        /// clipped to 0..1; a bitmap that is not three planes of colour is copied.
+        /// </summary>
+        protected override void ApplyToPlane(BitmapPlane srcPlane, BitmapPlane dstPlane)
+        {
+            if (SrcBitmap.PlaneCount != 3)
+            {
+                dstPlane.Assign(srcPlane);
+                return;
+            }
+            dstPlane.New(srcPlane.Width, srcPlane.Height);
+            System.Threading.Tasks.Parallel.For(0, srcPlane.Height, (y) =>
+            {
+                for (int x = 0; x < srcPlane.Width; x++)
+                {
+                    float gray = RealMath.EnsureRange(_grayPlane[x, y], 0, 1);
+                    float value = gray + (RealMath.EnsureRange(srcPlane[x, y], 0, 1) - gray) * Saturation;
+                    dstPlane[x, y] = RealMath.EnsureRange(value, 0, 1);
+                }
+            });
+        }
     }
 
     public class ThresholdOperation : InPlaceBitmapOperation
     {
         public float Threshold;
+
+        /// <summary>
+        /// Pixels at or above Threshold become 1, the others 0.
+        /// </summary>
+        protected override void ApplyToPlane(BitmapPlane srcPlane, BitmapPlane plane)
+        {
+            BitmapPixelOperation.ApplyToPlane(plane, plane, v => v >= Threshold ? 1f : 0f);
+        }
     }
 
     public partial class ContrastOperation : InPlaceBitmapOperation

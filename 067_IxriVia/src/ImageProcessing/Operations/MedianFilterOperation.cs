@@ -51,6 +51,17 @@ namespace IxriVia.ImageProcessing.Operations
             return SortUtils.QuickSelect(neighborhood, k - 1, k / 2);
         }
 
+        protected override unsafe void ApplyToPlane(BitmapPlane srcPlane, BitmapPlane dstPlane)
+        {
+            dstPlane.New(srcPlane.Width, srcPlane.Height);
+            System.Threading.Tasks.Parallel.For(0, srcPlane.Height, y =>
+            {
+                float* neighborhood = stackalloc float[FilterSize * FilterSize];
+                for (int x = 0; x < srcPlane.Width; x++)
+                    dstPlane[x, y] = LocalMedian(srcPlane, x, y, neighborhood);
+            });
+        }
+
         public void Apply(BitmapPlane srcPlane, BitmapPlane dstPlane)
         {
             ApplyToPlane(srcPlane, dstPlane);

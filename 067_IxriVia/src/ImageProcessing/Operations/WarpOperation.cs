@@ -70,5 +70,23 @@ namespace IxriVia.ImageProcessing.Operations
             PrepareTransformation(srcBmp.Width, srcBmp.Height);
             base.Apply();
         }
+
+        /// <summary>
+        /// Each destination pixel is sampled bilinearly where the inverse transformation puts it
+        /// in the source; outside the source it is 0.
+        /// </summary>
+        protected override void ApplyToPlane(BitmapPlane srcPlane, BitmapPlane dstPlane)
+        {
+            dstPlane.New(_resultSize.X, _resultSize.Y);
+            System.Threading.Tasks.Parallel.For(0, dstPlane.Height, y =>
+            {
+                for (int x = 0; x < dstPlane.Width; x++)
+                {
+                    Vector2f p = _invTransformation.Transform(new Vector2f(x, y));
+                    bool inside = p.X >= 0 && p.Y >= 0 && p.X <= srcPlane.Width - 1 && p.Y <= srcPlane.Height - 1;
+                    dstPlane[x, y] = inside ? srcPlane.GetPixelInterpolate(p.X, p.Y) : 0;
+                }
+            });
+        }
     }
 }

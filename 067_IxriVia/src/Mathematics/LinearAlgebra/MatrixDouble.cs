@@ -73,6 +73,15 @@ namespace IxriVia.Mathematics.LinearAlgebra
             Array.Copy(source._elements, _elements, Size);
         }
 
+        ///<summary>Assigns from a float matrix, converting each element</summary>
+        public void Assign(MatrixFloat source)
+        {
+            New(source.NRows, source.NCols);
+            for (int r = 0; r < NRows; r++)
+                for (int c = 0; c < NCols; c++)
+                    _elements[r, c] = source[r, c];
+        }
+
         ///<summary>Uses shallow copy of other matrix' elements array as own. Source matrix should not be used after this call</summary>
         public virtual void TakeOver(MatrixDouble source)
         {

@@ -212,6 +212,21 @@ namespace IxriVia.Mathematics.LinearAlgebra
       _nCols = _elements.GetLength(1);
     }
     // --------------------------------------------------------------------------------------
+    /// <summary>
+    /// Writes the raw data: the row and column counts, then the elements row by row, all
+    /// little-endian.
+    /// </summary>
+    public void SaveToFile(string fileName)
+    {
+      using (var writer = new System.IO.BinaryWriter(System.IO.File.Create(fileName)))
+      {
+        writer.Write(NRows);
+        writer.Write(NCols);
+        foreach (float element in _elements)
+          writer.Write(element);
+      }
+    }
+    // --------------------------------------------------------------------------------------
     public void Calc(Func<float, float> operation)
     {
       // Rows run in parallel, so the operation may be called concurrently and in any order.

@@ -7,7 +7,7 @@ using PaintDotNet;
 using PaintDotNet.Effects;
 using PaintDotNet.PropertySystem;
 using PaintDotNet.IndirectUI;
-using PaintDotNet.UnaryPixelOps;
+using static PaintDotNet.UnaryPixelOps;
 using IxriVia.ImageProcessing;
 using IxriVia.ImageProcessing.Operations;
 
@@ -48,6 +48,10 @@ namespace IxriVia.PaintDotNet.Plugins.LaplacianPyramidFilter
 
         bool _showOriginal;
         Bitmap _srcBitmap;
+        /// <summary>
+        /// The filtered image as last computed; OnRender copies it into the rectangles it is given.
+        /// </summary>
+        Surface _result;
         /// <summary>
         /// Set whenever the source or any setting differs from what the operations hold, so cached
         /// results are known to be stale.
@@ -189,6 +193,51 @@ namespace IxriVia.PaintDotNet.Plugins.LaplacianPyramidFilter
                 this._showOriginal = newToken.GetProperty<BooleanProperty>(PropertyNames.ShowOriginal).Value;
             }
             base.OnSetRenderInfo(newToken, dstArgs, srcArgs);
+        }
+
+        /// <summary>
+        /// The whole image is filtered once per change of source or setting (the first band to be
+        /// rendered does it); each band then copies its part of the result, with the source's
+        /// alpha. "Show original" copies the source.
+        /// </summary>
+        protected override void OnRender(Rectangle[] rois, int startIndex, int length)
+        {
+            if (_showOriginal)
+            {
+                Nop.Apply(DstArgs.Surface, SrcArgs.Surface, rois, startIndex, length);
+                return;
+            }
+
+            Surface result;
+            lock (_operation)
+            {
+                if (_paramsChanged || _result == null)
+                {
+                    _operation.Apply();
+                    _contrastOp.DstBitmap = _operation.DstBitmap;
+                    _contrastOp.Apply();
+                    _saturationOp.DstBitmap = _operation.DstBitmap;
+                    _saturationOp.SourceChanged();
+                    _saturationOp.Apply();
+                    _result = Surface.CopyFromBitmap(_operation.DstBitmap.GetBitmap());
+                    _paramsChanged = false;
+                }
+                result = _result;
+            }
+
+            for (int i = startIndex; i < startIndex + length; i++)
+            {
+                Rectangle rect = rois[i];
+                for (int y = rect.Top; y < rect.Bottom; y++)
+                {
+                    for (int x = rect.Left; x < rect.Right; x++)
+                    {
+                        ColorBgra color = result[x, y];
+                        color.A = SrcArgs.Surface[x, y].A;
+                        DstArgs.Surface[x, y] = color;
+                    }
+                }
+            }
         }
 
         Identity Nop = new Identity();

@@ -219,7 +219,6 @@ namespace IxriVia.ImageProcessing.Operations
                 F.Assign(I);
             }
             double sigmaPrev = SigmaS;
-            TransposeOperation transposeOp = new TransposeOperation();
             PlanarBitmap transF = new PlanarBitmap();
             // For Colorize in the first iteration, the vertical pass works on a copy of the
             // unfiltered input instead of the horizontally filtered F, and the two are averaged.
@@ -238,22 +237,18 @@ namespace IxriVia.ImageProcessing.Operations
 
                 if (Operation != OperationType.Colorize || i != 1)
                 {
-                    transposeOp.SrcBitmap = F;
+                    transF.Assign(F);
                 }
-                transposeOp.DstBitmap = transF;
-                transposeOp.Apply();
+                TransposeOperation.Apply(transF);
                 TransformedDomainRecursiveFilterHorizontal(transF, dVdy, i, sigmaHi);
+                TransposeOperation.Apply(transF);
                 if (Operation != OperationType.Colorize || i != 1)
                 {
-                    transposeOp.SrcBitmap = transF;
-                    transposeOp.DstBitmap = F;
-                    transposeOp.Apply();
+                    F.Assign(transF);
                 }
                 else
                 {
-                    // Here transF keeps its source and destination, so the filtered transF is
-                    // transposed back into itself and then averaged with F.
-                    transposeOp.Apply();
+                    // Here the filtered transF, transposed back, is averaged with F.
                     Parallel.For(0, (int)F.PlaneCount, p =>
                     {
                         F[p].Add(transF[p]);

@@ -720,9 +720,9 @@ namespace IxriVia.ImageProcessing.Operations
 				else if (SrcBitmap == null)
 				{
 					_gammaCorrectedSrcBitmap = new PlanarBitmap();
-					// With no source set the operation runs in place, so the current destination
-					// content becomes the input.
-					_gammaCorrectedSrcBitmap.TakeOver(DstBitmap);
+					// With no source set the operation runs in place, so a copy of the current
+					// destination content becomes the input; DstBitmap keeps its planes.
+					_gammaCorrectedSrcBitmap.Assign(DstBitmap);
 				}
 				else
 				{

@@ -46,9 +46,9 @@ namespace IxriVia.ImageProcessing.Operations
                 }
             }
 
-            // neighborhood must hold FilterSize² floats. k samples select index k/2, so 9 samples
-            // pick index 4.
-            return SortUtils.QuickSelect(neighborhood, k - 1, k / 2);
+            // neighborhood must hold FilterSize² floats. QuickSelect's rank is 1-based, so of k
+            // samples the median is rank k/2+1: the 5th of 9.
+            return SortUtils.QuickSelect(neighborhood, k - 1, k / 2 + 1);
         }
 
         protected override unsafe void ApplyToPlane(BitmapPlane srcPlane, BitmapPlane dstPlane)

@@ -63,8 +63,8 @@ namespace IxriVia.Utilities.Exceptions
                 // message also fails.
                 try
                 {
-                    MessageBox.Show("Fatal Error", 
-                        "Fatal Error. The application will terminate.", 
+                    MessageBox.Show("Fatal Error. The application will terminate.", 
+                        "Fatal Error", 
                         MessageBoxButtons.OK, MessageBoxIcon.Stop);
                 }
                 finally

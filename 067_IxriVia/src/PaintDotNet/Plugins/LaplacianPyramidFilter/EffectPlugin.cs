@@ -219,7 +219,10 @@ namespace IxriVia.PaintDotNet.Plugins.LaplacianPyramidFilter
                     _saturationOp.DstBitmap = _operation.DstBitmap;
                     _saturationOp.SourceChanged();
                     _saturationOp.Apply();
-                    _result = Surface.CopyFromBitmap(_operation.DstBitmap.GetBitmap());
+                    using (Bitmap bitmap = _operation.DstBitmap.GetBitmap())
+                    {
+                        _result = Surface.CopyFromBitmap(bitmap);
+                    }
                     _paramsChanged = false;
                 }
                 result = _result;

@@ -46,9 +46,20 @@ namespace IxriVia.ImageProcessing.Operations
                 }
             }
 
-            // neighborhood must hold FilterSize² floats. k samples select index k/2, so 9 samples
-            // pick index 4.
-            return SortUtils.QuickSelect(neighborhood, k - 1, k / 2);
+            // neighborhood must hold FilterSize² floats. QuickSelect's rank is 1-based, so of k
+            // samples the median is rank k/2+1: the 5th of 9.
+            return SortUtils.QuickSelect(neighborhood, k - 1, k / 2 + 1);
+        }
+
+        protected override unsafe void ApplyToPlane(BitmapPlane srcPlane, BitmapPlane dstPlane)
+        {
+            dstPlane.New(srcPlane.Width, srcPlane.Height);
+            System.Threading.Tasks.Parallel.For(0, srcPlane.Height, y =>
+            {
+                float* neighborhood = stackalloc float[FilterSize * FilterSize];
+                for (int x = 0; x < srcPlane.Width; x++)
+                    dstPlane[x, y] = LocalMedian(srcPlane, x, y, neighborhood);
+            });
         }
 
         public void Apply(BitmapPlane srcPlane, BitmapPlane dstPlane)

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using ControlZ;
 using System.Drawing.Imaging;
-using Controlz;
 
 namespace Planetoid
 {

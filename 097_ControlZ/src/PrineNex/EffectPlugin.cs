@@ -2,7 +2,7 @@ using System;
 
 using PaintDotNet;
 using PaintDotNet.Effects;
-using PaintDotNet.UserBlendOps;
+using static PaintDotNet.UserBlendOps;
 
 using System.Drawing;
 using System.Windows.Forms;
@@ -187,8 +187,8 @@ namespace PrineNex {
 							curZ = y1 - centY;
 							dstY = ((curZ * flsq8) / pitch) + centY;
 
-							x = (lightx - ((dstX - centX) / centX * rdist));
-							y = (lighty - ((dstY - centY) / centY * rdist));
+							x = (lightx - ((dstX - centX) / widthd2 * rdist));
+							y = (lighty - ((dstY - centY) / heightd2 * rdist));
 
 							// Brightness falls off with distance from the light spot, is clamped
 							// to 0..1, then scaled so the peak equals lightMult.
@@ -211,7 +211,7 @@ namespace PrineNex {
 							src = new HsvColor(hue , sat , light);
 							ColorBgra dst = ColorBgra.FromColor(src.ToColor());
 
-							double offset = Math.Sqrt((x1 - centX) * (x1 - centX) + (y1 - centY) * (y1 - centY)) - centY;
+							double offset = Math.Sqrt((x1 - centX) * (x1 - centX) + (y1 - centY) * (y1 - centY)) - heightd2;
 
 							// Ramps alpha across the rim: a positive offset gives 0, anything
 							// deeper inside than AALevel gives 1, and between them a linear

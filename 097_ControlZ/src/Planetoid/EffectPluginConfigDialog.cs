@@ -1806,7 +1806,7 @@ namespace Planetoid
 
             // The summary is assembled in the same order as the tabs. This last line has no
             // trailing line break.
-            textBox_Settings.Text += "Anti Aliasing Level: " + comboBoxAALevel.GetItemText(comboBoxAALevel.SelectedItem);
+            textBox_Settings.Text += "Anti Aliasing Level: " + Convert.ToString(comboBoxAALevel.SelectedItem);
             #endregion
         }
 

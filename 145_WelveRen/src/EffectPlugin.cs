@@ -65,8 +65,9 @@ namespace WelveRen
                 calcAttractor(dstArgs.Surface);
             }
             // Reports 100 even when calcAttractor returned early on cancel, so the dialog always
-            // sees completion.
-            WelveRen.passClass.ThisTag = Convert.ToString(100);
+            // sees completion, unless the run just asked the dialog to redo ("NoJoy").
+            if (!PreProcess || WelveRen.passClass.ThisTag != "NoJoy")
+                WelveRen.passClass.ThisTag = Convert.ToString(100);
             base.OnSetRenderInfo(parameters, dstArgs, srcArgs);
         }
 
@@ -264,7 +265,9 @@ namespace WelveRen
                 }
                 
             }
-            WelveRen.passClass.ThisTag = Convert.ToString(100);
+            // With AutoRedo on, a run that ends with fewer than 2% of pixels at 10 hits asks the
+            // dialog to randomize and redo.
+            WelveRen.passClass.ThisTag = (AutoRedo && k < buffer.Length / 50) ? "NoJoy" : Convert.ToString(100);
 
         }
 

@@ -379,6 +379,13 @@ namespace PaintDotNet
             EffectConfigToken token = CreateToken(effect, src, selection, options);
 
             Surface dst = src.Clone();
+            Render(effect, token, src, dst, selection);
+            return dst;
+        }
+
+        /// <summary>The render-info step, then the selection's rectangles in bands, from src into dst.</summary>
+        public static void Render(Effect effect, EffectConfigToken token, Surface src, Surface dst, PdnRegion selection)
+        {
             using (RenderArgs dstArgs = new RenderArgs(dst))
             using (RenderArgs srcArgs = new RenderArgs(src))
             {
@@ -389,7 +396,6 @@ namespace PaintDotNet
                     effect.Render(token, dstArgs, srcArgs, bands, i, 1);
                 }
             }
-            return dst;
         }
 
         /// <summary>Cuts the rectangles into horizontal bands, about eight over the selection's height.</summary>
@@ -445,6 +451,20 @@ namespace PaintDotNet
                     dialog.EffectToken = token;
                 }
                 if (!options.Dialog) return token;
+                // As the host does, each change of the token while the dialog is shown renders a
+                // preview with it (here at once, on a scratch copy) by the same effect instance.
+                dialog.EffectTokenChanged += delegate
+                {
+                    if (!dialog.Visible) return;
+                    try
+                    {
+                        using (Surface preview = src.Clone()) Render(effect, dialog.EffectToken, src, preview, selection);
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.Error.WriteLine("preview: " + ex.Message);
+                    }
+                };
                 if (options.Accept) dialog.Shown += delegate { PressOk(dialog); };
                 DialogResult result = ShowModal(dialog);
                 if (result != DialogResult.OK) throw new OperationCanceledException("the dialog was cancelled");

@@ -376,9 +376,9 @@ namespace PaintDotNet
             PdnRegion selection = options.Selection.HasValue ? new PdnRegion(Rectangle.Intersect(options.Selection.Value, bounds)) : new PdnRegion(bounds);
             effect.EnvironmentParameters = new EffectEnvironmentParameters(options.PrimaryColor, options.SecondaryColor, options.BrushWidth, selection, src);
 
-            EffectConfigToken token = CreateToken(effect, src, selection, options);
-
             Surface dst = src.Clone();
+            EffectConfigToken token = CreateToken(effect, src, selection, options, dst);
+            dst.CopySurface(src);
             Render(effect, token, src, dst, selection);
             return dst;
         }
@@ -413,8 +413,8 @@ namespace PaintDotNet
             return bands.ToArray();
         }
 
-        /// <summary>The token the host renders with.</summary>
-        public static EffectConfigToken CreateToken(Effect effect, Surface src, PdnRegion selection, StartOptions options)
+        /// <summary>The token the host renders with; an own dialog's previews go to dst (a scratch copy where none is given).</summary>
+        public static EffectConfigToken CreateToken(Effect effect, Surface src, PdnRegion selection, StartOptions options, Surface dst = null)
         {
             PropertyBasedEffect propertyBased = effect as PropertyBasedEffect;
             if (propertyBased != null)
@@ -452,13 +452,16 @@ namespace PaintDotNet
                 }
                 if (!options.Dialog) return token;
                 // As the host does, each change of the token while the dialog is shown renders a
-                // preview with it (here at once, on a scratch copy) by the same effect instance.
+                // preview with it (here at once) by the same effect instance, onto the surface the
+                // final render goes to, reset to the source first.
                 dialog.EffectTokenChanged += delegate
                 {
                     if (!dialog.Visible) return;
                     try
                     {
-                        using (Surface preview = src.Clone()) Render(effect, dialog.EffectToken, src, preview, selection);
+                        if (dst == null) dst = src.Clone();
+                        dst.CopySurface(src);
+                        Render(effect, dialog.EffectToken, src, dst, selection);
                     }
                     catch (Exception ex)
                     {

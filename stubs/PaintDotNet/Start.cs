@@ -376,9 +376,16 @@ namespace PaintDotNet
             PdnRegion selection = options.Selection.HasValue ? new PdnRegion(Rectangle.Intersect(options.Selection.Value, bounds)) : new PdnRegion(bounds);
             effect.EnvironmentParameters = new EffectEnvironmentParameters(options.PrimaryColor, options.SecondaryColor, options.BrushWidth, selection, src);
 
-            EffectConfigToken token = CreateToken(effect, src, selection, options);
-
             Surface dst = src.Clone();
+            EffectConfigToken token = CreateToken(effect, src, selection, options, dst);
+            dst.CopySurface(src);
+            Render(effect, token, src, dst, selection);
+            return dst;
+        }
+
+        /// <summary>The render-info step, then the selection's rectangles in bands, from src into dst.</summary>
+        public static void Render(Effect effect, EffectConfigToken token, Surface src, Surface dst, PdnRegion selection)
+        {
             using (RenderArgs dstArgs = new RenderArgs(dst))
             using (RenderArgs srcArgs = new RenderArgs(src))
             {
@@ -389,7 +396,6 @@ namespace PaintDotNet
                     effect.Render(token, dstArgs, srcArgs, bands, i, 1);
                 }
             }
-            return dst;
         }
 
         /// <summary>Cuts the rectangles into horizontal bands, about eight over the selection's height.</summary>
@@ -407,8 +413,8 @@ namespace PaintDotNet
             return bands.ToArray();
         }
 
-        /// <summary>The token the host renders with.</summary>
-        public static EffectConfigToken CreateToken(Effect effect, Surface src, PdnRegion selection, StartOptions options)
+        /// <summary>The token the host renders with; an own dialog's previews go to dst (a scratch copy where none is given).</summary>
+        public static EffectConfigToken CreateToken(Effect effect, Surface src, PdnRegion selection, StartOptions options, Surface dst = null)
         {
             PropertyBasedEffect propertyBased = effect as PropertyBasedEffect;
             if (propertyBased != null)
@@ -445,6 +451,23 @@ namespace PaintDotNet
                     dialog.EffectToken = token;
                 }
                 if (!options.Dialog) return token;
+                // As the host does, each change of the token while the dialog is shown renders a
+                // preview with it (here at once) by the same effect instance, onto the surface the
+                // final render goes to, reset to the source first.
+                dialog.EffectTokenChanged += delegate
+                {
+                    if (!dialog.Visible) return;
+                    try
+                    {
+                        if (dst == null) dst = src.Clone();
+                        dst.CopySurface(src);
+                        Render(effect, dialog.EffectToken, src, dst, selection);
+                    }
+                    catch (Exception ex)
+                    {
+                        Console.Error.WriteLine("preview: " + ex.Message);
+                    }
+                };
                 if (options.Accept) dialog.Shown += delegate { PressOk(dialog); };
                 DialogResult result = ShowModal(dialog);
                 if (result != DialogResult.OK) throw new OperationCanceledException("the dialog was cancelled");

@@ -7,7 +7,7 @@ using PaintDotNet;
 using PaintDotNet.Effects;
 using PaintDotNet.IndirectUI;
 using PaintDotNet.PropertySystem;
-using PaintDotNet.UserBlendOps;
+using static PaintDotNet.UserBlendOps;
 
 namespace DormeLio
 {

@@ -52,7 +52,7 @@ namespace IxveDor
         /// </summary>
         public override void Render(EffectConfigToken parameters, RenderArgs dstArgs, RenderArgs srcArgs, Rectangle[] rois, int startIndex, int length)
         {
-            Rectangle selection = base.EnvironmentParameters.GetSelection(srcArgs.Bounds);
+            Rectangle selection = base.EnvironmentParameters.GetSelection(srcArgs.Bounds).GetBoundsInt();
 
             for (int rectangleIndex = startIndex; rectangleIndex < startIndex + length; ++rectangleIndex)
             {

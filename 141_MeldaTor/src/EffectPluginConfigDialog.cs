@@ -86,7 +86,7 @@ namespace MeldaTor
             buttonOK.Enabled = false;
             saver = true;
             DrawGraphics(false);
-            Bmp.Save(System.IO.Path.GetTempPath() + "SELTEDOR.bmp");
+            Bmp.Save(System.IO.Path.GetTempPath() + "TRFUEGO.bmp");
             FinishTokenUpdate();
             DialogResult = DialogResult.OK;
             Close();

@@ -60,7 +60,7 @@ namespace MeldaTor
 		protected override void OnSetRenderInfo(EffectConfigToken parameters, RenderArgs dstArgs, RenderArgs srcArgs)
 		{
             EffectPluginConfigToken currentParameters = (EffectPluginConfigToken)parameters;
-            Rectangle selection = EnvironmentParameters.GetSelection(srcArgs.Bounds);
+            Rectangle selection = EnvironmentParameters.GetSelection(srcArgs.Bounds).GetBoundsInt();
 			Size selectionsize = selection.Size;
 			// When Save is false, nothing is drawn here and Render adds nothing either.
 			this.dosave = currentParameters.Save;

@@ -108,7 +108,7 @@ namespace QualeRex
             ((EffectPluginConfigToken)EffectToken).cdBlue = cbB.Checked;
             ((EffectPluginConfigToken)EffectToken).cdRed = cbR.Checked;
             ((EffectPluginConfigToken)EffectToken).cdGreen = cbG.Checked;
-            ((EffectPluginConfigToken)EffectToken).brushIdx = comboBox2.SelectedIndex != 5
+            ((EffectPluginConfigToken)EffectToken).brushIdx = comboBox2.SelectedIndex != 13
                 ? comboBox2.SelectedIndex : 0;
             ((EffectPluginConfigToken)EffectToken).UseClip = UseClip.Checked;
             ((EffectPluginConfigToken)EffectToken).Intensity = amount.Value;

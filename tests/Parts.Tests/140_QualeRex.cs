@@ -18,9 +18,7 @@ namespace Parts.Tests
             using (Surface src = Host.Filled(40, 40, ColorBgra.FromBgr(100, 100, 100)))
             using (Surface dst = OwnDialog.Render(Part, src, null, d =>
             {
-                HScrollBar exposure = OwnDialog.Field<HScrollBar>(d, "xposure");
-                exposure.Value = 100;
-                OwnDialog.Call(d, "xposure_Scroll", exposure, new ScrollEventArgs(ScrollEventType.EndScroll, 100));
+                OwnDialog.Field<HScrollBar>(d, "xposure").Value = 100;
                 PictureBox canvas = OwnDialog.Field<PictureBox>(d, "pb");
                 MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, 20, 20, 0);
                 OwnDialog.Call(d, "pb_MouseDown", canvas, e);

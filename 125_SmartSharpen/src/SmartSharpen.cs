@@ -36,6 +36,46 @@ namespace SmartSharpen {
 			return new SmartSharpenConfigDialog();
 		}
 
+		/// <summary>
+		/// Sharpens blue, green and red of each rectangle as planes of 0..255 levels through Sharp;
+		/// alpha is kept.
+		/// </summary>
+		public override void Render(EffectConfigToken parameters, RenderArgs dstArgs, RenderArgs srcArgs, Rectangle[] rois, int startIndex, int length) {
+			float strength = ((EffectPluginConfigToken)parameters).Strength;
+			Surface src = srcArgs.Surface;
+			Surface dst = dstArgs.Surface;
+			for (int i = startIndex; i < startIndex + length; i++) {
+				Rectangle rect = rois[i];
+				// The planes take one more pixel on each side where the image has one, since Sharp
+				// reads the 3x3 neighbourhood and leaves its outer ring unwritten.
+				Rectangle area = Rectangle.Inflate(rect, 1, 1);
+				area.Intersect(src.Bounds);
+				float[][,] planes = new float[3][,];
+				for (int c = 0; c < 3; c++) {
+					float[,] plane = new float[area.Width, area.Height];
+					for (int y = area.Top; y < area.Bottom; y++) {
+						for (int x = area.Left; x < area.Right; x++) {
+							plane[x - area.Left, y - area.Top] = src[x, y][c];
+						}
+					}
+					planes[c] = Sharp(plane, strength);
+				}
+				for (int y = rect.Top; y < rect.Bottom; y++) {
+					for (int x = rect.Left; x < rect.Right; x++) {
+						ColorBgra color = src[x, y];
+						int px = x - area.Left, py = y - area.Top;
+						// Pixels on the image's edge have no whole neighbourhood and keep their colour.
+						if (px > 0 && py > 0 && px < area.Width - 1 && py < area.Height - 1) {
+							for (int c = 0; c < 3; c++) {
+								color[c] = Utility.ClampToByte(planes[c][px, py] + 0.5f);
+							}
+						}
+						dst[x, y] = color;
+					}
+				}
+			}
+		}
+
 		unsafe private float[,] Sharp(float[,] src, float strength) {
 			int width = src.GetLength(0);
 			int height = src.GetLength(1);

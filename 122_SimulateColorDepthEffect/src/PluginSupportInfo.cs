@@ -117,7 +117,7 @@ namespace SimulateColorDepthEffect
         public override void Render(EffectConfigToken parameters, RenderArgs dstArgs, RenderArgs srcArgs, System.Drawing.Rectangle[] rois, int startIndex, int length)
         {
             // This is the whole selection, not just rect; error only flows into pixels inside it.
-            PdnRegion srcRegion = EffectEnvironmentParameters.DefaultParameters.GetSelection(srcArgs.Bounds);
+            PdnRegion srcRegion = EnvironmentParameters.GetSelection(srcArgs.Bounds);
             for (int i = startIndex; i < startIndex + length; i++)
             {
                 System.Drawing.Rectangle rect = rois[i];

@@ -99,7 +99,7 @@ namespace SimulateColorDepthEffect
                             }
 
                             XmlNodeList xnltype = doc.GetElementsByTagName("type");
-                            for (int j = 0; j < xnldivisor.Count; j++)
+                            for (int j = 0; j < xnltype.Count; j++)
                             {
                                 XmlNode typeNode = xnltype.Item(j);
                                 string value = typeNode.InnerText;

@@ -148,6 +148,11 @@ namespace PaintDotNet
                 Utility.ClampToByte(Utility.Lerp((float)from.A, to.A, frac)));
         }
 
+        public static ColorBgra Lerp(ColorBgra from, ColorBgra to, double frac)
+        {
+            return Lerp(from, to, (float)frac);
+        }
+
         /// <summary>The alpha-weighted mean of count colours.</summary>
         public static unsafe ColorBgra Blend(ColorBgra* colors, int count)
         {

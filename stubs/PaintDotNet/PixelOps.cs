@@ -319,4 +319,50 @@ namespace PaintDotNet
             return new NormalBlendOp();
         }
     }
+
+    /// <summary>The layer blend modes, in the order of UserBlendOps.GetBlendOps.</summary>
+    public enum LayerBlendMode
+    {
+        Normal,
+        Multiply,
+        Additive,
+        ColorBurn,
+        ColorDodge,
+        Reflect,
+        Glow,
+        Overlay,
+        Difference,
+        Negation,
+        Lighten,
+        Darken,
+        Screen,
+        Xor,
+    }
+
+    public static class LayerBlendModeUtil
+    {
+        /// <summary>The op that puts a layer of the blend mode at the opacity (0..255) over what lies below.</summary>
+        public static BinaryPixelOp CreateCompositionOp(LayerBlendMode blendMode, int opacity)
+        {
+            UserBlendOp op = UserBlendOps.CreateBlendOp(UserBlendOps.GetBlendOps()[(int)blendMode]);
+            return opacity >= 255 ? (BinaryPixelOp)op : new OpacityOp(op, opacity);
+        }
+
+        private sealed class OpacityOp : BinaryPixelOp
+        {
+            private readonly UserBlendOp op;
+            private readonly int opacity;
+
+            public OpacityOp(UserBlendOp op, int opacity)
+            {
+                this.op = op;
+                this.opacity = opacity;
+            }
+
+            public override ColorBgra Apply(ColorBgra lhs, ColorBgra rhs)
+            {
+                return op.Apply(lhs, rhs.NewAlpha((byte)(rhs.A * Math.Max(0, opacity) / 255)));
+            }
+        }
+    }
 }

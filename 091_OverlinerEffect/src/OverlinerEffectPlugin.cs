@@ -284,9 +284,9 @@ namespace OverlinerEffect
 			}
 
 			// This is the divisor for the 3x3 blur: eight neighbours are weighted by Amount16 and
-			// the centre by Amount17. With the defaults 1 and 2 it is 1*9+2 = 11. When it is 0,
+			// the centre by Amount17. With the defaults 1 and 2 it is 1*8+2 = 10. When it is 0,
 			// the blur is skipped so there is no division by zero.
-			float Matrice = Amount16 * 9 + Amount17;
+			float Matrice = Amount16 * 8 + Amount17;
 
 			for (int y = rect.Top; y < rect.Bottom; ++y)
 			{
@@ -395,11 +395,11 @@ namespace OverlinerEffect
 						totGreen += src[colDown, next].G * Amount16;
 						totBlue += src[colDown, next].B * Amount16;
 
-						// The weighted sum is divided by Matrice and cast to byte, and only the
+						// The weighted sum is divided by Matrice and clamped to a byte, and only the
 						// colour channels are written. Alpha stays as in the source pixel.
-						rowpixel.R = (byte)(totRed / Matrice);
-						rowpixel.G = (byte)(totGreen / Matrice);
-						rowpixel.B = (byte)(totBlue / Matrice);
+						rowpixel.R = Utility.ClampToByte(totRed / Matrice);
+						rowpixel.G = Utility.ClampToByte(totGreen / Matrice);
+						rowpixel.B = Utility.ClampToByte(totBlue / Matrice);
 						
 					}
 				}

@@ -178,29 +178,29 @@ RenderArgs dstArgs, RenderArgs srcArgs)
               originalColor = dstSurface[x, y];
               if (originalColor.A>0) {
                       // A value of -1 means no opaque pixel has been seen yet. The first hit seeds
-                      // each bound with the opposite selection edge, so later hits can only move
-                      // it outward toward the content.
+                      // each bound with its own position, so later hits can only move it outward
+                      // toward the content.
                       if (margR == -1)
-                            margR = LeftMarg;
+                            margR = x;
                     else {
                         if (x > margR)
                              margR = x;
         }
                       if (margL == -1)
-                            margL = RightMarg;
+                            margL = x;
                     else {
                         if (x < margL)
                              margL = x;
         }
                     if (margB == -1)
-                            margB = TopMarg;
+                            margB = y;
                     else {
                         if (y > margB)
                              margB = y;
         }
 
                       if (margT == -1)
-                            margT = BottomMarg;
+                            margT = y;
                     else {
                         if (y < margT)
                              margT = y;

@@ -35,7 +35,7 @@ namespace Veldazo.AniEffect
         private CheckBox xbRunAnim;
         private FrameControl fcAllFrames;
         private Label lblFrames;
-        private Veldazo.AniEffect.FrameControl fcSequence;
+        private Veldazo.FrameControl fcSequence;
         private Label label2;
         private ListBox lstSeq;
         private Button btnNewSeq;
@@ -102,12 +102,12 @@ namespace Veldazo.AniEffect
             this.groupBox1 = new System.Windows.Forms.GroupBox();
             this.btnZoomInc = new System.Windows.Forms.Button();
             this.btnZoomDec = new System.Windows.Forms.Button();
-            this.fcSequence = new Veldazo.AniEffect.FrameControl();
+            this.fcSequence = new Veldazo.FrameControl();
             this.fcAllFrames = new FrameControl();
             this.xbRunAnim = new System.Windows.Forms.CheckBox();
             this.label2 = new System.Windows.Forms.Label();
             this.lblFrames = new System.Windows.Forms.Label();
-            this.pnlView = new Veldazo.AniEffect.DBPanel();
+            this.pnlView = new Veldazo.DBPanel();
             this.sfdSeq = new System.Windows.Forms.SaveFileDialog();
             this.ofdSeq = new System.Windows.Forms.OpenFileDialog();
             this.sfdGIF = new System.Windows.Forms.SaveFileDialog();
@@ -596,6 +596,7 @@ namespace Veldazo.AniEffect
 
             this.UpdateTextBoxes();
 
+            this.xbDrawGrid.Checked = effectTokenCopy.drawGrid;
             this.frameBorder = effectTokenCopy.border;
 
             switch (this.frameBorder)
@@ -854,11 +855,12 @@ namespace Veldazo.AniEffect
 
             g.Clear(this.pnlView.BackColor);
 
-            // An empty sequence draws nothing. Otherwise SelFrameInx is used directly as the strip
-            // index.
+            // An empty sequence draws nothing. Otherwise the selected frame is drawn, or the first
+            // one while none is selected, as the timer starts.
             if(this.fcSequence.Count > 0)
             {
-                Frame f = this.fcSequence[this.fcSequence.SelFrameInx];
+                int inx = this.fcSequence.SelFrameInx;
+                Frame f = this.fcSequence[inx >= 0 && inx < this.fcSequence.Count ? inx : 0];
                 // The destination is scaled by zoom while the source stays one frame. For example,
                 // 32x32 at zoom 2.0 draws 64x64.
                 RectangleF dest = new RectangleF(0, 0, width * this.zoom, height * this.zoom);
@@ -1111,7 +1113,7 @@ namespace Veldazo.AniEffect
             // slider.
             anim.SetFrameDuration(this.tmrUpdate.Interval);
 
-            anim.Save_TorleZa(sfdGIF.FileName, this.fcSequence);
+            anim.Save_VeldazoSolravik(sfdGIF.FileName, this.fcSequence);
         }
     }
 }

@@ -51,10 +51,10 @@ namespace Veldazo.GIF
       Rectangle dest = new Rectangle(0, 0, width, height);
       Rectangle src = new Rectangle(0, 0, width, height);
 
-      // The first 781 bytes of the first frame's GIF are copied as the header, and each frame's
-      // own image data begins 8 bytes after that.
-      int headerSize = 781;
-      int imageOffset = headerSize + 8;
+      // The header of the first frame's GIF is copied (781 bytes with a 256-colour table), and each
+      // frame's own image data begins after its header and graphic control block, if any.
+      int headerSize;
+      int imageOffset;
 
       if (count > 0)
       {
@@ -64,6 +64,8 @@ namespace Veldazo.GIF
         g.DrawImage(fc.SourceImage, dest, src, GraphicsUnit.Pixel);
         img.Save(ms, System.Drawing.Imaging.ImageFormat.Gif);
         byte [] gif = ms.ToArray();
+        headerSize = HeaderSize(gif);
+        imageOffset = ImageOffset(gif);
 
         bw.Write(gif, 0, headerSize);
         bw.Write((byte)0x21);	// Extension label
@@ -98,6 +100,7 @@ namespace Veldazo.GIF
         g.DrawImage(fc.SourceImage, dest, src, GraphicsUnit.Pixel);
         img.Save(ms, System.Drawing.Imaging.ImageFormat.Gif);
         byte[] gif = ms.ToArray();
+        imageOffset = ImageOffset(gif);
 
         bw.Write((byte)0x21);	// Extension label
         bw.Write((byte)0xf9);	// graphic control extension
@@ -119,6 +122,23 @@ namespace Veldazo.GIF
 
       bw.Flush();
       bw.Close();
+    }
+
+    /// <summary>
+    /// The signature, the screen descriptor and the global colour table.
+    /// </summary>
+    static int HeaderSize(byte[] gif)
+    {
+      return 13 + ((gif[10] & 0x80) != 0 ? 3 << ((gif[10] & 7) + 1) : 0);
+    }
+
+    /// <summary>
+    /// Where the image begins: after the header and the graphic control block the encoder wrote.
+    /// </summary>
+    static int ImageOffset(byte[] gif)
+    {
+      int offset = HeaderSize(gif);
+      return gif[offset] == 0x21 && gif[offset + 1] == 0xf9 ? offset + 8 : offset;
     }
 
     short frameDuration = 100;

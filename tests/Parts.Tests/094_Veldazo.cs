@@ -1,0 +1,135 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using PaintDotNet;
+using PaintDotNet.Effects;
+using Xunit;
+
+namespace Parts.Tests
+{
+    public class VeldazoTests
+    {
+        /// <summary>A red frame beside a blue one, 32x32 each.</summary>
+        private static Surface Sheet()
+        {
+            Surface src = Host.Filled(64, 32, ColorBgra.Red);
+            src.Clear(new Rectangle(32, 0, 32, 32), ColorBgra.Blue);
+            return src;
+        }
+
+        [Fact]
+        public void DrawsTheFrameGridFromTheSelectionCorner()
+        {
+            // Single border: cells of 33 with the line on the last pixel, from the selection's corner.
+            using (Surface src = Sheet())
+            using (Surface dst = Host.Render("094_Veldazo", null, src, new StartOptions { Selection = new Rectangle(2, 0, 62, 32) },
+                "drawGrid=true", "frameWidth=10", "frameHeight=10", "border=Single"))
+            {
+                Assert.Equal(ColorBgra.Black, dst[12, 5]);
+                Assert.Equal(ColorBgra.Black, dst[5, 10]);
+                Assert.Equal(ColorBgra.Red, dst[11, 5]);
+                Assert.Equal(ColorBgra.Red, dst[0, 10]);
+            }
+        }
+
+        [Fact]
+        public void DialogCutsFramesPlaysASequenceExportsAGifAndOkRendersTheGrid()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "veldazo-test");
+            Directory.CreateDirectory(dir);
+            string seqFile = Path.Combine(dir, "seq.txt"), gifFile = Path.Combine(dir, "walk.gif");
+            File.WriteAllText(seqFile, "//SEQ FILE - V1.0\n2, 1, 0, Walk\n");
+            int frames = 0, played = -1;
+            Color viewed = Color.Empty;
+
+            using (Surface src = Sheet())
+            using (Effect effect = Start.CreateEffect("094_Veldazo"))
+            {
+                StartOptions options = new StartOptions { Dialog = true };
+                options.Values.Add(new System.Collections.Generic.KeyValuePair<string, string>("drawGrid", "true"));
+                options.Values.Add(new System.Collections.Generic.KeyValuePair<string, string>("border", "None"));
+                Exception error = null;
+                Thread driver = new Thread(() =>
+                {
+                    Form form;
+                    while ((form = Application.OpenForms["AnimationForm"]) == null || !form.Visible) Thread.Sleep(20);
+                    Control sequence = null;
+                    try
+                    {
+                    form.Invoke((Action)(() =>
+                    {
+                        frames = (int)Get(Find(form, "fcAllFrames"), "Count");
+                        ((FileDialog)Get(form, "ofdSeq")).FileName = seqFile;
+                        Call(form, "ofdSeq_FileOk", null, new CancelEventArgs());
+                        // Nothing is selected in the strip yet: the view shows its first frame.
+                        Control view = Find(form, "pnlView");
+                        using (Bitmap shot = new Bitmap(view.Width, view.Height))
+                        {
+                            view.DrawToBitmap(shot, new Rectangle(Point.Empty, shot.Size));
+                            viewed = shot.GetPixel(5, 5);
+                        }
+                        ((CheckBox)Find(form, "xbRunAnim")).Checked = true;
+                        sequence = Find(form, "fcSequence");
+                    }));
+                    for (int i = 0; i < 100 && played < 1; i++)
+                    {
+                        Thread.Sleep(20);
+                        form.Invoke((Action)(() => played = (int)Get(sequence, "SelFrameInx")));
+                    }
+                    form.Invoke((Action)(() =>
+                    {
+                        ((CheckBox)Find(form, "xbRunAnim")).Checked = false;
+                        ((FileDialog)Get(form, "sfdGIF")).FileName = gifFile;
+                        Call(form, "sfdGIF_FileOk", null, new CancelEventArgs());
+                    }));
+                    }
+                    catch (Exception ex) { error = ex; }
+                    form.Invoke((Action)(() => Start.PressOk(form)));
+                });
+                driver.IsBackground = true;
+                driver.Start();
+                using (Surface dst = Start.RenderEffect(effect, src, options))
+                {
+                    if (error != null) throw error;
+                    // The token came back with the grid still on after the border was changed.
+                    Assert.Equal(ColorBgra.Black, dst[31, 5]);
+                    Assert.Equal(ColorBgra.Red, dst[30, 5]);
+                }
+            }
+
+            Assert.Equal(2, frames);
+            Assert.Equal(Color.Blue.ToArgb(), viewed.ToArgb());
+            Assert.Equal(1, played);
+            using (Image gif = Image.FromFile(gifFile))
+            {
+                Assert.Equal(2, gif.GetFrameCount(FrameDimension.Time));
+                Color first = ((Bitmap)gif).GetPixel(3, 3);
+                Assert.True(first.B > 240 && first.R < 8, first.ToString());
+            }
+        }
+
+        private static Control Find(Form form, string name)
+        {
+            return Start.AllControls(form).First(c => c.Name == name);
+        }
+
+        private static object Get(object target, string name)
+        {
+            Type type = target.GetType();
+            PropertyInfo property = type.GetProperty(name);
+            if (property != null) return property.GetValue(target, null);
+            return type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+        }
+
+        private static void Call(object target, string name, params object[] args)
+        {
+            target.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
+        }
+    }
+}

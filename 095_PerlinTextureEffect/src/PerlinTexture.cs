@@ -295,7 +295,6 @@ namespace PerlinTextureEffect
                 }
                 else
                 {
-                    val -= val;
                     valr = (val % max);
                     valq = (val / max);
 
@@ -485,11 +484,11 @@ namespace PerlinTextureEffect
             sx1 = s_curve(sx);
 
             qq0 = g2[b00, 0]; qq1 = g2[b00, 1]; rx0 = at2(sy, sx, qq0, qq1);
-            qq0 = g2[b10, 0]; qq1 = g2[b00, 1]; rx1 = at2(v, sx, qq0, qq1);
+            qq0 = g2[b10, 0]; qq1 = g2[b10, 1]; rx1 = at2(v, sx, qq0, qq1);
             a = lerp(sy1, rx0, rx1);
 
-            qq0 = g2[b01, 0]; qq1 = g2[b00, 1]; ry0 = at2(sy, u, qq0, qq1);
-            qq0 = g2[b11, 0]; qq1 = g2[b00, 1]; ry1 = at2(v, u, qq0, qq1);
+            qq0 = g2[b01, 0]; qq1 = g2[b01, 1]; ry0 = at2(sy, u, qq0, qq1);
+            qq0 = g2[b11, 0]; qq1 = g2[b11, 1]; ry1 = at2(v, u, qq0, qq1);
             b = lerp(sy1, ry0, ry1);
             return (lerp(sx1, a, b));
 
@@ -505,8 +504,9 @@ namespace PerlinTextureEffect
         {
             int i;
             double val, sum = 0;
-            // init() replaces any Scale of 0 or less with 0.001, so size is never zero.
-            double size = echelle;
+            // Read after the first noise2, whose init() sets echelle; init() replaces any Scale of 0
+            // or less with 0.001, so size is never zero.
+            double size = 0;
 
             double[] p = new double[2];
             p[0] = x;
@@ -515,6 +515,7 @@ namespace PerlinTextureEffect
             {
 
                 val = noise2(p);
+                if (i == 0) size = echelle;
                 sum += val / size;
                 size *= alpha;
                 p[0] *= beta;

@@ -1,0 +1,38 @@
+using PaintDotNet;
+using Xunit;
+
+namespace Parts.Tests
+{
+    public class PerlinTextureTests
+    {
+        [Fact]
+        public void GreyNoiseIsMixedWithTheSource()
+        {
+            // One harmonic at whole pixel coordinates gives noise 0: grey (128 + 255 + 128) / 3 =
+            // 170, mixed half and half with black.
+            using (Surface src = Host.Filled(8, 8, ColorBgra.Black))
+            using (Surface dst = Host.Render("095_PerlinTextureEffect", src, "Amount5=1", "Amount3=1", "Amount10=50"))
+            {
+                Assert.Equal(ColorBgra.FromBgr(85, 85, 85), dst[3, 6]);
+                // The first pixel rendered, while the noise tables are built.
+                Assert.Equal(ColorBgra.FromBgr(85, 85, 85), dst[0, 0]);
+            }
+        }
+
+        [Fact]
+        public void TheFourLatticeCornersTakeTheirOwnGradients()
+        {
+            // The second harmonic samples (0.5, 0) at pixel (5, 0), where the noise is a quarter of
+            // the x difference of the gradients at corners (0,1) and (1,1), and (0, 0.5) at pixel
+            // (0, 5), a quarter of the y difference at (1,0) and (1,1). A single gradient for all
+            // corners gives noise 0 at both: rainbow 128, 255, 128 (give or take rounding).
+            using (Surface src = Host.Filled(8, 8, ColorBgra.Black))
+            using (Surface dst = Host.Render("095_PerlinTextureEffect", src, "Amount3=2", "Amount2=1000", "Amount1=10"))
+            {
+                Assert.Equal(ColorBgra.FromBgr(128, 255, 128), dst[0, 0]);
+                Assert.InRange(System.Math.Abs(dst[5, 0].R - 128) + System.Math.Abs(dst[5, 0].B - 128), 16, 512);
+                Assert.InRange(System.Math.Abs(dst[0, 5].R - 128) + System.Math.Abs(dst[0, 5].B - 128), 16, 512);
+            }
+        }
+    }
+}

@@ -200,11 +200,11 @@ namespace fendeDor
                 for (int j = 0; j < 2; j++)
                 {
                     int cptx = (int)i + (int)Math.Truncate(posx);
-                    // Bilinear-style weight for the column: distance from the sample point to the
-                    // other column, giving 0.7 for the nearer column when the fraction is 0.3.
-                    double cwx = Math.Abs((double)i - (posx - Math.Truncate(posx)));
+                    // Bilinear-style weight for the column: one less the distance from the sample
+                    // point, giving 0.7 for the nearer column when the fraction is 0.3.
+                    double cwx = 1 - Math.Abs((double)i - (posx - Math.Truncate(posx)));
                     int cpty = (int)j + (int)Math.Truncate(posy);
-                    double cwy = Math.Abs((double)j - (posy - Math.Truncate(posy)));
+                    double cwy = 1 - Math.Abs((double)j - (posy - Math.Truncate(posy)));
                     // Averaging the column and row weights gives weights that sum to 2 over all
                     // four neighbours, hence the factor 2 when dividing below.
                     double weight = (cwx + cwy) * 0.5;

@@ -157,7 +157,7 @@ namespace PolygonesEffect
 		private void RenderRI(Surface dst,Surface src,Rectangle rect) {
 			// The centre and size come from the whole selection's bounds, not from rect. This way
 			// every rectangle rendered separately computes the same shape.
-			Region rgn = EnvironmentParameters.GetSelection(src.Bounds);
+			PdnRegion rgn = EnvironmentParameters.GetSelection(src.Bounds);
 			Rectangle rectRgn = EnvironmentParameters.GetSelection(src.Bounds).GetBoundsInt();
 
 			double Width  = (rectRgn.Right-rectRgn.Left);

@@ -311,7 +311,7 @@ namespace RainbowSplitterEffect
                         // the hue is replaced.
                         hsvc1 = new HsvColor(hr, hsvc1.Saturation, hsvc1.Value);
 
-                        pixx = ColorBgra.FromColor(hsvc1.ToColor());
+                        pixx = ColorBgra.FromColor(hsvc1.ToColor()).NewAlpha(pixx.A);
 
                     }  //0<1
                        
@@ -332,7 +332,7 @@ namespace RainbowSplitterEffect
                         }
                                
                         hsvc3 = new HsvColor(hr, hsvc3.Saturation, hsvc3.Value);
-                        pixx = ColorBgra.FromColor(hsvc3.ToColor());
+                        pixx = ColorBgra.FromColor(hsvc3.ToColor()).NewAlpha(pixx.A);
 
                     }  //0>1
 

@@ -1,0 +1,34 @@
+namespace RandMaze2
+{
+    /// <summary>
+    ///   A strongly-typed resource class, for looking up localized strings, etc.
+    /// </summary>
+    internal class Resource {
+        
+        private static global::System.Resources.ResourceManager resourceMan;
+        
+        internal Resource() {
+        }
+        
+        /// <summary>
+        ///   Returns the cached ResourceManager instance used by this class.
+        /// </summary>
+        internal static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    resourceMan = new global::System.Resources.ResourceManager("RandMaze2.Resource", typeof(Resource).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Drawing.Bitmap.
+        /// </summary>
+        internal static System.Drawing.Bitmap RandMaze2 {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("RandMaze2")));
+            }
+        }
+    }
+}

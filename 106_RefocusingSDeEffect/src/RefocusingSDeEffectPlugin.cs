@@ -156,15 +156,15 @@ namespace RefocusingSDeEffect
             float Green;
             float Blue;
 
-            // Both buffers are sized to rect.Right by rect.Bottom, so absolute image coordinates
-            // index them directly. The whole area from the origin is copied, so neighbours lying
-            // outside rect still read their source values.
-            float[,,] toFloat = new float[rect.Right, rect.Bottom, 4];
-            float[,,] afterWork = new float[rect.Right, rect.Bottom, 4];
+            // Both buffers are sized to the image, so absolute image coordinates index them
+            // directly. The whole image is copied, so neighbours lying outside rect, on any side,
+            // still read their source values.
+            float[,,] toFloat = new float[src.Width, src.Height, 4];
+            float[,,] afterWork = new float[src.Width, src.Height, 4];
             float[] FloatKernel = new float[l_RoundDiameter * l_RoundDiameter];
-            for (int y = 0; y < rect.Bottom; y++)
+            for (int y = 0; y < src.Height; y++)
             {
-                for (int x = 0; x < rect.Right; x++)
+                for (int x = 0; x < src.Width; x++)
                 {
                     CurrentPixel = src[x, y];
                     toFloat[x, y, 0] = CurrentPixel.R;
@@ -217,12 +217,12 @@ namespace RefocusingSDeEffect
                         Blue = toFloat[x, y, 2];
                         for (int yy = y - l_RoundRadius; yy <= y + l_RoundRadius; yy++)
                         {
-                            if (yy > -1 && yy < rect.Bottom)
+                            if (yy > -1 && yy < src.Height)
                             {
                                 i = 0;
                                 for (int xx = x - l_RoundRadius; xx <= x + l_RoundRadius; xx++)
                                 {
-                                    if (xx > -1 && xx < rect.Right && xx != x)
+                                    if (xx > -1 && xx < src.Width && (xx != x || yy != y))
                                     {
                                         l_Weight = FloatKernel[l_RoundDiameter * j + i];
                                         // The difference is taken as centre minus neighbour, so

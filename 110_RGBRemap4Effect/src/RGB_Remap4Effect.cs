@@ -80,7 +80,7 @@ namespace RGB_Remap4Effect {
 			// 0xffffff. Alpha is forced to 255 before packing.
 			props.Add(new Int32Property(PropertyNames.Amount1, ColorBgra.ToOpaqueInt32(ColorBgra.FromBgra(this.EnvironmentParameters.PrimaryColor.B, this.EnvironmentParameters.PrimaryColor.G, this.EnvironmentParameters.PrimaryColor.R, 255)), 0, 0xffffff));
 			props.Add(new Int32Property(PropertyNames.Amount2, ColorBgra.ToOpaqueInt32(ColorBgra.FromBgra(this.EnvironmentParameters.SecondaryColor.B, this.EnvironmentParameters.SecondaryColor.G, this.EnvironmentParameters.SecondaryColor.R, 255)), 0, 0xffffff));
-			props.Add(new Int32Property(PropertyNames.Amount3, ColorBgra.ToOpaqueInt32(ColorBgra.FromBgra(this.EnvironmentParameters.SecondaryColor.B, this.EnvironmentParameters.SecondaryColor.G, this.EnvironmentParameters.SecondaryColor.R, 255)), 0, 0xffffff));
+			props.Add(new Int32Property(PropertyNames.Amount3, ColorBgra.ToOpaqueInt32(ColorBgra.FromBgr(255, 0, 0)), 0, 0xffffff));
 			props.Add(new BooleanProperty(PropertyNames.Amount4, true));
 
             return new PropertyCollection(props);

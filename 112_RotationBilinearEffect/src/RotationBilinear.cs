@@ -159,10 +159,10 @@ namespace RotationBilinearEffect
                     int u2 = u1 + 1;
                     int v1 = (int)v;
                     int v2 = v1 + 1;
-                    // Both neighbours u2 and v2 must lie inside the source for the four-sample
-                    // blend. A source point too close to the right or bottom edge counts as
+                    // All four samples must lie inside the selection for the four-sample blend. A
+                    // source point outside it, or too close to its right or bottom edge, counts as
                     // uncovered and gets the secondary colour.
-                    if (u1 < 0 || u2 > selection.Right - 1 || v1 < 0 || v2 > selection.Bottom - 1)
+                    if (u1 < selection.Left || u2 > selection.Right - 1 || v1 < selection.Top || v2 > selection.Bottom - 1)
                     {
                         dst[x, y] = SecondaryColor;
                         continue;

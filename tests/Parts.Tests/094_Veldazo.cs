@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -45,52 +46,50 @@ namespace Parts.Tests
             Directory.CreateDirectory(dir);
             string seqFile = Path.Combine(dir, "seq.txt"), gifFile = Path.Combine(dir, "walk.gif");
             File.WriteAllText(seqFile, "//SEQ FILE - V1.0\n2, 1, 0, Walk\n");
-            int frames = 0, played = -1;
+            int frames = 0, firstTick = -1, secondTick = -1;
+            bool running = false;
             Color viewed = Color.Empty;
+            Exception error = null;
 
             using (Surface src = Sheet())
             using (Effect effect = Start.CreateEffect("094_Veldazo"))
             {
                 StartOptions options = new StartOptions { Dialog = true };
-                options.Values.Add(new System.Collections.Generic.KeyValuePair<string, string>("drawGrid", "true"));
-                options.Values.Add(new System.Collections.Generic.KeyValuePair<string, string>("border", "None"));
-                Exception error = null;
+                options.Values.Add(new KeyValuePair<string, string>("drawGrid", "true"));
+                options.Values.Add(new KeyValuePair<string, string>("border", "None"));
                 Thread driver = new Thread(() =>
                 {
                     Form form;
                     while ((form = Application.OpenForms["AnimationForm"]) == null || !form.Visible) Thread.Sleep(20);
-                    Control sequence = null;
-                    try
-                    {
                     form.Invoke((Action)(() =>
                     {
-                        frames = (int)Get(Find(form, "fcAllFrames"), "Count");
-                        ((FileDialog)Get(form, "ofdSeq")).FileName = seqFile;
-                        Call(form, "ofdSeq_FileOk", null, new CancelEventArgs());
-                        // Nothing is selected in the strip yet: the view shows its first frame.
-                        Control view = Find(form, "pnlView");
-                        using (Bitmap shot = new Bitmap(view.Width, view.Height))
+                        try
                         {
-                            view.DrawToBitmap(shot, new Rectangle(Point.Empty, shot.Size));
-                            viewed = shot.GetPixel(5, 5);
+                            frames = (int)Get(Find(form, "fcAllFrames"), "Count");
+                            ((FileDialog)Get(form, "ofdSeq")).FileName = seqFile;
+                            Call(form, "ofdSeq_FileOk", null, new CancelEventArgs());
+                            // Nothing is selected in the strip yet: the view shows its first frame.
+                            Control view = Find(form, "pnlView");
+                            using (Bitmap shot = new Bitmap(view.Width, view.Height))
+                            {
+                                view.DrawToBitmap(shot, new Rectangle(Point.Empty, shot.Size));
+                                viewed = shot.GetPixel(5, 5);
+                            }
+                            // Playing runs the timer; its ticks step through the frames and wrap.
+                            ((CheckBox)Find(form, "xbRunAnim")).Checked = true;
+                            running = ((System.Windows.Forms.Timer)Get(form, "tmrUpdate")).Enabled;
+                            Control sequence = Find(form, "fcSequence");
+                            Call(form, "tmrUpdate_Tick", null, EventArgs.Empty);
+                            firstTick = (int)Get(sequence, "SelFrameInx");
+                            Call(form, "tmrUpdate_Tick", null, EventArgs.Empty);
+                            secondTick = (int)Get(sequence, "SelFrameInx");
+                            ((CheckBox)Find(form, "xbRunAnim")).Checked = false;
+                            ((FileDialog)Get(form, "sfdGIF")).FileName = gifFile;
+                            Call(form, "sfdGIF_FileOk", null, new CancelEventArgs());
                         }
-                        ((CheckBox)Find(form, "xbRunAnim")).Checked = true;
-                        sequence = Find(form, "fcSequence");
+                        catch (Exception ex) { error = ex; }
+                        Start.PressOk(form);
                     }));
-                    for (int i = 0; i < 100 && played < 1; i++)
-                    {
-                        Thread.Sleep(20);
-                        form.Invoke((Action)(() => played = (int)Get(sequence, "SelFrameInx")));
-                    }
-                    form.Invoke((Action)(() =>
-                    {
-                        ((CheckBox)Find(form, "xbRunAnim")).Checked = false;
-                        ((FileDialog)Get(form, "sfdGIF")).FileName = gifFile;
-                        Call(form, "sfdGIF_FileOk", null, new CancelEventArgs());
-                    }));
-                    }
-                    catch (Exception ex) { error = ex; }
-                    form.Invoke((Action)(() => Start.PressOk(form)));
                 });
                 driver.IsBackground = true;
                 driver.Start();
@@ -105,7 +104,9 @@ namespace Parts.Tests
 
             Assert.Equal(2, frames);
             Assert.Equal(Color.Blue.ToArgb(), viewed.ToArgb());
-            Assert.Equal(1, played);
+            Assert.True(running);
+            Assert.Equal(1, firstTick);
+            Assert.Equal(0, secondTick);
             using (Image gif = Image.FromFile(gifFile))
             {
                 Assert.Equal(2, gif.GetFrameCount(FrameDimension.Time));

@@ -25,7 +25,12 @@ namespace Parts.Tests
                     Start.SaveImage(picture, Path.Combine(folder, "p" + i + ".png"));
                 }
             }
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\TorreNex")) key.SetValue("TorreNex", folder + ",16,0,False");
+            object saved;
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\TorreNex"))
+            {
+                saved = key.GetValue("TorreNex");
+                key.SetValue("TorreNex", folder + ",16,0,False");
+            }
 
             using (Surface src = Host.Filled(80, 60, ColorBgra.Red))
             {
@@ -49,6 +54,11 @@ namespace Parts.Tests
                 }
             }
             Directory.Delete(folder, true);
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\TorreNex"))
+            {
+                if (saved == null) key.DeleteValue("TorreNex");
+                else key.SetValue("TorreNex", saved);
+            }
         }
     }
 }

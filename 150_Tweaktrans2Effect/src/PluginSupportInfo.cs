@@ -43,7 +43,7 @@ namespace Tweaktrans2Effect
         {
             get
             {
-                return new Uri("http://www.getpaint.net/redirect/plugins.html");
+                return null;
             }
         }
         #endregion

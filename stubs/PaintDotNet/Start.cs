@@ -436,7 +436,8 @@ namespace PaintDotNet
             }
 
             if (!effect.CheckForEffectFlags(EffectFlags.Configurable) && !options.Dialog) return null;
-            EffectConfigDialog dialog = effect.CreateConfigDialog();
+            // The host makes its windows on the main window's thread.
+            EffectConfigDialog dialog = OnMainThread(effect.CreateConfigDialog);
             if (dialog == null) return null;
             using (dialog)
             {
@@ -452,8 +453,8 @@ namespace PaintDotNet
                 }
                 if (!options.Dialog) return token;
                 // As the host does, each change of the token while the dialog is shown renders a
-                // preview with it (here at once) by the same effect instance, onto the surface the
-                // final render goes to, reset to the source first.
+                // preview with a copy of it (here at once) by the same effect instance, onto the
+                // surface the final render goes to, reset to the source first.
                 dialog.EffectTokenChanged += delegate
                 {
                     if (!dialog.Visible) return;
@@ -461,7 +462,7 @@ namespace PaintDotNet
                     {
                         if (dst == null) dst = src.Clone();
                         dst.CopySurface(src);
-                        Render(effect, dialog.EffectToken, src, dst, selection);
+                        Render(effect, CopyToken(dialog), src, dst, selection);
                     }
                     catch (Exception ex)
                     {
@@ -471,8 +472,14 @@ namespace PaintDotNet
                 if (options.Accept) dialog.Shown += delegate { PressOk(dialog); };
                 DialogResult result = ShowModal(dialog);
                 if (result != DialogResult.OK) throw new OperationCanceledException("the dialog was cancelled");
-                return dialog.EffectToken;
+                return CopyToken(dialog);
             }
+        }
+
+        /// <summary>A copy of the dialog's token, as the host hands each render its own.</summary>
+        private static EffectConfigToken CopyToken(EffectConfigDialog dialog)
+        {
+            return dialog.EffectToken == null ? null : (EffectConfigToken)dialog.EffectToken.Clone();
         }
 
         /// <summary>
@@ -555,6 +562,14 @@ namespace PaintDotNet
             });
             if (error != null) throw new TargetInvocationException(error);
             return result;
+        }
+
+        /// <summary>Runs the function on the main window's thread where there is one, else on this thread.</summary>
+        public static T OnMainThread<T>(Func<T> function)
+        {
+            Form mainForm = Application.OpenForms["MainForm"];
+            if (mainForm != null && mainForm.InvokeRequired) return (T)mainForm.Invoke(function);
+            return function();
         }
 
         /// <summary>Shows a modal window on the main window's thread where there is one, else on an STA thread.</summary>

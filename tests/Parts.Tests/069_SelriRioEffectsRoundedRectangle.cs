@@ -1,5 +1,7 @@
 using System.Drawing;
+using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using PaintDotNet;
 using PaintDotNet.Effects;
 using Xunit;
@@ -28,6 +30,38 @@ namespace Parts.Tests
                 Assert.Equal(255, dst[30, 25].A);
                 Assert.Equal(ColorBgra.White, dst[10, 10]);
                 Assert.Equal(ColorBgra.White, dst[5, 25]);
+            }
+        }
+
+        [Fact]
+        public void ChangesMadeAfterAPreviewReachTheFinalRender()
+        {
+            // The host hands each render its own copy of the dialog's token, so the effect's
+            // cached drawing of the first preview is not taken for the changed settings.
+            StartOptions options = new StartOptions { Dialog = true, PrimaryColor = ColorBgra.Red, SecondaryColor = ColorBgra.Blue };
+            using (Surface src = Host.Filled(60, 40, ColorBgra.White))
+            using (Surface dst = Start.RunWithMainForm(() =>
+            {
+                Application.OpenForms["MainForm"].Invoke((MethodInvoker)delegate
+                {
+                    Timer timer = new Timer { Interval = 100 };
+                    timer.Tick += delegate
+                    {
+                        EffectConfigDialog dialog = Application.OpenForms.OfType<EffectConfigDialog>().FirstOrDefault(f => f.Visible);
+                        if (dialog == null) return;
+                        timer.Stop();
+                        dialog.FinishTokenUpdate();
+                        OwnDialog.Field<CheckBox>(dialog, "checkBoxFill").Checked = false;
+                        OwnDialog.Field<CheckBox>(dialog, "checkBoxOutline").Checked = true;
+                        Start.PressOk(dialog);
+                    };
+                    timer.Start();
+                });
+                return Host.Render(Part, null, src, options);
+            }))
+            {
+                Assert.Equal(ColorBgra.White, dst[30, 20]);
+                Assert.True(dst[30, 1].R > 200 && dst[30, 1].G < 60, "top edge " + dst[30, 1]);
             }
         }
 

@@ -49,10 +49,12 @@ namespace SimulateColorDepthEffect
         protected override void InitDialogFromToken(EffectConfigToken effectToken)
         {
             BitDepthConfigToken token = (BitDepthConfigToken)effectToken;
+            // The pattern is set first: each setting fires a token update, and a pattern index
+            // of -1 has no map.
+            pattern.SelectedIndex = token.index;
             depth.SelectedIndex = token.bitdepth;
             dither.Checked = token.dither;
             pattern.Enabled = token.dither;
-            pattern.SelectedIndex = token.index;
         }
 
         protected override void InitTokenFromDialog()

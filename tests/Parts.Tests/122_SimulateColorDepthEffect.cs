@@ -99,12 +99,24 @@ namespace Parts.Tests
         [Fact]
         public void DialogOkGivesTheDefaultTokenThatRenders()
         {
-            using (Surface src = Host.Filled(8, 4, Grey))
-            using (Surface dst = Host.Render(Part, null, src, new StartOptions { Dialog = true, Accept = true }))
+            // Filling the dialog from its token hands the previews only tokens they can render.
+            TextWriter error = Console.Error;
+            StringWriter previews = new StringWriter();
+            Console.SetError(previews);
+            try
             {
-                Assert.Equal(ColorBgra.Black, dst[0, 0]);
-                Assert.Equal(ColorBgra.White, dst[1, 0]);
+                using (Surface src = Host.Filled(8, 4, Grey))
+                using (Surface dst = Host.Render(Part, null, src, new StartOptions { Dialog = true, Accept = true }))
+                {
+                    Assert.Equal(ColorBgra.Black, dst[0, 0]);
+                    Assert.Equal(ColorBgra.White, dst[1, 0]);
+                }
             }
+            finally
+            {
+                Console.SetError(error);
+            }
+            Assert.Equal("", previews.ToString());
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Windows.Forms;
 using PaintDotNet;
 using PaintDotNet.Effects;
 using Xunit;
@@ -34,6 +35,22 @@ namespace Parts.Tests
             {
                 Assert.Equal(ColorBgra.Red, dst[95, 50]);
                 Assert.Equal(ColorBgra.Blue, dst[5, 50]);
+            }
+        }
+
+        [Fact]
+        public void OkHandsTheRayCountSetInTheDialogToTheRender()
+        {
+            // Four rays: the primary (black) left and right, the secondary (white) below.
+            using (Surface src = Host.Filled(100, 100, ColorBgra.FromBgra(128, 128, 128, 255)))
+            using (Surface dst = OwnDialog.Render("073_PaintDotNet", src, null, dialog =>
+            {
+                OwnDialog.Field<TrackBar>(dialog, "triangle_scale").Value = 4;
+                Start.PressOk(dialog);
+            }))
+            {
+                Assert.Equal(ColorBgra.Black, dst[15, 50]);
+                Assert.Equal(ColorBgra.White, dst[50, 85]);
             }
         }
     }

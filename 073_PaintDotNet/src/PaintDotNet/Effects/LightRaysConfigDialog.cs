@@ -47,6 +47,8 @@ namespace PaintDotNet.Effects {
         private TrackBar seed;
         private Button button1;
         public Button reset;
+        private Button ok;
+        private Button cancel;
         private Label phase;
         private Label sortie;
         private Panel x1;
@@ -70,6 +72,8 @@ namespace PaintDotNet.Effects {
             this.phase = new Label();
             this.reset = new System.Windows.Forms.Button();
             this.button1 = new System.Windows.Forms.Button();
+            this.ok = new System.Windows.Forms.Button();
+            this.cancel = new System.Windows.Forms.Button();
             this.seed = new System.Windows.Forms.TrackBar();
             this.hasard = new System.Windows.Forms.CheckBox();
             this.grdray = new System.Windows.Forms.CheckBox();
@@ -140,6 +144,8 @@ namespace PaintDotNet.Effects {
             this.ma_picture2.TabIndex = 2;
             this.ma_picture2.TabStop = false;
             this.ma_picture2.BackColor = Color.Gray;
+            this.ma_picture2.Controls.Add(this.ok);
+            this.ma_picture2.Controls.Add(this.cancel);
 
 
 
@@ -237,6 +243,24 @@ namespace PaintDotNet.Effects {
             // Hidden. It shares Reset_Click with the reset button.
             this.button1.Visible = false;
             this.button1.Text = "Rand";
+			// 
+			// ok
+			// 
+            this.ok.Location = new System.Drawing.Point(265, 140);
+            this.ok.Name = "ok";
+            this.ok.Size = new System.Drawing.Size(75, 23);
+            this.ok.Text = "OK";
+            this.ok.UseVisualStyleBackColor = true;
+            this.ok.Click += new System.EventHandler(this.Ok_Click);
+			// 
+			// cancel
+			// 
+            this.cancel.DialogResult = DialogResult.Cancel;
+            this.cancel.Location = new System.Drawing.Point(345, 140);
+            this.cancel.Name = "cancel";
+            this.cancel.Size = new System.Drawing.Size(75, 23);
+            this.cancel.Text = "Cancel";
+            this.cancel.UseVisualStyleBackColor = true;
 			// 
 			// seed
 			// 
@@ -562,6 +586,12 @@ namespace PaintDotNet.Effects {
             this.Controls.Add(this.x1);
             this.Controls.Add(this.ma_picture);
             this.Controls.Add(this.ma_picture2);
+            // Adding a control that is already parented sends it to the back on Windows; Mono
+            // keeps its place, so x1 is brought to the front, where those calls leave it.
+            this.x1.BringToFront();
+            this.ClientSize = new System.Drawing.Size(430, 350);
+            this.AcceptButton = this.ok;
+            this.CancelButton = this.cancel;
             this.ResumeLayout(false);
 
             ver.Text = "v " + LightRaysResource.ver;
@@ -621,6 +651,14 @@ namespace PaintDotNet.Effects {
             token.grdswp = grdswp.Checked;
             token.grdray = grdray.Checked;
             token.hasard = hasard.Checked;
+        }
+
+        /// <summary>
+        /// Hands the dialog's settings to the host.
+        /// </summary>
+        private void Ok_Click(object sender, EventArgs e) {
+            FinishTokenUpdate();
+            DialogResult = DialogResult.OK;
         }
 
         /// <summary>

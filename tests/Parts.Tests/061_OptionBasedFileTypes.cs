@@ -48,21 +48,13 @@ namespace Parts.Tests
             FileType svg = Start.FindFileType(Start.GetFileTypes(Start.LoadPart("061_OptionBasedFileTypes")), path);
             return Start.RunWithMainForm(() =>
             {
-                Application.OpenForms["MainForm"].Invoke((MethodInvoker)delegate
+                OwnDialog.WhenShown(dialog =>
                 {
-                    Timer timer = new Timer { Interval = 100 };
-                    timer.Tick += delegate
-                    {
-                        Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible);
-                        if (dialog == null) return;
-                        timer.Stop();
-                        Set(dialog, "Layers", layers);
-                        Set(dialog, "Background", "White");
-                        Set(dialog, "Resolution", dpi);
-                        if (edit != null) edit(dialog);
-                        Start.PressOk(dialog);
-                    };
-                    timer.Start();
+                    Set(dialog, "Layers", layers);
+                    Set(dialog, "Background", "White");
+                    Set(dialog, "Resolution", dpi);
+                    if (edit != null) edit(dialog);
+                    Start.PressOk(dialog);
                 });
                 return Start.LoadDocument(svg, path);
             });

@@ -19,18 +19,10 @@ namespace Parts.Tests
             using (Surface src = Host.Filled(60, 45, ColorBgra.White))
             using (Surface dst = Start.RunWithMainForm(() =>
             {
-                Application.OpenForms["MainForm"].Invoke((MethodInvoker)delegate
+                OwnDialog.WhenShown(dialog =>
                 {
-                    Timer timer = new Timer { Interval = 100 };
-                    timer.Tick += delegate
-                    {
-                        Form dialog = Application.OpenForms.OfType<EffectConfigDialog>().FirstOrDefault(f => f.Visible);
-                        if (dialog == null) return;
-                        timer.Stop();
-                        Start.AllControls(dialog).OfType<Button>().First(b => b.Text == "Render Settings").PerformClick();
-                        Start.PressOk(dialog);
-                    };
-                    timer.Start();
+                    Start.AllControls(dialog).OfType<Button>().First(b => b.Text == "Render Settings").PerformClick();
+                    Start.PressOk(dialog);
                 });
                 return Host.Render(Part, null, src, new StartOptions { Dialog = true }, "_Sn=5", "_Reps=10");
             }))

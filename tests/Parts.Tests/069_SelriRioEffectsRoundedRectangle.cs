@@ -1,5 +1,4 @@
 using System.Drawing;
-using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using PaintDotNet;
@@ -42,20 +41,12 @@ namespace Parts.Tests
             using (Surface src = Host.Filled(60, 40, ColorBgra.White))
             using (Surface dst = Start.RunWithMainForm(() =>
             {
-                Application.OpenForms["MainForm"].Invoke((MethodInvoker)delegate
+                OwnDialog.WhenShown(dialog =>
                 {
-                    Timer timer = new Timer { Interval = 100 };
-                    timer.Tick += delegate
-                    {
-                        EffectConfigDialog dialog = Application.OpenForms.OfType<EffectConfigDialog>().FirstOrDefault(f => f.Visible);
-                        if (dialog == null) return;
-                        timer.Stop();
-                        dialog.FinishTokenUpdate();
-                        OwnDialog.Field<CheckBox>(dialog, "checkBoxFill").Checked = false;
-                        OwnDialog.Field<CheckBox>(dialog, "checkBoxOutline").Checked = true;
-                        Start.PressOk(dialog);
-                    };
-                    timer.Start();
+                    ((EffectConfigDialog)dialog).FinishTokenUpdate();
+                    OwnDialog.Field<CheckBox>(dialog, "checkBoxFill").Checked = false;
+                    OwnDialog.Field<CheckBox>(dialog, "checkBoxOutline").Checked = true;
+                    Start.PressOk(dialog);
                 });
                 return Host.Render(Part, null, src, options);
             }))

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using PaintDotNet;
@@ -40,6 +41,26 @@ namespace Parts.Tests
                 }
                 return dst;
             }
+        }
+
+        /// <summary>
+        /// Under the start's main window (RunWithMainForm), works the first modal window that
+        /// shows, on the main window's thread; the drive step ends by pressing OK.
+        /// </summary>
+        public static void WhenShown(Action<Form> drive)
+        {
+            Application.OpenForms["MainForm"].Invoke((MethodInvoker)delegate
+            {
+                Timer timer = new Timer { Interval = 100 };
+                timer.Tick += delegate
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible);
+                    if (dialog == null) return;
+                    timer.Stop();
+                    drive(dialog);
+                };
+                timer.Start();
+            });
         }
 
         /// <summary>A private field of the dialog (a control, a bitmap).</summary>

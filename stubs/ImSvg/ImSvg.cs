@@ -45,10 +45,24 @@ public class ImSvg
     public ImSvg(XmlDocument document, float dpi, int width, int height)
     {
         _xml = document;
-        _document = SvgDocument.Open(document);
-        _document.Ppi = (int)Math.Round(dpi);
+        // The Svg package places text baselines by its Ppi too, rightly only at 96; so it draws
+        // at 96 and lengths in in, cm, mm, pt and pc are scaled by dpi / 96 beforehand.
+        _document = SvgDocument.Open(ScaledToPpi96(document, dpi));
+        _document.Ppi = 96;
         _document.Width = new SvgUnit(SvgUnitType.Pixel, width);
         _document.Height = new SvgUnit(SvgUnitType.Pixel, height);
+    }
+
+    private static readonly Regex AbsoluteLength = new Regex(@"(?<=^|[\s,:(])([-+]?(?:\d+\.?\d*|\.\d+)(?:[eE][-+]?\d+)?)(in|cm|mm|pt|pc)(?=$|[\s,;)!])");
+
+    /// <summary>A copy whose attributes (links aside) and style sheets have each absolute length times dpi / 96.</summary>
+    private static XmlDocument ScaledToPpi96(XmlDocument document, float dpi)
+    {
+        XmlDocument copy = (XmlDocument)document.CloneNode(true);
+        MatchEvaluator scale = m => (float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) * dpi / 96).ToString("R", CultureInfo.InvariantCulture) + m.Groups[2].Value;
+        foreach (XmlNode node in copy.SelectNodes("//@*[local-name() != 'href'] | //*[local-name() = 'style']/text()"))
+            node.Value = AbsoluteLength.Replace(node.Value, scale);
+        return copy;
     }
 
     /// <summary>The folder that relative links (images) are read from; empty for none.</summary>

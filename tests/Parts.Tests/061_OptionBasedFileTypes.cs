@@ -107,6 +107,20 @@ namespace Parts.Tests
         }
 
         [Fact]
+        public void TextAtADpiOtherThan96StandsOnItsBaseline()
+        {
+            // Capitals with their baseline at y=100 end on row 99 or 100, at any dpi.
+            string svg = "<svg xmlns='http://www.w3.org/2000/svg' width='300' height='200' viewBox='0 0 300 200'>" +
+                "<text x='20' y='100' font-size='40'>HEXA</text></svg>";
+            using (Document doc = Load(Write("text.svg", svg), "Flat", 180))
+            {
+                Surface layer = ((BitmapLayer)doc.Layers[0]).Surface;
+                int bottom = Enumerable.Range(0, 200).Last(y => Enumerable.Range(0, 300).Any(x => layer[x, y].R < 128));
+                Assert.InRange(bottom, 99, 101);
+            }
+        }
+
+        [Fact]
         public void CanvasWidthEditedInTheDialogKeepsTheAspectRatio()
         {
             Form owner = null;

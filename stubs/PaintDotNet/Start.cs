@@ -102,6 +102,20 @@ namespace PaintDotNet
             string input = positional[positional.Count - 2];
             string outputPath = positional[positional.Count - 1];
             FileType[] fileTypes = GetFileTypes(part);
+            FileType loader = FindFileType(fileTypes, input), saver = FindFileType(fileTypes, outputPath);
+            if (options.Dialog && GetEffectTypes(part).Length == 0 && loader != null && loader.SupportsLoading && saver != null && saver.SupportsSaving)
+            {
+                // A file-type part converting its own file saves the document it loaded, as the
+                // host does after its save widget: its layers, hidden ones too, and its metadata.
+                // Without --dialog no widget is made (004's save needs the handler its widget
+                // registers), so the flattened image is saved as below.
+                using (Document document = LoadDocument(loader, input))
+                {
+                    SaveDocument(saver, document, outputPath, CreateSaveToken(saver, options));
+                }
+                output.WriteLine("wrote " + outputPath);
+                return 0;
+            }
 
             using (Surface src = LoadImage(input, fileTypes))
             {

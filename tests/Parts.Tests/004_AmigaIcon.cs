@@ -171,6 +171,17 @@ namespace Parts.Tests
         }
 
         [Fact]
+        public void ConvertingAnIconThroughTheStartKeepsItsHeaderAndHighlightImage()
+        {
+            // The save widget's Keep boxes are ticked by default; OK saves the icon that was loaded.
+            FileType type = IconType();
+            string path = TempPath(), converted = TempPath();
+            Start.SaveDocument(type, TwoLayers(), path, Token(type, "IconType=Project", "Stacksize=8192"));
+            Assert.Equal(0, Start.Run(new[] { "004_AmigaIcon", path, converted, "--dialog", "--accept" }, new StringWriter()));
+            Assert.Equal(File.ReadAllBytes(path), File.ReadAllBytes(converted));
+        }
+
+        [Fact]
         public void FindsTheAmigaOS35ImagesAfterTheDefaultToolAndToolTypes()
         {
             // A saved icon gets a default tool and two tool types spliced in before its FORM chunk.

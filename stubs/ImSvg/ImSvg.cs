@@ -14,7 +14,8 @@ using Svg;
 /// <summary>
 /// Draws an SVG document onto a Graphics whose canvas is width x height pixels: with a viewBox
 /// on the root, the viewBox is fitted into the canvas (as preserveAspectRatio says); without
-/// one, user units are pixels. Lengths in in, cm, mm, pt and pc use the given dpi. With a layer
+/// one, user units are pixels. Lengths in in, cm, mm, pt and pc are at the SVG's native 90 dpi, at
+/// which 061 measures its size; 061 scales the drawing to the load dpi itself. With a layer
 /// handler, each top-level element is drawn on its own and the handler is called after each,
 /// with the element's name, opacity and visibility.
 /// </summary>
@@ -46,8 +47,9 @@ public class ImSvg
     {
         _xml = document;
         // The Svg package places text baselines by its Ppi too, rightly only at 96; so it draws
-        // at 96 and lengths in in, cm, mm, pt and pc are scaled by dpi / 96 beforehand.
-        _document = SvgDocument.Open(ScaledToPpi96(document, dpi));
+        // at 96 and lengths in in, cm, mm, pt and pc are scaled by 90 / 96 beforehand. The load
+        // dpi is not used here: 061 scales the drawing to it.
+        _document = SvgDocument.Open(ScaledToPpi96(document, 90));
         _document.Ppi = 96;
         _document.Width = new SvgUnit(SvgUnitType.Pixel, width);
         _document.Height = new SvgUnit(SvgUnitType.Pixel, height);

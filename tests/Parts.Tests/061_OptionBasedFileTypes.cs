@@ -109,14 +109,17 @@ namespace Parts.Tests
         [Fact]
         public void TextAtADpiOtherThan96StandsOnItsBaseline()
         {
-            // Capitals with their baseline at y=100 end on row 99 or 100, at any dpi.
+            // Capitals with their baseline at y=100 end on row 99 or 100, at any dpi; a length in
+            // inches is at the SVG's 90 dpi (0.5in = 45 units), the drawing being 061's to scale.
             string svg = "<svg xmlns='http://www.w3.org/2000/svg' width='300' height='200' viewBox='0 0 300 200'>" +
-                "<text x='20' y='100' font-size='40'>HEXA</text></svg>";
+                "<text x='20' y='100' font-size='40'>HEXA</text><rect x='200' width='0.5in' height='10'/><rect x='200' y='20' width='45' height='10'/></svg>";
             using (Document doc = Load(Write("text.svg", svg), "Flat", 180))
             {
                 Surface layer = ((BitmapLayer)doc.Layers[0]).Surface;
                 int bottom = Enumerable.Range(0, 200).Last(y => Enumerable.Range(0, 300).Any(x => layer[x, y].R < 128));
                 Assert.InRange(bottom, 99, 101);
+                Func<int, int> dark = y => Enumerable.Range(150, 150).Count(x => layer[x, y].R < 128);
+                Assert.Equal(dark(25), dark(5));
             }
         }
 

@@ -175,10 +175,10 @@ namespace AddDepthEffect
             double dX = -(double)depth * Math.Cos(angle);
             double dY = (double)depth * Math.Sin(angle);
 
-            // Samples whose offset lands outside the selection bounds, or on its outermost row or
-            // column, return transparent white. Staying one pixel inside is what keeps the ±1
-            // neighbour reads in high quality mode within the surface.
-            if (x + dX > (maxX - 1) || x + dX < (minX + 1) || y + dY > (maxY - 1) || y + dY < (minY + 1)) return trans;
+            // Samples whose offset lands outside the selection bounds return transparent white.
+            // In high quality mode the -1 neighbour reads are held at the left and top edges,
+            // where their weight is 0.
+            if (x + dX > (maxX - 1) || x + dX < minX || y + dY > (maxY - 1) || y + dY < minY) return trans;
 
             // Rounds half up to the nearest whole pixel. Example: dX = -7.07 gives iDX = -7,
             // leaving a fraction of -0.07.
@@ -204,7 +204,7 @@ namespace AddDepthEffect
             }
             else
             {
-                p2 = src[x + iDX - 1, y + iDY];
+                p2 = src[Math.Max(x + iDX - 1, minX), y + iDY];
                 dW = 1 + (dX - iDX);
                 bPositive = false;
             }
@@ -218,20 +218,20 @@ namespace AddDepthEffect
                 }
                 else
                 {
-                    p4 = src[x + iDX - 1, y + iDY + 1];
+                    p4 = src[Math.Max(x + iDX - 1, minX), y + iDY + 1];
                 }
             }
             else
             {
-                p3 = src[x + iDX, y + iDY - 1];
+                p3 = src[x + iDX, Math.Max(y + iDY - 1, minY)];
                 dH = 1 + (dY - iDY);
                 if (bPositive)
                 {
-                    p4 = src[x + iDX + 1, y + iDY - 1];
+                    p4 = src[x + iDX + 1, Math.Max(y + iDY - 1, minY)];
                 }
                 else
                 {
-                    p4 = src[x + iDX - 1, y + iDY - 1];
+                    p4 = src[Math.Max(x + iDX - 1, minX), Math.Max(y + iDY - 1, minY)];
                 }
             }
 

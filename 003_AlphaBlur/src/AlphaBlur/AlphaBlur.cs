@@ -37,6 +37,7 @@ namespace AlphaBlur
         /// Set on every new token so the cached blur is rebuilt on the next render.
         /// </summary>
         private bool changed;
+        private readonly object renderLock = new object();
 
         public static string StaticName
         {
@@ -105,17 +106,20 @@ namespace AlphaBlur
 
             // The whole image is blurred once into tempSurface, and every ROI then reads from that
             // cache.
-            if (changed && (tempSurface != null))
+            lock (renderLock)
             {
-                tempSurface.Dispose();
-                tempSurface = null;
-            }
+                if (changed && (tempSurface != null))
+                {
+                    tempSurface.Dispose();
+                    tempSurface = null;
+                }
 
-            if (tempSurface == null)
-            {
-                tempSurface = new Surface(SrcArgs.Size);
-                Blur(radius, shift, tempSurface, src);
-                changed = false;
+                if (tempSurface == null)
+                {
+                    tempSurface = new Surface(SrcArgs.Size);
+                    Blur(radius, shift, tempSurface, src);
+                    changed = false;
+                }
             }
 
 

@@ -121,6 +121,7 @@ internal sealed partial class AmigaIconFileType : PaintDotNet.FileType
         catch (Exception ex)
         {
             MessageBox.Show(ex.Message);
+            throw;
         }
     }
 

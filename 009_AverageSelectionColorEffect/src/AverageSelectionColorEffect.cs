@@ -80,6 +80,7 @@ namespace AverageSelectionColorEffect
 
         private bool firstTime = true;
         private ColorBgra averageColor = new ColorBgra();
+        private readonly object averageLock = new object();
 
 
         public AverageSelectionColorEffectPlugin()
@@ -121,6 +122,7 @@ namespace AverageSelectionColorEffect
 
             // The average is computed once, on the first Render call, from the whole selection
             // rather than from this rect, so every tile gets the same color.
+            lock (averageLock)
             if (firstTime)
             {
                 // Cleared before the sum so later calls skip straight to filling with the stored
@@ -179,10 +181,11 @@ namespace AverageSelectionColorEffect
             {
                 for (int xi = rect.Left; xi < rect.Right; ++xi)
                 {
-                    // averageColor is a struct field, so each pixel overwrites its alpha and keeps
+                    // A local copy of averageColor takes each pixel's alpha, so each pixel keeps
                     // its own transparency from src.
-                    averageColor.A = src[xi, yi].A;
-                    dst[xi, yi] = averageColor;
+                    ColorBgra pixelColor = averageColor;
+                    pixelColor.A = src[xi, yi].A;
+                    dst[xi, yi] = pixelColor;
                 }
             }
         }

@@ -245,9 +245,9 @@ namespace BasicPhotoAdjustmentsEffect
                 // Linear remap from [y1, x1] onto [0, x2]. With brightness 50 (bl 500), x1 is
                 // 2050, so input 2050 already maps to 2550 and is clamped there.
                 double newX = ((brightnessAdj - y1) * x2) / (x1 - y1);
-                if (newX > 2550)
+                if (newX > x2)
                 {
-                    newX = 2550;
+                    newX = x2;
                 }
                 if (newX < 0)
                 {

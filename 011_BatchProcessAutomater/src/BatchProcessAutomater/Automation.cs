@@ -75,9 +75,9 @@ namespace BatchProcessAutomater
 
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                MessageBox.Show(ex.ToString(), "Batch process stopped", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 

@@ -40,6 +40,7 @@ namespace Bezncurve
         /// OnSetRenderInfo clears it so the next render starts from a fresh copy.
         /// </summary>
         bool copiedSurface;
+        readonly object renderLock = new object();
         
         public static string StaticName
         {
@@ -356,6 +357,8 @@ namespace Bezncurve
 
             // The source is copied once, before the first rectangle is drawn. Render only strokes
             // the curve, so the rest of the image must already be in the destination.
+            lock (renderLock)
+            {
             if (!copiedSurface)
             {
                 DstArgs.Surface.CopySurface(SrcArgs.Surface);
@@ -368,6 +371,7 @@ namespace Bezncurve
              {
                 Render(DstArgs.Surface, SrcArgs.Surface, rois[i]);
              }
+            }
          }
       
         /// <summary>

@@ -93,6 +93,7 @@ namespace Bidirectional_Blur
         }
 
         Surface tempSurface;
+        private readonly object blurLock = new object();
 
         /// <summary>
         /// tempSurface is owned here and must be released, since it holds a full-size copy of the
@@ -120,17 +121,20 @@ namespace Bidirectional_Blur
 
             // The whole image is blurred once per settings change, because a blur reaches beyond
             // any single tile. Later calls only copy from the cache.
-            if (changed && tempSurface != null)
+            lock (blurLock)
             {
-                tempSurface.Dispose();
-                tempSurface = null;
-            }
+                if (changed && tempSurface != null)
+                {
+                    tempSurface.Dispose();
+                    tempSurface = null;
+                }
 
-            if (tempSurface == null)
-            {
-                tempSurface = new Surface(SrcArgs.Size);
-                Blur(radiusH, radiusV, tempSurface, src);
-                changed = false;
+                if (tempSurface == null)
+                {
+                    tempSurface = new Surface(SrcArgs.Size);
+                    Blur(radiusH, radiusV, tempSurface, src);
+                    changed = false;
+                }
             }
 
             for (int i = startIndex; i < startIndex + length; ++i)

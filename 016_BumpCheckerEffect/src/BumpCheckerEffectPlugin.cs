@@ -49,7 +49,7 @@ namespace BumpCheckerEffect
 			Rectangle selection = EnvironmentParameters.GetSelection(src.Bounds).GetBoundsInt();
 			// Stops one row above the selection's bottom edge because each pass also reads row
 			// y+1.
-			for (int y = rect.Top; y < selection.Bottom - 1; y++) {
+			for (int y = rect.Top; y < Math.Min(rect.Bottom, selection.Bottom - 1); y++) {
 				ColorBgra* srcPtr = src.GetPointAddressUnchecked(rect.Left, y);
 				ColorBgra* srcPtr1 = src.GetPointAddressUnchecked(rect.Left, y);
 				ColorBgra* srcPtr2 = src.GetPointAddressUnchecked(rect.Left, y+1);
@@ -64,7 +64,7 @@ namespace BumpCheckerEffect
 				srcPtr3++;
 				dstPtr1++;
 				dstPtr3++;
-				for (int x = rect.Left; x < selection.Right; x++) {
+				for (int x = rect.Left; x < Math.Min(rect.Right, selection.Right); x++) {
 					double diff;
 					byte left, bottm;
 					// On the second-to-last selection column, the right neighbour is the last

@@ -381,7 +381,7 @@ namespace CalliColorEffect
             Pen pen6 = new Pen(Color.Blue);
             pen6.Width = 5;
 
-            // This pen is used unchanged only by the "Primary" option. Every other option replaces
+            // This pen is used unchanged only by the "Primary" option. Every other option recolours
             // it on each pass.
             Pen myPen = new Pen(Color.FromArgb(primaryColor.A, primaryColor.R, primaryColor.G, primaryColor.B));
             myPen.Width = (float)lineWidth;
@@ -428,19 +428,19 @@ namespace CalliColorEffect
                 switch (Amount9)
                 {
                     case (byte)Amount9Options.Amount9Option1:
-                        myPen = new Pen(Color.FromArgb(255, red, green, blue));
+                        myPen.Color = Color.FromArgb(255, red, green, blue);
                         myPen.Width = (float)lineWidth;
                         break;
                     case (byte)Amount9Options.Amount9Option2:
-                        myPen = new Pen(Color.FromArgb(255, green, blue, red));
+                        myPen.Color = Color.FromArgb(255, green, blue, red);
                         myPen.Width = (float)lineWidth;
                         break;
                     case (byte)Amount9Options.Amount9Option3:
-                        myPen = new Pen(Color.FromArgb(255, blue, red, green));
+                        myPen.Color = Color.FromArgb(255, blue, red, green);
                         myPen.Width = (float)lineWidth;
                         break;
                     case (byte)Amount9Options.Amount9Option5:
-                        myPen = new Pen(Color.FromArgb(secondaryColor.A, secondaryColor.R, secondaryColor.G, secondaryColor.B));
+                        myPen.Color = Color.FromArgb(secondaryColor.A, secondaryColor.R, secondaryColor.G, secondaryColor.B);
                         myPen.Width = (float)lineWidth;
                         break;
                     case (byte)Amount9Options.Amount9Option6:
@@ -452,7 +452,7 @@ namespace CalliColorEffect
                         red   = (int)((alpha * (double)primaryColor.R) + (fraction * (double)secondaryColor.R));
                         green = (int)((alpha * (double)primaryColor.G) + (fraction * (double)secondaryColor.G));
                         blue  = (int)((alpha * (double)primaryColor.B) + (fraction * (double)secondaryColor.B));
-                        myPen = new Pen(Color.FromArgb(255, red, green, blue));
+                        myPen.Color = Color.FromArgb(255, red, green, blue);
                         myPen.Width = (float)lineWidth;
                         break;
                     case (byte)Amount9Options.Amount9Option7:
@@ -460,7 +460,7 @@ namespace CalliColorEffect
                         // transparent. The sample point is the offset inner control point, which
                         // can fall outside the image, so the wrapped sampler is used.
                         ColorBgra qc = src.GetBilinearSampleWrapped((float)eq2.X, (float)eq2.Y);
-                        myPen = new Pen(Color.FromArgb(qc.A, qc.R, qc.G, qc.B));
+                        myPen.Color = Color.FromArgb(qc.A, qc.R, qc.G, qc.B);
                         myPen.Width = (float)lineWidth;
                         break;
 
@@ -498,6 +498,7 @@ namespace CalliColorEffect
             pen4.Dispose();
             Wpen5.Dispose();
             pen6.Dispose();
+            myPen.Dispose();
             g.Dispose();
         }
     }

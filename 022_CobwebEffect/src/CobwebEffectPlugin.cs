@@ -448,17 +448,18 @@ namespace CobwebEffect
         }
         void Render(Surface dest, Surface src, Rectangle rect)
         {
-            if (RandomNumber == null)
-            {
-                // The seed mixes the instance's tick value, the Reseed counter shifted into the
-                // upper bits, and the selection origin.
-                RandomNumber = new Random(this.instanceSeed ^ ((int)this.randomSeed << 16) ^ (rect.X << 8) ^ (rect.Y));
-            }
+            // The seed mixes the instance's tick value, the Reseed counter shifted into the
+            // upper bits, and the selection origin.
+            RandomNumber = new Random(this.instanceSeed ^ ((int)this.randomSeed << 16) ^ (rect.X << 8) ^ (rect.Y));
             int sides = rect.Bottom - rect.Top;
             int width = rect.Right - rect.Left;
             // Stroke count scales with area. 2 repetitions on a 200×100 selection give 2 × 200 ×
             // 100 / 100 = 400 strokes. 0 draws none over the background.
             int j = (int)(repCount * width * sides / 100);
+            if (width < 2 || sides < 2)
+            {
+                j = 0;
+            }
             double M_PI = 3.14159265358979323846;
             int jgra = 128;
             int nB = 0, nG = 0, nR = 0, nA = 255;
@@ -621,11 +622,11 @@ namespace CobwebEffect
                     break;
 
                 case VandH.Justright:
-                    if (Angle < M_PI / 2.0)
+                    if (Math.Abs(Math.Cos(Angle)) >= Math.Abs(Math.Sin(Angle)))
                     {
                         Angle = 0.0;
                     }
-                    if (Angle >= M_PI / 2.0)
+                    else
                     {
                         Angle = M_PI / 2.0;
                     }

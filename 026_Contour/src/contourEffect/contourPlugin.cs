@@ -242,6 +242,7 @@ void Render(Surface dst, Surface src, Rectangle rect)
     for (int x = rect.Left; x < rect.Right; ++x)
     {
         CurrentPixel = dst[x, y];
+        ColorBgra BlurPixel = CurrentPixel;
 
 	    // The names are swapped: r holds the blue byte and b the red byte. FromBgra at the end
 	    // takes blue first, so the swap cancels out. The gap and line colours are unpacked the
@@ -324,8 +325,8 @@ void Render(Surface dst, Surface src, Rectangle rect)
             double sinYvalue = Math.Sin(Yvalue * pi);
 
             
-            // r, g, b, a and dst[x, y] persist across passes of n. Styles that read them (cases 7
-            // and 9 here, 8 and 10 below) see what the previous pass left. This matters most for
+            // r, g, b, a and dst[x, y] persist across passes of n. Styles that read them (case 7
+            // here, 8 and 10 below) see what the previous pass left. This matters most for
             // pixels outside the thresholds, which match on every pass.
             if (d >= LinePos && d <= BandHigh) switch (Amount7)
                 {
@@ -338,7 +339,7 @@ void Render(Surface dst, Surface src, Rectangle rect)
                     case 6: r = (int)(GapR * w * sinXvalue * 1.5); g = (int)(GapG * w * sinXvalue * 1.5); b = (int)(GapB * w * sinXvalue * 1.5); a = GapA; break;
                     case 7: r = dst[x, y].B; g = dst[x, y].G; b = dst[x, y].R; a = dst[x, y].A; break;                                //blur  
                     case 8: r = src[x, y].B; g = src[x, y].G; b = src[x, y].R; a = src[x, y].A; r = 255 - r; g = 255 - g; b = 255 - b; break;    //inverted source
-                    case 9: r = 255 - r; g = 255 - g; b = 255 - b; break;    //inverted blur
+                    case 9: r = 255 - BlurPixel.B; g = 255 - BlurPixel.G; b = 255 - BlurPixel.R; break;    //inverted blur
                     case 10: r = (int)(GapR * bandLowSin0Pos + LineR * bandLowSin0Neg); g = (int)(GapG * bandLowSin0Pos + LineG * bandLowSin0Neg); b = (int)(GapB * bandLowSin0Pos + LineB * bandLowSin0Neg); a = GapA;break;
                     case 11: r = (int)(GapR * bandLowSin0Pos + src[x, y].B * bandLowSin0Neg); g = (int)(GapG * bandLowSin0Pos + src[x, y].G * bandLowSin0Neg); b = (int)(GapB * bandLowSin0Pos + src[x, y].R * bandLowSin0Neg); a = GapA; break;
                     case 12:

@@ -301,7 +301,7 @@ namespace DiagonalLinesEffect
                             }
                             else if (angle == 135)
                             {
-                                dist = dist - 0.7;
+                                dist = Math.Max(0, dist - 0.7);
                             }
 
 

@@ -321,8 +321,8 @@ namespace DistortingMirrorEffect
 						yPos = (int)(0.5f + y - amount2 * xSin + amount2 * yCos);
 
 						// Positions outside the selection are folded back by the selection size.
-						if (xPos < xMin || xPos > xMax) xPos = (((xPos - xMin) % (int)selectionWidth) + xMin);
-						if (yPos < yMin || yPos > yMax) yPos = (((yPos - yMin) % (int)selectionHeight) + yMin);
+						if (xPos < xMin || xPos > xMax) xPos = (((((xPos - xMin) % (int)selectionWidth) + (int)selectionWidth) % (int)selectionWidth) + xMin);
+						if (yPos < yMin || yPos > yMax) yPos = (((((yPos - yMin) % (int)selectionHeight) + (int)selectionHeight) % (int)selectionHeight) + yMin);
 
 						if (effectMode == 0)
 						{
@@ -369,8 +369,8 @@ namespace DistortingMirrorEffect
 								xPos = (int)(0.5f + xSample + amount1 * xSin - amount1 * yCos);
 								yPos = (int)(0.5f + ySample - amount2 * xSin + amount2 * yCos);
 
-								if (xPos < xMin || xPos > xMax) xPos = (((xPos - xMin) % (int)selectionWidth) + xMin);
-								if (yPos < yMin || yPos > yMax) yPos = (((yPos - yMin) % (int)selectionHeight) + yMin);
+								if (xPos < xMin || xPos > xMax) xPos = (((((xPos - xMin) % (int)selectionWidth) + (int)selectionWidth) % (int)selectionWidth) + xMin);
+								if (yPos < yMin || yPos > yMax) yPos = (((((yPos - yMin) % (int)selectionHeight) + (int)selectionHeight) % (int)selectionHeight) + yMin);
 
 								if (effectMode == 0)
 								{

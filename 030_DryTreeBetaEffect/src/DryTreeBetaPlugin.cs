@@ -300,13 +300,10 @@ namespace DryTreeBetaEffect
 
         private void Render(Surface dest, Surface src, Rectangle rect)
         {
-            // Created only when null on this thread, so its seed mixes the instance seed, reseed
-            // value and rect origin seen by the first render on that thread.
-            if (RandomNumber == null)
-            {
-                // Distinguish 2 different instances in same DateTime.Ticks, 8 different rects with first int.
-                RandomNumber = new Random(instanceSeed ^ (randomSeed << 16) ^ (rect.X << 8) ^ rect.Y);
-            }
+            // Created afresh for each render, so its seed mixes the instance seed, the current reseed
+            // value and the rect origin of this render.
+            // Distinguish 2 different instances in same DateTime.Ticks, 8 different rects with first int.
+            RandomNumber = new Random(instanceSeed ^ (randomSeed << 16) ^ (rect.X << 8) ^ rect.Y);
 
             Rectangle selection = this.EnvironmentParameters.GetSelection(src.Bounds).GetBoundsInt();
 
@@ -359,7 +356,7 @@ namespace DryTreeBetaEffect
                 currsize = currsize * slratio;
                 sumlengths = sumlengths + currsize;
             }
-            length = size / sumlengths;
+            length = sumlengths > 0 ? size / sumlengths : 0;
 
             // 1.5π points straight up because y grows downward. The subtraction tilts the trunk by
             // half of altbranchoffset times the start deviation; with the defaults (10, 0°) it

@@ -180,7 +180,7 @@ namespace EigenBlurEffect
 		    // Placing as much complexity here as possible because it never changes.
 		    for (i = 0; i < range; i++)
 		    {
-			    kernel[i] = (float)(Math.Exp(-0.5 
+			    kernel[i] = (i == size) ? 1.0f : (float)(Math.Exp(-0.5 
 							    * Math.Pow(i - size, 2.0) 
 							    * Math.Pow(sigma, -2.0)));
 

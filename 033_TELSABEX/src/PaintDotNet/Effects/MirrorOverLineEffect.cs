@@ -19,12 +19,12 @@ namespace PaintDotNet.Effects
             {
                 scaleFactor = w / 256.0f;
                 w = (int)(w/scaleFactor);
-                h = (int)(h/scaleFactor);
+                h = System.Math.Max(1, (int)(h/scaleFactor));
             }
             else
             {
                 scaleFactor = h / 256.0f;
-                w = (int)(w/scaleFactor);
+                w = System.Math.Max(1, (int)(w/scaleFactor));
                 h = (int)(h/scaleFactor);
             }
 

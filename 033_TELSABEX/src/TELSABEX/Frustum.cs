@@ -158,9 +158,9 @@ namespace TELSABEX
             if (2 == intersect.Count)
             {
                 if (!contain1 && contain2)
-                    return new LineSegment3D(intersect[0], pt2);
+                    return new LineSegment3D((intersect[0] - pt2).Length <= (intersect[1] - pt2).Length ? intersect[0] : intersect[1], pt2);
                 if (contain1 && !contain2)
-                    return new LineSegment3D(pt1, intersect[1]);
+                    return new LineSegment3D(pt1, (intersect[0] - pt1).Length <= (intersect[1] - pt1).Length ? intersect[0] : intersect[1]);
                 return new LineSegment3D(intersect[0], intersect[1]);
             }
 
@@ -170,7 +170,7 @@ namespace TELSABEX
             {
                 Vector3D closest = intersect[0];
                 float minDist = (intersect[0] - pt1).Length;
-                for (int i = 0; i < intersect.Count - 1; ++i)
+                for (int i = 0; i < intersect.Count; ++i)
                 {
                     float dist = (intersect[i] - pt1).Length;
                     if (dist < minDist)
@@ -185,7 +185,7 @@ namespace TELSABEX
             {
                 Vector3D closest = intersect[0];
                 float minDist = (intersect[0] - pt2).Length;
-                for (int i = 0; i < intersect.Count - 1; ++i)
+                for (int i = 0; i < intersect.Count; ++i)
                 {
                     float dist = (intersect[i] - pt2).Length;
                     if (dist < minDist)

@@ -426,8 +426,7 @@ namespace TELSABEX
             public bool AddQuad(Vector3D v1, Vector3D v2, Vector3D v3, Vector3D v4,
                 Vector3D n1, Vector3D n2, Vector3D n3, Vector3D n4, float4 clr)
             {
-                if (m_vcount + 6 > m_verts.Length && !Resize(m_verts.Length * 2) &&
-                    !Resize(m_vcount + 6))
+                if (!EnsureCapacity(m_vcount + 6))
                 {
                     return false;
                 }
@@ -479,8 +478,7 @@ namespace TELSABEX
                 Vector2D t1, Vector2D t2, Vector2D t3, Vector2D t4,
                 float4 clr1, float4 clr2, float4 clr3, float4 clr4)
             {
-                if (m_vcount + 6 > m_verts.Length && !Resize(m_verts.Length * 2) &&
-                    !Resize(m_vcount + 6))
+                if (!EnsureCapacity(m_vcount + 6))
                 {
                     return false;
                 }
@@ -506,7 +504,7 @@ namespace TELSABEX
                 m_verts[m_vcount].Position = v2;
                 m_verts[m_vcount].Normal = n2;
                 m_verts[m_vcount].TexCoords = t2;
-                m_verts[m_vcount].Color = clr3;
+                m_verts[m_vcount].Color = clr2;
                 m_vcount++;
 
                 m_verts[m_vcount].Position = v3;
@@ -529,8 +527,7 @@ namespace TELSABEX
             /// </summary>
             public bool AddQuad(Vertex v1, Vertex v2, Vertex v3, Vertex v4)
             {
-                if (m_vcount + 6 > m_verts.Length && !Resize(m_verts.Length * 2) &&
-                    !Resize(m_vcount + 6))
+                if (!EnsureCapacity(m_vcount + 6))
                 {
                     return false;
                 }
@@ -563,8 +560,7 @@ namespace TELSABEX
             public bool AddTriangle(Vector3D p1, Vector3D p2, Vector3D p3, Vector3D n1, Vector3D n2, Vector3D n3,
                 Vector2D t1, Vector2D t2, Vector2D t3, float4 clr1, float4 clr2, float4 clr3)
             {
-                if (m_vcount + 3 > m_verts.Length && !Resize(m_verts.Length * 2) &&
-                    !Resize(m_vcount + 3))
+                if (!EnsureCapacity(m_vcount + 3))
                 {
                     return false;
                 }
@@ -595,8 +591,7 @@ namespace TELSABEX
             /// </summary>
             public bool AddTriangle(Vertex v1, Vertex v2, Vertex v3)
             {
-                if (m_vcount + 3 > m_verts.Length && !Resize(m_verts.Length * 2) &&
-                    !Resize(m_vcount + 3))
+                if (!EnsureCapacity(m_vcount + 3))
                 {
                     return false;
                 }
@@ -997,7 +992,7 @@ namespace TELSABEX
                 int size = m_vcount * Vertex.StructSize;
 
                 // calculate size of the block
-                int blocksize = 12 + Name.Length + 1 + 4 + size;
+                int blocksize = 12 + Encoding.UTF8.GetBytes(Name).Length + 1 + 4 + size;
 
                 // add on the size of all of the attributes
                 // each key/value pair consists of a 32-bit length, and then the utf8 string of that length
@@ -1339,6 +1334,7 @@ namespace TELSABEX
             m_groups.Clear();
             m_axes.Clear();
             m_lights.Clear();
+            m_boxes.Clear();
         }
 
         /// <summary>
@@ -1605,7 +1601,7 @@ namespace TELSABEX
         /// </summary>
         private bool Load3dsObject(BinaryReader br, int Size)
         {
-            long objectend = br.BaseStream.Position + Size;
+            long objectend = br.BaseStream.Position - 6 + Size;
 
             StringBuilder sb = new StringBuilder();
             for (byte b = br.ReadByte(); b != 0; b = br.ReadByte())
@@ -1899,7 +1895,7 @@ namespace TELSABEX
         /// </summary>
         public bool RenameGroup(string currentName, string newName)
         {
-            if (GroupExists(newName))
+            if (GroupExists(newName) || !GroupExists(currentName))
             {
                 return false;
             }

@@ -416,27 +416,27 @@ namespace TELSABEX.Modeling
                     // Vert 5
                     fRadius = radiusOut * (float)Math.Cos(angleEnd) * -1.0f + radiusOut + (innerRadius - 1);
                     normal3.X = fRadius * (float)Math.Cos(a1);
-                    normal3.Y = (radiusIn + 1) * (float)Math.Sin(angleEnd);
+                    normal3.Y = (radiusIn + 1) * (float)Math.Sin(angleEnd) + (float)yLevel1;
                     normal3.Z = fRadius * (float)Math.Sin(a1);
                     normal3 -= v3;
 
                     // Vert 4
                     fRadius = radiusOut * (float)Math.Cos(angleStart) * -1.0f + radiusOut + (innerRadius - 1);
                     normal1.X = fRadius * (float)Math.Cos(a0);
-                    normal1.Y = (radiusIn + 1) * (float)Math.Sin(angleStart);
+                    normal1.Y = (radiusIn + 1) * (float)Math.Sin(angleStart) + (float)yLevel0;
                     normal1.Z = fRadius * (float)Math.Sin(a0);
                     normal1 -= v0;
 
                     // Vert 6
                     fRadius = radiusOut * (float)Math.Cos(angleEnd) * -1.0f + radiusOut + (innerRadius - 1);
                     normal2.X = fRadius * (float)Math.Cos(a0) - v1.X;
-                    normal2.Y = (radiusIn + 1) * (float)Math.Sin(angleEnd) - v1.Y;
+                    normal2.Y = (radiusIn + 1) * (float)Math.Sin(angleEnd) + (float)yLevel0 - v1.Y;
                     normal2.Z = fRadius * (float)Math.Sin(a0) - v1.Z;
 
                     // Vert 7
                     fRadius = radiusOut * (float)Math.Cos(angleStart) * -1.0f + radiusOut + (innerRadius - 1);
                     normal0.X = fRadius * (float)Math.Cos(a1) - v2.X;
-                    normal0.Y = (radiusIn + 1) * (float)Math.Sin(angleStart) - v2.Y;
+                    normal0.Y = (radiusIn + 1) * (float)Math.Sin(angleStart) + (float)yLevel1 - v2.Y;
                     normal0.Z = fRadius * (float)Math.Sin(a1) - v2.Z;
                     // Normal is flipped because this is the outter shell.
 
@@ -542,7 +542,7 @@ namespace TELSABEX.Modeling
                 Vector3D nTip = ((n0 + n1) / 2 + Vector3D.UnitPositiveY) / 2;
                 nTip.Normalize();
 
-                destGroup.AddTriangle(v0, v1, tip, n0, n1, nTip, new Vector2D(tu, tv), new Vector2D(0.5f, 0.5f), new Vector2D(tu1, tv1), color, color, color);
+                destGroup.AddTriangle(v0, v1, tip, n0, n1, nTip, new Vector2D(tu, tv), new Vector2D(tu1, tv1), new Vector2D(0.5f, 0.5f), color, color, color);
 
                 angle = newAngle;
             }
@@ -1044,6 +1044,7 @@ namespace TELSABEX.Modeling
                     float yValue2 = 0.0f;
                     float yValue3 = 0.0f;
 
+                    se.SetUserVariable('x', x);
                     se.SetUserVariable('y', y);
                     yValue0 = (float)se.Evaluate();
                     // All four corners are evaluated in turn, moving x and y around the cell. A
@@ -1059,9 +1060,8 @@ namespace TELSABEX.Modeling
                             yValue2 = (float)se.Evaluate();
                             if (!float.IsNaN(yValue2))
                             {
-                                // x is restored before the fourth corner. Because of this, x is
-                                // already current for the next cell's first evaluation, while y is
-                                // reset at the top of each pass.
+                                // x is restored before the fourth corner; both x and y are set
+                                // again at the top of each pass.
                                 se.SetUserVariable('x', x);
                                 yValue3 = (float)se.Evaluate();
                                 if (!float.IsNaN(yValue3))

@@ -122,7 +122,8 @@ namespace TELSABEX
             // within a certain range of the other NormalizedPlane's, according to its Plane
             // normal vector's dot product.
 
-            if (Math.Abs(m_d - other.m_d) > distanceToOriginDifferenceTolerance)
+            float otherD = (this.NormalVector.DotProduct(other.NormalVector) < 0) ? -other.m_d : other.m_d;
+            if (Math.Abs(m_d - otherD) > distanceToOriginDifferenceTolerance)
             {
                 return false;
             }

@@ -234,15 +234,17 @@ class PolygonalRegion2D
 			// time to potentially start filling in points
 
 			if (scanX >= (int)System.Math.Floor(nextIntersectionX)) {
+				points[scanX] = invert ? 1.0 : 0.0;
+				while (scanX >= (int)System.Math.Floor(nextIntersectionX)) {
 				invert = !invert;
 
 				if (invert) {
 					// The column that holds an edge gets fractional coverage. Entering at x = 3.25
 					// gives column 3 a value of 1 - 0.25 = 0.75, and leaving at 3.25 gives it
 					// 0.25.
-					points[scanX] = 1.0 - ((double)nextIntersectionX - (double)scanX);
+					points[scanX] += 1.0 - ((double)nextIntersectionX - (double)scanX);
 				} else {
-					points[scanX] = (double)nextIntersectionX - (double)scanX;
+					points[scanX] += (double)nextIntersectionX - (double)scanX - 1.0;
 				}
 
 				++currentIntersectIndex;
@@ -257,6 +259,7 @@ class PolygonalRegion2D
 					return;
 				} else {
 					nextIntersectionX = m_lastIntersections[currentIntersectIndex].X;
+				}
 				}
 			} else {
 				points[scanX] = invert ? 1.0 : 0.0;
@@ -308,6 +311,9 @@ class PolygonalRegion2D
 		float weight = 1.0f;
 		Vector2D point = new Vector2D(pointX, pointY);
 
+		if (!m_prepared)
+			PrepareRegion();
+
 		int segCount = m_segments.Count;
 
 		for (int i = 0; i < segCount; ++i)
@@ -317,7 +323,7 @@ class PolygonalRegion2D
 			{
 				// Each edge within Radius scales the weight by distance/Radius, so the factors
 				// multiply. A point 2 from one edge and 5 from another, with Radius 10, gets 0.2 *
-				// 0.5 = 0.1. This reads m_segments without preparing the region first.
+				// 0.5 = 0.1. The region is prepared first so that m_segments is current.
 				weight *= (distFromPoint / Radius);
 			}
 		}

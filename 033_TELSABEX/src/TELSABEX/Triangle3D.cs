@@ -116,15 +116,15 @@ namespace TELSABEX
 
 
         /// <summary>
-        /// The direction is the full segment, so t = 1 falls on segmentPt2. A negative t still
-        /// passes the check.
+        /// The direction is the full segment, so t = 1 falls on segmentPt2. A negative t is
+        /// rejected.
         /// </summary>
         public static bool SegmentIntersects(Vector3D segmentPt1, Vector3D segmentPt2, Vector3D vertex1, Vector3D vertex2, Vector3D vertex3, ref float t, ref float u, ref float v)
         {
             Vector3D ray = segmentPt2 - segmentPt1;
             if (!RayIntersectsNoCull(segmentPt1, ray, vertex1, vertex2, vertex3, ref t, ref u, ref v))
                 return false;
-            return t < 1.0f;
+            return t >= 0.0f && t < 1.0f;
         }
 
 

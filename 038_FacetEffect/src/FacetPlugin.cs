@@ -445,7 +445,7 @@ namespace FacetEffect
         /// </summary>
         ColorBgra apexshades(ColorBgra edgeshades, double apexH)
         {
-            byte apadd = (byte)(127 * (apexH / 100));
+            int apadd = (int)(127 * (apexH / 100));
 
             int bApe = edgeshades.B + apadd;
             if (bApe > 255) bApe = 255;
@@ -493,9 +493,7 @@ namespace FacetEffect
 
         void Render(Surface dest, Surface src, Rectangle rect)
         {
-            // The generator is built once per thread and kept. Later renders on the same thread
-            // continue its sequence instead of reseeding from the current settings.
-            if (RandomNumber == null)
+            // The generator is rebuilt on every render, so the same settings give the same layout.
             {
                 // The seed mixes the instance ticks, the reseed count shifted into bits 16..23,
                 // and the selection origin.

@@ -108,12 +108,12 @@ namespace BoutonsEffect
 					if ( insFonts.Families[i].Name.ToLower() == "wingdings")
 						cmptPosPolice=cmptPolice;
 					// The kept families are packed at the front of the array in their original
-					// order. Entries past the last kept one remain as the collection returned
-					// them.
+					// order. The array is then cut after the last kept one.
 					FontFamilyList[cmptPolice]=insFonts.Families[i];
 					cmptPolice++;
 				} 
 			}
+			Array.Resize(ref FontFamilyList, cmptPolice);
 		
 			
 			ColorBgra PrimaryColor = EnvironmentParameters.PrimaryColor;

@@ -15,7 +15,7 @@ namespace ObliqueEffect
         {
             get
             {
-                if (CICC == "French")
+                if (CICC.StartsWith("French", System.StringComparison.Ordinal))
                 { return "Pencher"; }
                 else 
                 { return "Oblique"; }
@@ -80,7 +80,7 @@ namespace ObliqueEffect
         {
             ControlInfo configUI = CreateDefaultConfigUI(props);
 
-            if (CICC == "French")
+            if (CICC.StartsWith("French", System.StringComparison.Ordinal))
             { 
                 configUI.SetPropertyControlValue(PropertyNames.Offset, ControlInfoPropertyNames.DisplayName, "Direction (décallage X,Y)");
                 configUI.SetPropertyControlValue(PropertyNames.Step, ControlInfoPropertyNames.DisplayName, "Multiplicateur de pas");

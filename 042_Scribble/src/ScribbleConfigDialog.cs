@@ -128,9 +128,8 @@ namespace Scribble
         /// </summary>
         private static int ToSliderValue(decimal upDownValue)
         {
-            double upDownDouble = (double)upDownValue;
             // The cast truncates toward zero rather than rounding. For example, -0.95 gives -95.
-            return (int)(upDownDouble * ToIntScale);
+            return (int)(upDownValue * (decimal)ToIntScale);
         }
 
         void okBtn_Click(object sender, EventArgs e)
@@ -531,6 +530,10 @@ namespace Scribble
                     }
                 }
                 catch (IOException ex)
+                {
+                    MessageBox.Show(this, ex.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+                catch (UnauthorizedAccessException ex)
                 {
                     MessageBox.Show(this, ex.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }

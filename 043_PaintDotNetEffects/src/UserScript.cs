@@ -15,8 +15,8 @@ namespace PaintDotNet.Effects
         {
             for (int i = startIndex; i < startIndex + length; i++)
             {
-                // Each region redraws the same dot, since the selection and not rect decides where
-                // it goes.
+                // Each region draws the part of the dot inside it, since the selection and not rect
+                // decides where it goes.
                 Render(dstArgs.Surface,srcArgs.Surface, rois[i]);
             }
         }
@@ -28,6 +28,7 @@ namespace PaintDotNet.Effects
         private void Render(Surface dst, Surface src, Rectangle rect)
         {
             Rectangle rc = EnvironmentParameters.GetSelection(src.Bounds).GetBoundsInt();
+            dst.CopySurface(src, rect);
 
             int x0 = (rc.Right + rc.Left) / 2;
             // Right is exclusive, so x0 equals x1 only for an even width: Left 0, width 4 gives 2
@@ -38,19 +39,19 @@ namespace PaintDotNet.Effects
             ColorBgra ex = EnvironmentParameters.PrimaryColor;
             bool collinear2x = (x0 == x1);
             bool collineary2x = (y0 == y1);
-            dst[x0, y0] = ex;
+            if (rect.Contains(x0, y0)) dst[x0, y0] = ex;
             if (collinear2x)
             {
-                dst[x0 - 1, y0] = ex;
+                if (rect.Contains(x0 - 1, y0)) dst[x0 - 1, y0] = ex;
                 if (collineary2x)
                 {
                     // Both sides even: this fills the fourth pixel of the 2x2 block.
-                    dst[x0 - 1, y0 - 1] = ex;
+                    if (rect.Contains(x0 - 1, y0 - 1)) dst[x0 - 1, y0 - 1] = ex;
                 }
             }
             if (collineary2x)
             {
-                dst[x0, y0 - 1] = ex;
+                if (rect.Contains(x0, y0 - 1)) dst[x0, y0 - 1] = ex;
             }
         }
     }

@@ -253,10 +253,10 @@ namespace CameraTrouserFlareV3Effect {
         public LensCircle[] SetUpForFlare1(double width, double height, double angleOfFlare, double size, double intensity)
         {
             LensCircle[] lensCircles = new LensCircle[12];
-            // The centre is Amount1 times the selection width and height, measured from the
-            // surface origin. Amount1 ranges from -1 to 1, so negative values put the sun left of
-            // or above that origin.
-            Vector centerOfFlare = new Vector(Amount1.First * width, Amount1.Second * height);
+            // The centre is placed within the selection by Amount1. Amount1 ranges from -1 to 1,
+            // so -1 is the left or top edge, 0 the middle and 1 the right or bottom edge.
+            Rectangle selection = EnvironmentParameters.GetSelection(EnvironmentParameters.SourceSurface.Bounds).GetBoundsInt();
+            Vector centerOfFlare = new Vector(selection.Left + (1 + Amount1.First) * width / 2, selection.Top + (1 + Amount1.Second) * height / 2);
 
             lensCircles[0] = new LensCircle();
             lensCircles[0].setPositionAndSize(centerOfFlare, size, angleOfFlare, 0.5 * intensity, 0f, 0f);
@@ -333,7 +333,8 @@ namespace CameraTrouserFlareV3Effect {
         public LensCircle[] SetUpForFlareBlue(double width, double height, double angleOfFlare, double size, double intensity)
         {
             LensCircle[] lensCircles = new LensCircle[12];
-            Vector centerOfFlare = new Vector(Amount1.First * width, Amount1.Second * height);
+            Rectangle selection = EnvironmentParameters.GetSelection(EnvironmentParameters.SourceSurface.Bounds).GetBoundsInt();
+            Vector centerOfFlare = new Vector(selection.Left + (1 + Amount1.First) * width / 2, selection.Top + (1 + Amount1.Second) * height / 2);
 
             lensCircles[0] = new LensCircle();
             lensCircles[0].setPositionAndSize(centerOfFlare, size, angleOfFlare, 0.3 * intensity, 0f, 0f);

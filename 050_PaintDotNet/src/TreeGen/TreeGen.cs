@@ -318,17 +318,21 @@ namespace TreeGen
 
 		// The tree is grown from the bottom centre of the selection; the loop runs depth minus one
 		// times, so a depth of 1 gives only the trunk node.
+		lock(this)
+		{
 		if(!Init)
 		{
-			Init = true;
 			int w = (Sx9 + selection.Left) / 2;
 			int h = (Sy9 + selection.Top) / 2;
-			root = new fPointTree((float)w, (float)Sy9, (float)tk4A, (float)tk3A, 1, null, null);
+			fPointTree newRoot = new fPointTree((float)w, (float)Sy9, (float)tk4A, (float)tk3A, 1, null, null);
 
 			for(int iteration =  1; iteration < kMaxIteration; iteration++)
 			{
-				AddOneLevel(root);
+				AddOneLevel(newRoot);
 			}
+			root = newRoot;
+			Init = true;
+		}
 		}
 		
 		dstArgs.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
@@ -375,7 +379,8 @@ namespace TreeGen
 
 					RenderArgs ra = new RenderArgs(dst);
 					ra.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
-					ra.Graphics.Clip = new Region(rect);
+					Region clip = new Region(rect);
+					ra.Graphics.Clip = clip;
 					Point p1new = new Point((int)(margin + x1 - ddaltY), (int)(margin + y1 + ddaltX));
 					Point p3new = new Point((int)(margin + x2 - dxaltY), (int)(margin + y2 + dxaltX));
 					Point p4new = new Point((int)(margin + x2 + dxaltY), (int)(margin + y2 - dxaltX));
@@ -428,6 +433,8 @@ namespace TreeGen
 			ra.Graphics.DrawLine(myPen1, p1new, p3new);
 			ra.Graphics.DrawLine(myPen2, p4new, p2new);
 			}
+			clip.Dispose();
+			ra.Dispose();
 		}
 	}
 }

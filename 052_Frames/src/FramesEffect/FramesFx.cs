@@ -264,7 +264,7 @@ namespace FramesEffect
             Rectangle selection = EnvironmentParameters.GetSelection(src.Bounds).GetBoundsInt();
             EnvironmentParameters.GetSelection(src.Bounds);
             // W and H are the selection's width and height. The diagonal tests below compare them
-            // with absolute x and y.
+            // with x and y taken relative to the selection's top-left corner.
             int W = selection.Right - selection.Left; // Get size for the effect's zone
             int H = selection.Bottom - selection.Top;
             // Band edges step inward from each side: margin first, then the external, internal and
@@ -389,45 +389,45 @@ namespace FramesEffect
                                 CurrentPixel = src[x, y];
                                 if (x >= LC && x < LC1 && y >= TC && y < BC)
                                 {
-                                    // x <= y compares absolute canvas coordinates. The split runs
-                                    // along the line x == y of the image, not the selection's own
+                                    // x and y are taken relative to the selection's top-left
+                                    // corner, so the split runs along the selection's own
                                     // corner diagonal.
-                                    if (x <= y) { CurrentPixel = Secondaire; } else { CurrentPixel = Primaire; }
+                                    if (x - LEFT <= y - TOP) { CurrentPixel = Secondaire; } else { CurrentPixel = Primaire; }
                                 }
                                 if (x >= RC1 && x < RC && y >= TC && y < BC)
                                 {
                                     // This mirrors the left split using distances from W and H, so
                                     // the right band flips along the opposite diagonal.
-                                    if (W - x <= H - y) { CurrentPixel = Primaire; } else { CurrentPixel = Secondaire; }
+                                    if (W - (x - LEFT) <= H - (y - TOP)) { CurrentPixel = Primaire; } else { CurrentPixel = Secondaire; }
                                 }
                                 // Top and bottom strips start at LC1, not LC, so the corner
                                 // squares keep the split colouring from the side strips.
                                 if (x >= LC1 && x < RC1 && y >= TC && y < TC1)
                                 {
-                                    if (W - x < y) { CurrentPixel = Secondaire; } else { CurrentPixel = Primaire; }
+                                    if (W - (x - LEFT) < y - TOP) { CurrentPixel = Secondaire; } else { CurrentPixel = Primaire; }
                                 }
                                 if (x >= LC1 && x < RC1 && y >= BC1 && y < BC)
                                 {
-                                    if (x < H - y) { CurrentPixel = Primaire; } else { CurrentPixel = Secondaire; }
+                                    if (x - LEFT < H - (y - TOP)) { CurrentPixel = Primaire; } else { CurrentPixel = Secondaire; }
                                 }
 
                                 // Same diagonals as the outer band, with the colours swapped. The
                                 // two bands therefore show opposite shading at each corner.
                                 if (x >= LC1 && x < LC2 && y >= TC1 && y < BC1)
                                 {
-                                    if (x <= y) { CurrentPixel = Primaire; } else { CurrentPixel = Secondaire; }
+                                    if (x - LEFT <= y - TOP) { CurrentPixel = Primaire; } else { CurrentPixel = Secondaire; }
                                 }
                                 if (x >= RC2 && x < RC1 && y >= TC1 && y < BC1)
                                 {
-                                    if (W - x <= H - y) { CurrentPixel = Secondaire; } else { CurrentPixel = Primaire; }
+                                    if (W - (x - LEFT) <= H - (y - TOP)) { CurrentPixel = Secondaire; } else { CurrentPixel = Primaire; }
                                 }
                                 if (x >= LC2 && x < RC2 && y >= TC1 && y < TC2)
                                 {
-                                    if (W - x < y) { CurrentPixel = Primaire; } else { CurrentPixel = Secondaire; }
+                                    if (W - (x - LEFT) < y - TOP) { CurrentPixel = Primaire; } else { CurrentPixel = Secondaire; }
                                 }
                                 if (x >= LC2 && x < RC2 && y >= BC2 && y < BC1)
                                 {
-                                    if (x < H - y) { CurrentPixel = Secondaire; } else { CurrentPixel = Primaire; }
+                                    if (x - LEFT < H - (y - TOP)) { CurrentPixel = Secondaire; } else { CurrentPixel = Primaire; }
                                 }
                                 if (iLines)
                                 {
@@ -454,17 +454,17 @@ namespace FramesEffect
                                     CurrentPixel = src[x, y];
                                     if (x >= LC && x < LC1 && y >= TC && y < BC)
                                     {
-                                        // Both conditions must hold: above the x == y line and
-                                        // before the line x == BOTTOM - y. This limits the
+                                        // Both conditions must hold: above the x - LEFT == y - TOP line and
+                                        // before the line x - LEFT == BOTTOM - y. This limits the
                                         // secondary colour to a wedge at each end of the side
                                         // strip.
-                                        if (x <= y && x < BOTTOM - y) { CurrentPixel = Secondaire; } else { CurrentPixel = Primaire; }
+                                        if (x - LEFT <= y - TOP && x - LEFT < BOTTOM - y) { CurrentPixel = Secondaire; } else { CurrentPixel = Primaire; }
                                     }
                                     if (x >= RC1 && x < RC && y >= TC && y < BC)
                                     {
                                         // The right-side counterpart. The -1 makes the lower
                                         // diagonal meet the exclusive right edge.
-                                        if (W - x <= H - y && W - x - 1 <= y) { CurrentPixel = Secondaire; } else { CurrentPixel = Primaire; }
+                                        if (W - (x - LEFT) <= H - (y - TOP) && W - (x - LEFT) - 1 <= y - TOP) { CurrentPixel = Secondaire; } else { CurrentPixel = Primaire; }
                                     }
                                     if (x >= LC1 && x < RC1 && y >= TC && y < TC1)
                                     {
@@ -476,11 +476,11 @@ namespace FramesEffect
                                     }
                                     if (x >= LC1 && x < LC2 && y >= TC1 && y < BC1)
                                     {
-                                        if (x <= y && x < BOTTOM - y) { CurrentPixel = Primaire; } else { CurrentPixel = Secondaire; }
+                                        if (x - LEFT <= y - TOP && x - LEFT < BOTTOM - y) { CurrentPixel = Primaire; } else { CurrentPixel = Secondaire; }
                                     }
                                     if (x >= RC2 && x < RC1 && y >= TC1 && y < BC1)
                                     {
-                                        if (W - x <= H - y && W - x - 1 <= y) { CurrentPixel = Primaire; } else { CurrentPixel = Secondaire; }
+                                        if (W - (x - LEFT) <= H - (y - TOP) && W - (x - LEFT) - 1 <= y - TOP) { CurrentPixel = Primaire; } else { CurrentPixel = Secondaire; }
                                     }
                                     if (x >= LC2 && x < RC2 && y >= TC1 && y < TC2)
                                     {
@@ -519,11 +519,11 @@ namespace FramesEffect
                                             // This uses OR where FR2 uses AND, so the secondary
                                             // colour covers everything except one wedge. The top
                                             // and bottom strips take different solid colours.
-                                            if (x > y || x < BOTTOM - y) { CurrentPixel = Secondaire; } else { CurrentPixel = Primaire; }
+                                            if (x - LEFT > y - TOP || x - LEFT < BOTTOM - y) { CurrentPixel = Secondaire; } else { CurrentPixel = Primaire; }
                                         }
                                         if (x >= RC1 && x < RC && y >= TC && y < BC)
                                         {
-                                            if (W - x > H - y || W - x - 1 <= y) { CurrentPixel = Primaire; } else { CurrentPixel = Secondaire; }
+                                            if (W - (x - LEFT) > H - (y - TOP) || W - (x - LEFT) - 1 <= y - TOP) { CurrentPixel = Primaire; } else { CurrentPixel = Secondaire; }
                                         }
                                         if (x >= LC1 && x < RC1 && y >= TC && y < TC1)
                                         {
@@ -555,11 +555,11 @@ namespace FramesEffect
                                         // swapped, from LC2 to LC3 and TC2 to BC2.
                                         if (x >= LC2 && x < LC3 && y >= TC2 && y < BC2)
                                         {
-                                            if (x > y || x < BOTTOM - y) { CurrentPixel = Primaire; } else { CurrentPixel = Secondaire; }
+                                            if (x - LEFT > y - TOP || x - LEFT < BOTTOM - y) { CurrentPixel = Primaire; } else { CurrentPixel = Secondaire; }
                                         }
                                         if (x >= RC3 && x < RC2 && y >= TC2 && y < BC2)
                                         {
-                                            if (W - x > H - y || W - x - 1 <= y) { CurrentPixel = Secondaire; } else { CurrentPixel = Primaire; }
+                                            if (W - (x - LEFT) > H - (y - TOP) || W - (x - LEFT) - 1 <= y - TOP) { CurrentPixel = Secondaire; } else { CurrentPixel = Primaire; }
                                         }
                                         if (x >= LC3 && x < RC3 && y >= TC2 && y < TC3)
                                         {
@@ -599,11 +599,11 @@ namespace FramesEffect
                                         CurrentPixel = src[x, y];
                                         if (x >= LC && x < LC1 && y >= TC && y < BC)
                                         {
-                                            if (x <= y && x < BOTTOM - y) { CurrentPixel = Secondaire; } else { CurrentPixel = Primaire; }
+                                            if (x - LEFT <= y - TOP && x - LEFT < BOTTOM - y) { CurrentPixel = Secondaire; } else { CurrentPixel = Primaire; }
                                         }
                                         if (x >= RC1 && x < RC && y >= TC && y < BC)
                                         {
-                                            if (W - x <= H - y && W - x - 1 <= y) { CurrentPixel = Secondaire; } else { CurrentPixel = Primaire; }
+                                            if (W - (x - LEFT) <= H - (y - TOP) && W - (x - LEFT) - 1 <= y - TOP) { CurrentPixel = Secondaire; } else { CurrentPixel = Primaire; }
                                         }
                                         if (x >= LC1 && x < RC1 && y >= TC && y < TC1)
                                         {
@@ -631,11 +631,11 @@ namespace FramesEffect
                                         }
                                         if (x >= LC2 && x < LC3 && y >= TC2 && y < BC2)
                                         {
-                                            if (x <= y && x < BOTTOM - y) { CurrentPixel = Primaire; } else { CurrentPixel = Secondaire; }
+                                            if (x - LEFT <= y - TOP && x - LEFT < BOTTOM - y) { CurrentPixel = Primaire; } else { CurrentPixel = Secondaire; }
                                         }
                                         if (x >= RC3 && x < RC2 && y >= TC2 && y < BC2)
                                         {
-                                            if (W - x <= H - y && W - x - 1 <= y) { CurrentPixel = Primaire; } else { CurrentPixel = Secondaire; }
+                                            if (W - (x - LEFT) <= H - (y - TOP) && W - (x - LEFT) - 1 <= y - TOP) { CurrentPixel = Primaire; } else { CurrentPixel = Secondaire; }
                                         }
                                         if (x >= LC3 && x < RC3 && y >= TC2 && y < TC3)
                                         {

@@ -103,9 +103,11 @@ namespace HaarTransformEffect
 			ColorBgra A = new ColorBgra(), B = new ColorBgra(), C = new ColorBgra(), D = new ColorBgra(),
 				avg = new ColorBgra(), bcpx = new ColorBgra(), bcpy = new ColorBgra(), bcpd = new ColorBgra();
 			// Only rows in the top half are output rows, because each one reads source rows 2y and
-			// 2y+1. Rows of rect past that point are left untouched.
-			for (int y = rect.Top; y < rect.Bottom && y < (bBox.Top + bBox.Bottom) / 2; ++y)
+			// 2y+1. A row is processed when it or its lower-half partner lies in rect.
+			for (int y = bBox.Top; y < (bBox.Top + bBox.Bottom) / 2; ++y)
 			{
+				if (!(y >= rect.Top && y < rect.Bottom) && !(y + height / 2 >= rect.Top && y + height / 2 < rect.Bottom))
+					continue;
 				// Every x in the left half is processed whatever the horizontal extent of rect,
 				// since each output pixel comes from a 2x2 source block.
 				for (int x = bBox.Left; x < (bBox.Left + bBox.Right) / 2; ++x)

@@ -279,8 +279,8 @@ namespace HelixEffect
 			Amount14Control.SetValueDisplayName(Amount14Options.Amount14Option5, "draw: Start to curve lines only");
 			Amount14Control.SetValueDisplayName(Amount14Options.Amount14Option6, "draw: End to curve lines only");
 			Amount14Control.SetValueDisplayName(Amount14Options.Amount14Option7, "draw: Start & end lines to curve only");
-			Amount14Control.SetValueDisplayName(Amount14Options.Amount14Option8, "draw: End to curve Beziers only");
-            Amount14Control.SetValueDisplayName(Amount14Options.Amount14Option9, "draw: Start to curve Bezier only");
+			Amount14Control.SetValueDisplayName(Amount14Options.Amount14Option8, "draw: Start to curve Bezier only");
+            Amount14Control.SetValueDisplayName(Amount14Options.Amount14Option9, "draw: End to curve Beziers only");
             Amount14Control.SetValueDisplayName(Amount14Options.Amount14Option10, "draw: Start & end to curve Bezier only");
 			Amount14Control.SetValueDisplayName(Amount14Options.Amount14Option11, "draw: Middle to curve Bezier only");
 			Amount14Control.SetValueDisplayName(Amount14Options.Amount14Option12, "draw: twisty spokes to centre only");

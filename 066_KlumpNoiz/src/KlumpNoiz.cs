@@ -527,10 +527,11 @@ namespace KlumpNoiz
                 }
 
                 bmp.UnlockBits(bmp1);
-                // The new pass is cloned while bmp2 is still locked, then bmp2 is unlocked and
-                // disposed, so bmp always holds its own copy for the next pass.
-                bmp = (Bitmap)bmp2.Clone();
+                // bmp2 is unlocked, then the new pass is cloned and bmp2 is disposed, so bmp
+                // always holds its own copy for the next pass.
                 bmp2.UnlockBits(bmp3);
+                bmp.Dispose();
+                bmp = (Bitmap)bmp2.Clone();
                 bmp2.Dispose();
             }
             BitmapData colors = bmp.LockBits(mybounds, ImageLockMode.ReadOnly, bmp.PixelFormat);

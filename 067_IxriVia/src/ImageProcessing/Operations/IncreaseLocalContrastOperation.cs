@@ -915,6 +915,14 @@ namespace IxriVia.ImageProcessing.Operations
 				else
 				{
 					base.Apply();
+
+					if (LogDomain && Operation != OperationType.EdgeDetect)
+					{
+						BitmapPixelOperation.Apply(
+						DstBitmap,
+						DstBitmap,
+						(float a) => (float)(Math.Exp(a * 6.0 - 6.0) - 1e-8));
+					}
 				}
 			}
 

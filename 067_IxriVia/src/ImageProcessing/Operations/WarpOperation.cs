@@ -42,9 +42,10 @@ namespace IxriVia.ImageProcessing.Operations
                 }
 
                 // Adding 0.9 before truncation rounds a span up unless its fraction is tiny: 99.2
-                // gives 100, while 99.05 gives 99.
-                _resultSize.X = (int)(_maxBounds.X - _minBounds.X + 0.9);
-                _resultSize.Y = (int)(_maxBounds.Y - _minBounds.Y + 0.9);
+                // gives 100, while 99.05 gives 99. The size is that span plus one pixel, as the
+                // corners are pixel centres.
+                _resultSize.X = (int)(_maxBounds.X - _minBounds.X + 0.9) + 1;
+                _resultSize.Y = (int)(_maxBounds.Y - _minBounds.Y + 0.9) + 1;
 
                 // The translation terms are shifted by the minimum bounds so the smallest
                 // transformed corner lands at (0,0).

@@ -275,7 +275,7 @@ namespace IxriVia.ImageProcessing
         public Bitmap GetBitmap(Rectangle srcRect)
         {
             Bitmap result = new Bitmap(srcRect.Width, srcRect.Height, PixelFormat.Format24bppRgb);
-            PaintToBitmap(result, new Point(-srcRect.Left, -srcRect.Top), 1);
+            PaintToBitmap(result, new Point(srcRect.Left, srcRect.Top), 1);
 
             return result;
         }
@@ -445,8 +445,10 @@ namespace IxriVia.ImageProcessing
                 }
                 if (!done)
                 {
-                    Bitmap image = new Bitmap(fileName);
-                    this.Assign(image);
+                    using (Bitmap image = new Bitmap(fileName))
+                    {
+                        this.Assign(image);
+                    }
                 }
                 this.Name = Path.GetFileName(fileName);
             }

@@ -91,6 +91,7 @@ namespace IxriVia.Mathematics.LinearAlgebra
           source = source.Remove(i, 1);
         }
       }
+      source = source.TrimStart('\r');
       // count the number of columns
       int nCols = 0;
       {

@@ -100,6 +100,7 @@ namespace System.Threading.Tasks
             // if there are no actions, return
             if (actions.Length == 0) return;
             Thread[] threads = new Thread[actions.Length];
+            Exception[] errors = new Exception[actions.Length];
             // Index 0 is skipped because that action runs on the calling thread below.
             int threadIdx = 1;
             for (; threadIdx < threads.Length; threadIdx++)
@@ -107,7 +108,14 @@ namespace System.Threading.Tasks
                 int threadNum = threadIdx;
                 threads[threadIdx] = new Thread(delegate()
                 {
-                    actions[threadNum]();
+                    try
+                    {
+                        actions[threadNum]();
+                    }
+                    catch (Exception ex)
+                    {
+                        errors[threadNum] = ex;
+                    }
                 });
                 threads[threadIdx].Start();
             }
@@ -131,6 +139,7 @@ namespace System.Threading.Tasks
                         // Join does not surface an exception thrown inside the thread body, so
                         // this catch only sees failures of Join itself.
                         threads[i].Join();
+                        if (errors[i] != null) exception = errors[i];
                     }
                     catch (Exception ex)
                     {

@@ -146,11 +146,11 @@ namespace SelriRio.Effects.RoundedRectangle
             }
             else
             {
-                // Steps ul.X up and lr.X down until integer truncation keeps the original X span,
-                // then uses the legacy bounds on the snapped corners.
+                // Steps ul.X up and lr.X down until the truncated X span no longer exceeds the
+                // original X span, then uses the legacy bounds on the snapped corners.
                 for (float newULX = ul.X, newLRX = lr.X + 0.5f;; ++newULX, --newLRX)
                 {
-                    if ((int)newULX - ul.X + lr.X - (int)newLRX == lr.X - ul.X)
+                    if ((int)newLRX - (int)newULX <= lr.X - ul.X)
                     {
                         return GetLagacyRoundedRectangleBounds(new PointF(newULX, ul.Y), new PointF((int)newLRX, lr.Y), width, height);
                     }

@@ -75,16 +75,17 @@ namespace SelriRio.Effects.RoundedRectangle
         }
 
         /// <summary>
-        /// Passes null straight to IsEqual, which reads fields from both arguments.
+        /// Two nulls are equal, one null is unequal; otherwise every setting is compared by IsEqual.
         /// </summary>
         public static bool operator ==(RoundedRectangleToken a, RoundedRectangleToken b)
         {
-            return RoundedRectangleToken.IsEqual(a, b);
+            return object.ReferenceEquals(a, b)
+                   || (!object.ReferenceEquals(a, null) && !object.ReferenceEquals(b, null) && RoundedRectangleToken.IsEqual(a, b));
         }
 
         public static bool operator !=(RoundedRectangleToken a, RoundedRectangleToken b)
         {
-            return !RoundedRectangleToken.IsEqual(a, b);
+            return !(a == b);
         }
 
         /// <summary>

@@ -215,9 +215,10 @@ namespace LensFlareV4Effect
     {
         LensCircle[] circles = new LensCircle[12];
 
-        // Amount1 lies in -1..1 and is multiplied by the selection size without adding the
-        // selection's left or top. Example: (0.5, 0.5) on an 800x600 selection gives (400, 300).
-        Vector position = new Vector(Amount1.First * width, Amount1.Second * height);
+        // Amount1 lies in -1..1 and maps across the selection, offset by its left and top.
+        // Example: (0.5, 0.5) on an 800x600 selection at the origin gives (600, 450).
+        Rectangle selection = this.EnvironmentParameters.GetSelection(this.EnvironmentParameters.SourceSurface.Bounds).GetBoundsInt();
+        Vector position = new Vector(selection.Left + (Amount1.First + 1.0) * width / 2.0, selection.Top + (Amount1.Second + 1.0) * height / 2.0);
 
         circles[0] = new LensCircle();
         // At intensity 0 this radius is 0, so sizeSquared is 0 and the strict less-than test never
@@ -291,7 +292,8 @@ namespace LensFlareV4Effect
     {
         LensCircle[] circles = new LensCircle[10];
 
-        Vector position = new Vector(Amount1.First * width, Amount1.Second * height);
+        Rectangle selection = this.EnvironmentParameters.GetSelection(this.EnvironmentParameters.SourceSurface.Bounds).GetBoundsInt();
+        Vector position = new Vector(selection.Left + (Amount1.First + 1.0) * width / 2.0, selection.Top + (Amount1.Second + 1.0) * height / 2.0);
 
         circles[0] = new LensCircle();
         circles[0].setPositionAndSize(position, size, angleOfFlare, 0.3 * intensity, 0.0, 0.0);

@@ -496,18 +496,21 @@ namespace LightningC
             // with the premade option off; in that case the gradient is shown as it is.
             if (!((this.Amount14) && !(this.Amount16)))
             {
-                this.cloudProps = null;
-                if (this.cloudProps == null)
+                lock (this.RendCloud)
                 {
-                    // The clouds are rendered into dst for this rectangle before the pixel loop,
-                    // which reads them back from dst, so these steps must stay in this order.
-                    this.cloudProps = this.RendCloud.CreatePropertyCollection();
-                    PropertyBasedEffectConfigToken cloudtok = new PropertyBasedEffectConfigToken(this.cloudProps);
-                    cloudtok.SetPropertyValue(PaintDotNet.Effects.CloudsEffect.PropertyNames.Power, this.Amount4);
-                    cloudtok.SetPropertyValue(PaintDotNet.Effects.CloudsEffect.PropertyNames.Scale, this.Amount5);
-                    cloudtok.SetPropertyValue(PaintDotNet.Effects.CloudsEffect.PropertyNames.Seed, (int)this.Amount7);
-                    this.RendCloud.SetRenderInfo(cloudtok, new RenderArgs(dst), new RenderArgs(src));
-                    this.RendCloud.Render(new Rectangle[] { rect }, 0, 1);
+                    this.cloudProps = null;
+                    if (this.cloudProps == null)
+                    {
+                        // The clouds are rendered into dst for this rectangle before the pixel loop,
+                        // which reads them back from dst, so these steps must stay in this order.
+                        this.cloudProps = this.RendCloud.CreatePropertyCollection();
+                        PropertyBasedEffectConfigToken cloudtok = new PropertyBasedEffectConfigToken(this.cloudProps);
+                        cloudtok.SetPropertyValue(PaintDotNet.Effects.CloudsEffect.PropertyNames.Power, this.Amount4);
+                        cloudtok.SetPropertyValue(PaintDotNet.Effects.CloudsEffect.PropertyNames.Scale, this.Amount5);
+                        cloudtok.SetPropertyValue(PaintDotNet.Effects.CloudsEffect.PropertyNames.Seed, (int)this.Amount7);
+                        this.RendCloud.SetRenderInfo(cloudtok, new RenderArgs(dst), new RenderArgs(src));
+                        this.RendCloud.Render(new Rectangle[] { rect }, 0, 1);
+                    }
                 }
                 for (int y = rect.Top; y < rect.Bottom; y++)
                 {

@@ -143,6 +143,7 @@ namespace LightningCurve
             roundEndIndex = oldPath.roundEndIndex;
             StartLightness = oldPath.StartLightness;
             EndLightness = oldPath.EndLightness;
+            MaxOuterRadius = oldPath.MaxOuterRadius;
 
             int num = oldPath.pathPoint.Count;
             pathPoint = new List<PathPoint>();

@@ -95,7 +95,7 @@ namespace LightRays {
 
         /// <summary>
         /// Each call copies its ROIs from source to destination. Only the call holding the last ROI
-        /// of its slice draws all rays, with the clip set to the whole selection. The lock
+        /// of its slice draws all rays, with the clip set to its own ROIs within the selection. The lock
         /// serialises those draws, because every call draws through a Graphics on the same
         /// destination surface.
         /// </summary>
@@ -233,6 +233,7 @@ namespace LightRays {
             if (!_hasard) {
                 this.randgen = 0;
             }
+            lock (dstArgs.Graphics) {
             randinit = new System.Random();
             if (randgen == 0) {
                 // The upper bound is 1 plus a non-negative value. If the xor is int.MinValue,
@@ -365,7 +366,6 @@ namespace LightRays {
                 }
             }
 
-            lock (dstArgs.Graphics) {
                 // A separate Graphics is made on the destination surface for drawing. The lock
                 // above is taken on dstArgs.Graphics.
                 Graphics graphics = new RenderArgs(dstArgs.Surface).Graphics;
@@ -380,7 +380,7 @@ namespace LightRays {
                         }
                     }
                     // Drawing happens once per call, after its last ROI. Each drawing call paints
-                    // every ray, clipped to the whole selection.
+                    // every ray, clipped to its own ROIs within the selection.
                     if (i == (startIndex + length - 1)) {
 
                         if (!_antia) {
@@ -390,7 +390,13 @@ namespace LightRays {
                         } else {
                             graphics.SmoothingMode = SmoothingMode.Default;
                         }
-                        graphics.Clip = new Region(sel);
+                        Region clip = new Region(sel);
+                        Region own = new Region(Rectangle.Empty);
+                        for (int k = startIndex; k < startIndex + length; k++) {
+                            own.Union(rois[k]);
+                        }
+                        clip.Intersect(own);
+                        graphics.Clip = clip;
                         for (int _i = 1; _i <= amtRay; _i++) {
                             sens = (_i % 2 == 0) ? true : false;
                             // Even and odd rays swap the two colours to give the alternating

@@ -292,6 +292,7 @@ namespace PaintDotNet.Effects {
             this.grdray.TabIndex = 12;
             this.grdray.Text = "Radial Grad.";
             this.grdray.UseVisualStyleBackColor = true;
+            this.grdray.CheckedChanged += new System.EventHandler(this.colgrd_CheckedChanged);
 			// 
 			// grdswp
 			// 
@@ -619,13 +620,15 @@ namespace PaintDotNet.Effects {
             valAngleOfShRays.Value = (int)token.amount7;
             valDepthOfShRays.Value = (int)token.amount8;
             seed.Value = (int)token.reseed;
-            antia.Checked = token.antia;
             filld.Checked = token.filld;
             colgrd.Checked = token.colgrd;
             colswp.Checked = token.colswp;
             grdswp.Checked = token.grdswp;
             grdray.Checked = token.grdray;
             hasard.Checked = token.hasard;
+            // Set last: the gradient boxes' handler flips and locks anti-alias as they change.
+            antia.Checked = token.antia;
+            antia.Enabled = true;
         }
 
 
@@ -688,6 +691,9 @@ namespace PaintDotNet.Effects {
                     // reads the cached token, so it depends on that token already being set.
                     antia.Checked = !token.antia;
                     antia.Enabled = antia.Checked;
+                } else if (!antia.Enabled) {
+                    antia.Checked = true;
+                    antia.Enabled = true;
                 }
                 if (grdray.Checked || colgrd.Checked) {
                     grdswp.Enabled = true;

@@ -44,6 +44,7 @@ namespace LocalContrast
 		#region OnRender
 		Surface tempSurface = null;
 		int Xrad;
+		private readonly object surfaceLock = new object();
 		protected override void OnDispose(bool disposing)
 		{
 			if (disposing)
@@ -66,6 +67,9 @@ Surface src = srcArgs.Surface;
 int currentRadius = EffParms.Radius;
 // The blurred copy is cached across Render calls and across rectangles, and rebuilt only when the
 // radius changes or nothing is cached yet.
+Surface blurred;
+lock(surfaceLock)
+{
 if((Xrad != currentRadius) && (tempSurface != null))
 {
 	tempSurface.Dispose();
@@ -79,6 +83,8 @@ if(tempSurface == null)
 	// for the full-image blur.
 	blurmaker.Blur(currentRadius, tempSurface, src);
 	Xrad = currentRadius;
+}
+blurred = tempSurface;
 }
  int Xstrength = EffParms.Amount;
  float strength = (float)Xstrength/100f;
@@ -172,7 +178,7 @@ if(viewmask == false){Nop.Apply(dest, src, rois, startIndex, length); return;}
 		}
 		for (int i = startIndex; i < startIndex + length; i++) {
 					{
-						RenderRect(dest, src, rois[i], lookupTable, tempSurface, strength, Xprotect);
+						RenderRect(dest, src, rois[i], lookupTable, blurred, strength, Xprotect);
 					}
 				}
 }

@@ -211,7 +211,7 @@ namespace LocalNoiseEffect
 
         private void Render(Surface dst, Surface src, Rectangle rect)
         {
-            Random rng = GetRandom(rect);
+            Random rng = RandomNumber;
 
             int radius = this.Amount1;
             // convert sliders to percentages

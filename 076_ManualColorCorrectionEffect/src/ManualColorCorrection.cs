@@ -253,9 +253,9 @@ namespace ManualColorCorrectionEffect
                 else
                     Hue0 += 360;
 
-                // The result may exceed 359 here; nothing in this method wraps it back into 0..359
-                // before the HSV to RGB conversion.
-                hsvCol255.Hue = Hue0 + (Hue255 - Hue0) * Amount4 / 100;
+                // The result may exceed 359 here, so it is wrapped back into 0..359 before the
+                // HSV to RGB conversion.
+                hsvCol255.Hue = (Hue0 + (Hue255 - Hue0) * Amount4 / 100) % 360;
             }
             else
             {

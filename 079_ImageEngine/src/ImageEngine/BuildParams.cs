@@ -42,6 +42,7 @@ namespace ImageEngine
         public BuildParams(XPathNavigator node)
         {
             this.Action = node.GetAttribute("Action", string.Empty);
+            this.Transparency = 255;
             // Maps any angle into -360 to -1. Example: 30 becomes 390 % 360 - 360 = -330.
             if (Int32.TryParse(node.GetAttribute("MinAngle", string.Empty), out this.MinAngle)) this.MinAngle = (this.MinAngle + 360) % 360 - 360;
             if (Int32.TryParse(node.GetAttribute("MaxAngle", string.Empty), out this.MaxAngle)) this.MaxAngle %= 360;

@@ -164,9 +164,9 @@ namespace ImageEngine
 
 			do 
 			{
-				if (stopBuild && p.Created)
+				if (stopBuild)
 				{
-					p.BeginInvoke(new EventHandler(delegate(object o, EventArgs e2) { p.Hide(); }));
+					if (p != null && p.Created) p.BeginInvoke(new EventHandler(delegate(object o, EventArgs e2) { p.Hide(); }));
 					return;
 				}
 
@@ -593,6 +593,7 @@ namespace ImageEngine
 						r				= Utils.ScaleToFit(image.Size, new Rectangle(0, 0, _maxSize, _maxSize));
 
 					ThumbLookup il		= RotateBitmap(thumbs[c].UrlOrFileName, thumbs[c].site, thumbs[c].title, image, 0, r.Width, r.Height);
+					image.Dispose();
 					if (il != null) imageLookups.Add(il);
 					else 
 					{
@@ -644,8 +645,8 @@ namespace ImageEngine
 			Bitmap outImage = new Bitmap((int)outW, (int)outH);
 
 			// calculate top left point
-			float minX		= 0;
-			float minY		= 0;
+			float minX		= points[0].X;
+			float minY		= points[0].Y;
 
 			for(int c=0;c<=3;c++)
 			{

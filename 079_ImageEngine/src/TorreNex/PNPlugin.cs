@@ -47,6 +47,7 @@ namespace TorreNex
         /// Static, so every instance of the effect shares it.
         /// </summary>
         private static int lastHueAmount;
+        private static readonly object redrawLock = new object();
         public bool initOptionsRequired;
         private TorreNex mm;
 
@@ -127,10 +128,13 @@ namespace TorreNex
                 if (TorreNex.bitmapData == null || mm.canceled || DstArgs == null || SrcArgs == null || DstArgs.Surface == null) return;
                 // Redraws the collage only when the colour-correction value has changed since the
                 // last redraw.
-                if (lastHueAmount != hueAmount)
+                lock (redrawLock)
                 {
-                    lastHueAmount = hueAmount;
-                    mm.Redraw(hueAmount);
+                    if (lastHueAmount != hueAmount)
+                    {
+                        lastHueAmount = hueAmount;
+                        mm.Redraw(hueAmount);
+                    }
                 }
                 ColorBgra dstPixel;
                 for (int rectangleIndex = startIndex; rectangleIndex < startIndex + length; ++rectangleIndex)

@@ -36,10 +36,11 @@ namespace TorreNex
         /// </summary>
         public static Bitmap mmSurface = null;
         /// <summary>
-        /// Non-null while mmSurface is locked for direct pixel access. It must be unlocked before
+        /// Non-null while mmSurface is locked for direct pixel access. It must be unlocked when
         /// mmSurface is replaced.
         /// </summary>
         public static BitmapData bitmapData = null;
+        private static readonly object surfaceLock = new object();
         int hueAmount;
 
         /// <summary>
@@ -232,8 +233,11 @@ namespace TorreNex
             ColorBgra newPixel = new ColorBgra();
 
             // stock draw functions in .NET are f'n SLOW, so we draw directly on the bitmap
-            byte* pixelInfo = (byte*)(bitmapData.Scan0 + (x * 4) + (y * bitmapData.Stride));
-            newPixel.Bgra = *(uint*)pixelInfo;
+            lock (surfaceLock)
+            {
+                byte* pixelInfo = (byte*)(bitmapData.Scan0 + (x * 4) + (y * bitmapData.Stride));
+                newPixel.Bgra = *(uint*)pixelInfo;
+            }
 
             return newPixel;
         }
@@ -285,14 +289,22 @@ namespace TorreNex
 
                 buildParams.AdjustHue = hueAmount;
 
-                Bitmap surface2 = (Bitmap)mmSurface.Clone();
+                Bitmap surface2;
+                using (Bitmap lockedView = new Bitmap(rect.Width, rect.Height, bitmapData.Stride, PixelFormat.Format32bppArgb, bitmapData.Scan0))
+                    surface2 = lockedView.Clone(rect, PixelFormat.Format32bppArgb);
                 cb.Redraw(surface2, imageMapList, buildParams,null);
 
-                // Order matters: the old surface is unlocked before the reference is swapped, and
-                // the new one is locked before anyone reads pixels.
-                mmSurface.UnlockBits(bitmapData);
-                mmSurface = surface2;
-                bitmapData = mmSurface.LockBits(rect, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
+                // Order matters: the new surface is locked and published before the old one is
+                // unlocked, so pixel reads never see unlocked data.
+                BitmapData newData = surface2.LockBits(rect, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
+                lock (surfaceLock)
+                {
+                    Bitmap oldSurface = mmSurface;
+                    BitmapData oldData = bitmapData;
+                    bitmapData = newData;
+                    mmSurface = surface2;
+                    oldSurface.UnlockBits(oldData);
+                }
                 Cursor.Current = Cursors.Default;
 
                 // A redraw that was superseded does not display its result.

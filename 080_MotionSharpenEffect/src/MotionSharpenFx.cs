@@ -206,9 +206,9 @@ namespace MotionSharpenEffect
                     {
                         int p = 0;
                         // Darken tracks a running minimum of the score (255 - A + R + G + B) / 4.
-                        // It is seeded with opaque white, which scores 191, so ordinary opaque
-                        // samples are accepted from the start.
-                        ColorBgra lastCl1 = ColorBgra.FromBgra(255, 255, 255, 255);
+                        // It is seeded with transparent white, which scores 255, the highest
+                        // possible score, so the first sample is always accepted.
+                        ColorBgra lastCl1 = ColorBgra.FromBgra(255, 255, 255, 0);
                         // Lighten tracks a running maximum, seeded with opaque black, which scores
                         // 0. Transparency raises the score, so a fully transparent black pixel
                         // scores 63.

@@ -162,9 +162,10 @@ namespace Norm_RenderEffect
 
                     // Falloff is (1 - t^Amount3)^Amount4 with t = lphl/lphr. Example: t = 0.5,
                     // exponents 2 and 1, gives 0.75 * 255 = 191.
-                    lphm = Math.Pow((1 - Math.Pow(lphl / lphr, Amount3)), Amount4) * 255;
-                    lphn = Math.Pow((1 - Math.Pow(lphl / lphr, Amount3)), Amount4) * 255;
-                    lpho = Math.Pow((1 - Math.Pow(lphl / lphr, Amount3)), Amount4) * 255;
+                    double lphs = lphr > 0 ? lphl / lphr : 1;
+                    lphm = Math.Pow((1 - Math.Pow(lphs, Amount3)), Amount4) * 255;
+                    lphn = Math.Pow((1 - Math.Pow(lphs, Amount3)), Amount4) * 255;
+                    lpho = Math.Pow((1 - Math.Pow(lphs, Amount3)), Amount4) * 255;
 
                     // The byte cast truncates toward zero, and all three channels get the same
                     // value, so the output is gray.

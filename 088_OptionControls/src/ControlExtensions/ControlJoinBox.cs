@@ -129,11 +129,11 @@ namespace ControlExtensions
                 _tickLen = height / 2;
             }
 
-            _checkBox.LineOffset = _tickLen;
             _checkBox.Width = Ui.baseCheckBoxWidth;
             _checkBox.Height = Ui.baseCheckBoxHeight;
 
             _checkBox.Location = new Point((ClientSize.Width - _checkBox.Width) / 2, (ClientSize.Height - _checkBox.Height) / 2);
+            _checkBox.LineOffset = _tickLen - (Orientation == Orientation.Vertical ? _checkBox.Left : _checkBox.Top);
         }
 
         protected override void OnPaint(PaintEventArgs pea)

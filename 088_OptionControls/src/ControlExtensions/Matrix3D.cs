@@ -277,9 +277,9 @@ namespace ControlExtensions
 
                 for (int i = j + 1; i < rowCount; i++)
                 {
-                    if (lum.m[i * 4 + j] > colMax)
+                    if (Math.Abs(lum.m[i * 4 + j]) > colMax)
                     {
-                        colMax = lum.m[i * 4 + j];
+                        colMax = Math.Abs(lum.m[i * 4 + j]);
                         pRow = i;
                     }
                 }

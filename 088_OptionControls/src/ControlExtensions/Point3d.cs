@@ -118,7 +118,7 @@ namespace ControlExtensions
 
             // Handle case of X and Y both zero
             if (X == 0.0 && Y == 0.0)
-                return new Point3d(-Z, 0.0, 0.0);
+                return new Point3d(Z > 0.0 ? -1.0 : 1.0, 0.0, 0.0);
 
             // X and Y are not both zero here, so using the larger of |X| and |Y| keeps the
             // denominator above zero. The result is perpendicular by construction: (3, 0, 4) gives

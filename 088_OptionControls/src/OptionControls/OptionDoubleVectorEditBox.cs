@@ -27,10 +27,9 @@ namespace OptionControls
         {
             get
             {
-                // The check is on MinValueY, not on the current Y, so any Y range that can reach
-                // zero or below makes this getter throw. Example: X = 3 and Y = 2 with MinValueY =
-                // 1 gives 1.5.
-                if (this.MinValueY <= 0.0)
+                // The check is on the current Y, so a Y of zero or below makes this getter throw.
+                // Example: X = 3 and Y = 2 gives 1.5.
+                if ((Double)this.ValueY <= 0.0)
                 {
                     throw new ArgumentOutOfRangeException("Denominator is <= 0!");
                 }

@@ -12,9 +12,8 @@ namespace OptionControls
         {
             get
             {
-                // Only the lower bound of Y is checked. When Y's range includes zero or negatives
-                // this always throws, even if the current Y is positive.
-                if (_minValueY <= 0)
+                // The current Y value is checked, so this throws only when Y itself is zero or negative.
+                if (_valueY <= 0)
                 {
                     throw new ArgumentOutOfRangeException("Denominator is <= 0!");
                 }

@@ -54,6 +54,9 @@ namespace PaintDotNet.Effects {
 					}
 				}
 			}
+			
+			graphics.Dispose();
+			bitmap.Dispose();
 		}
 		
 		/**
@@ -94,6 +97,7 @@ namespace PaintDotNet.Effects {
 			RectangleF innerBounds = new RectangleF(new PointF(width * 0.05f, height * 0.05f), new SizeF(width * 0.9f, height * 0.9f));
 			
 			graphics.FillEllipse(gradientBrush, innerBounds);
+			gradientBrush.Dispose();
 		}
 		
 		/**
@@ -112,6 +116,7 @@ namespace PaintDotNet.Effects {
 			highlightRect.Inflate(new SizeF(-0.5f, -0.5f));
 			
 			graphics.FillEllipse(gradientBrush, highlightRect);
+			gradientBrush.Dispose();
 		}
 		
 		/**
@@ -128,6 +133,7 @@ namespace PaintDotNet.Effects {
 			RectangleF highlightRect = new RectangleF(new PointF(width * 0.25f, height * 0.75f), new SizeF(width * 0.5f, height * 0.2f));
 			
 			graphics.FillEllipse(gradientBrush, highlightRect);
+			gradientBrush.Dispose();
 		}
 	}
 }

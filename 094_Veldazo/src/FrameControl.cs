@@ -391,7 +391,7 @@ namespace Veldazo
       }
       if (drgevent.Effect == DragDropEffects.Move)
       {
-        MoveFrame(selFrameInx, insFrameInx);
+        MoveFrame(selFrameInx, insFrameInx > selFrameInx ? insFrameInx - 1 : insFrameInx);
       }
 
       drgevent.Effect = DragDropEffects.None;

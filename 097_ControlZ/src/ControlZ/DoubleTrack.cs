@@ -83,6 +83,7 @@ namespace ControlZ
                 tVal.Text = topValue.ToString();
                 ignore = false;
                 SynchControl();
+                Refresh();
                 this.OnValueChanged();
             }
         }
@@ -104,6 +105,7 @@ namespace ControlZ
                 bVal.Text = bottomValue.ToString();
                 ignore = false;
                 SynchControl();
+                Refresh();
                 OnValueChanged();
             }
         }
@@ -171,6 +173,7 @@ namespace ControlZ
                 topValue = topValue > topMax ? topMax :
                            topValue < topMin ? topMin :
                            topValue;
+                SynchControl();
             }
         }
 
@@ -191,6 +194,7 @@ namespace ControlZ
                 defaultBot = defaultBot > bottomMax ? bottomMax :
                              defaultBot < bottomMin ? bottomMin :
                              defaultBot;
+                SynchControl();
             }
         }
 
@@ -215,6 +219,8 @@ namespace ControlZ
             // 20, ex = 220 and ar = 5, and 50 / 2 gives sy = 25. The mouse handlers repeat the
             // same sums, so they must stay identical or clicks miss the arrows.
             Rectangle t = panel1.Bounds;
+            if (bmp != null)
+                bmp.Dispose();
             bmp = new Bitmap(t.Width, t.Height);
 
             using (Graphics gr = Graphics.FromImage(bmp))

@@ -2328,13 +2328,13 @@ namespace Planetoid
 
         private void doubleTrackLens_Light_Load(object sender, EventArgs e)
         {
-            PrineNex.EffectPlugin.LensFocalLength = doubleTrackLens_Light.TopValue / 100;
+            PrineNex.EffectPlugin.LensFocalLength = doubleTrackLens_Light.TopValue / 100d;
             PrineNex.EffectPlugin.LightIntensity = doubleTrackLens_Light.BottomValue;
         }
 
         private void doubleTrackLens_Light_ValueChanged(object sender)
         {
-            PrineNex.EffectPlugin.LensFocalLength = doubleTrackLens_Light.TopValue / 100;
+            PrineNex.EffectPlugin.LensFocalLength = doubleTrackLens_Light.TopValue / 100d;
             PrineNex.EffectPlugin.LightIntensity = doubleTrackLens_Light.BottomValue;
             UpdateSettingsTab();
             FinishTokenUpdate();

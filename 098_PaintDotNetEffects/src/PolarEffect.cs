@@ -321,12 +321,16 @@ namespace PaintDotNet.Effects
                         {
                             ta += PIx2;
                         }                        
-                        // The quarter turn is removed, then one wrap brings negatives back to
+                        // The quarter turn is removed, then one wrap brings the angle back into
                         // 0..2π. This holds because the input angle is limited to -π..π.
                         ta -= PId2;
                         if (ta < 0)
                         {
                             ta += PIx2;
+                        }
+                        else if (ta >= PIx2)
+                        {
+                            ta -= PIx2;
                         }
 
                         // Maps 0..2π onto columns 0..2·xcc. For example, with xcc 400, ta = π
@@ -351,6 +355,10 @@ namespace PaintDotNet.Effects
                         else if (((csx >= dst.Bounds.Left) && (csx < dst.Bounds.Right)) && (csy >= dst.Bounds.Bottom))
                         {
                             taps[i] = src.GetBilinearSample((float)csx, ((float)(dst.Bounds.Bottom - 1)));
+                        }
+                        else
+                        {
+                            taps[i] = src.GetBilinearSampleClamped((float)csx, (float)csy);
                         }
                     
                     }

@@ -239,7 +239,8 @@ namespace PolygonesEffect
 					dst[x,y] = src[x,y];
 				}
 			}
-			Graphics g = new RenderArgs(dst).Graphics;
+			RenderArgs ra = new RenderArgs(dst);
+			Graphics g = ra.Graphics;
 			if(AA) {
 				g.SmoothingMode = SmoothingMode.AntiAlias;
 			} else {
@@ -267,6 +268,7 @@ namespace PolygonesEffect
 				g.DrawLine(DrawPen, (float)Px[i], (float)Py[i], (float)Qx[i], (float)Qy[i]);
 
 			}
+			ra.Dispose();
 		}
 
 	}

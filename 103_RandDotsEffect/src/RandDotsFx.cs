@@ -199,10 +199,14 @@ namespace RandDotsEffect
 			// dots in the same places and colours. The clip then keeps only the part inside this
 			// tile, which lets the dots join up across tile edges.
 			Random rnd = new Random(Seed);
-            Graphics FG = Graphics.FromImage(dst.CreateAliasedBitmap());
+            Bitmap aliasedBmp = dst.CreateAliasedBitmap();
+            Graphics FG = Graphics.FromImage(aliasedBmp);
 
             FG.SmoothingMode = SmoothingMode.AntiAlias;
-            FG.Clip = new Region(rect);
+            using (Region clipRegion = new Region(rect))
+            {
+                FG.Clip = clipRegion;
+            }
 
             ColorBgra PCol = EnvironmentParameters.PrimaryColor;
             ColorBgra SCol = EnvironmentParameters.SecondaryColor;
@@ -407,6 +411,8 @@ namespace RandDotsEffect
                 Br.Dispose();
                 Pn.Dispose();
             }
+            FG.Dispose();
+            aliasedBmp.Dispose();
         }
     }
 }

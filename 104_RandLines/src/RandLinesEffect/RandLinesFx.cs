@@ -76,9 +76,6 @@ namespace RandLinesEffect
         private byte seed2;
         private bool Init = false;
         private int randgen;
-        private double hsvH = 0;
-        private double hsvS = 0;
-        private double hsvV = 0;
 
         public static string StaticName
         {
@@ -278,7 +275,7 @@ namespace RandLinesEffect
                     // fixed until the Seed property changes, so each render pass and each worker
                     // thread replays the same sequence and draws the same lines. The 1 +
                     // Math.Abs(...) keeps the bound passed to Next at 1 or more.
-                    randgen = randint.Next(1 + Math.Abs(Thread.CurrentThread.GetHashCode() ^ (int)DateTime.Now.Ticks));
+                    Interlocked.CompareExchange(ref randgen, randint.Next(1 + Math.Abs(Thread.CurrentThread.GetHashCode() ^ (int)DateTime.Now.Ticks)), 0);
                 }
                 // Rand is re-seeded with the same randgen on every call, so every ROI computes an
                 // identical set of lines before drawing its own clipped piece. Seeding per tile
@@ -315,9 +312,9 @@ namespace RandLinesEffect
 
                 alpha = BuColor.A;
 
-                hsvH = 0;
-                hsvS = 0;
-                hsvV = 0;
+                double hsvH = 0;
+                double hsvS = 0;
+                double hsvV = 0;
                 ObnozoRGBtoHSV(BuColor.R, BuColor.G, BuColor.B, ref hsvH, ref hsvS, ref hsvV);
 
                 // The whole line set is generated for every ROI, so the draw order of random calls
@@ -509,7 +506,8 @@ namespace RandLinesEffect
                 }
             }
 
-            Graphics g1 = new RenderArgs(dst).Graphics;
+            RenderArgs ra = new RenderArgs(dst);
+            Graphics g1 = ra.Graphics;
             if (AA)
             {
                 g1.SmoothingMode = SmoothingMode.AntiAlias;
@@ -520,7 +518,9 @@ namespace RandLinesEffect
             }
             // Clipping to the ROI keeps this call from writing pixels that belong to another
             // thread's rect.
-            g1.Clip = new Region(rect);
+            Region clipRegion = new Region(rect);
+            g1.Clip = clipRegion;
+            clipRegion.Dispose();
             // Only the first Qt entries are drawn; the upper half holds control points when Cu is
             // set.
             Qt2 = Qt;
@@ -583,6 +583,8 @@ namespace RandLinesEffect
 
 
             }//EndFor
+            g1.Dispose();
+            ra.Dispose();
         }
         #region RGB HSL conversion
 

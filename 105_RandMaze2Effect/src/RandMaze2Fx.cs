@@ -231,6 +231,7 @@ namespace RandMaze2Effect
             if (!Init || randgen == 0)
             {
                 Random r = new Random();
+                lock (this)
                 if (randgen == 0)
                 {
                     // This mixes the thread hash with the clock ticks to pick the new randgen.

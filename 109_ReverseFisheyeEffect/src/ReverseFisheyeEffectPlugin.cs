@@ -102,6 +102,9 @@ namespace ReverseFisheyeEffect
             double radius = ((selection.Right - selection.Left) / 2) + selection.Left;
             // The absolute y of the selection centre, found the same way as the x centre.
             double radius2 = ((selection.Bottom - selection.Top) / 2) + selection.Top;
+            // Half width and half height of the selection, used for normalising and scaling.
+            double halfWidth = radius - selection.Left;
+            double halfHeight = radius2 - selection.Top;
 
             double dx, dy, xd, yd;
             ColorBgra sample;
@@ -114,15 +117,15 @@ namespace ReverseFisheyeEffect
                 {
                     for (float x = rect.Left; x < rect.Right; x++)
                     {
-                        // Normalised by the absolute centre rather than a half width, so these
-                        // only reach -1..1 when the selection starts at the origin.
-                        xd = (x - radius) / radius;
-                        yd = (y - radius2) / radius2;
+                        // Normalised by the half width and half height, so these reach -1..1
+                        // across the selection.
+                        xd = (x - radius) / halfWidth;
+                        yd = (y - radius2) / halfHeight;
                         // Once |yd| passes 1 the square root is NaN, and the bilinear sample is
                         // then taken at a NaN x.
                         double R_u = Math.Sqrt(1.0 - yd * yd);
 
-                        R_u = R_u * xd * radius;
+                        R_u = R_u * xd * halfWidth;
 
                         dx = R_u + radius;
                         dy = y;
@@ -148,13 +151,13 @@ namespace ReverseFisheyeEffect
                         // Since X times tan(theta) equals Y wherever X is nonzero, k is just the
                         // vertical offset.
                         double k = X * Math.Tan(theta);
-                        double R_u = Math.Sqrt(radius * radius + k * k);
+                        double R_u = Math.Sqrt(halfWidth * halfWidth + k * k);
                         // At the centre R_d is 0, so the ratio is 0 and the centre pixel samples
                         // itself.
                         double ratio = R_d / R_u;
 
-                        dx = (float)(radius + Math.Cos(theta) * radius * ratio);
-                        dy = (float)(radius2 + Math.Sin(theta) * radius2 * ratio);
+                        dx = (float)(radius + Math.Cos(theta) * halfWidth * ratio);
+                        dy = (float)(radius2 + Math.Sin(theta) * halfHeight * ratio);
 
                         sample = src.GetBilinearSample((float)dx, (float)dy);
                         dst[(int)x, (int)y] = sample;

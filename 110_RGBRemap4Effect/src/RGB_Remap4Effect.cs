@@ -131,6 +131,7 @@ namespace RGB_Remap4Effect {
 		private void Render(Surface dst, Surface src, Rectangle rect)
         {
          	ColorBgra ThisPixel;
+			ColorBgra Amount1 = this.Amount1, Amount2 = this.Amount2, Amount3 = this.Amount3;
 			if (Amount4)
 				{
 				// Normalizing scales each weight colour so its R, G, B form a vector of length

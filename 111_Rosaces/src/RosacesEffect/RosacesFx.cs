@@ -274,6 +274,10 @@ namespace RosacesEffect
                 }
             }
 
+            // With vQ of zero there is no finite curve, so the tile keeps only the source copy.
+            if (vQ == 0)
+                return;
+
             // The smaller ratio is used on both axes so the shape keeps its proportions; with half
             // sizes 200 and 100 and extents 50 and 50, both ratios become 2.
             if (fit)
@@ -292,7 +296,8 @@ namespace RosacesEffect
 
             // The clip keeps each tile's drawing inside its own rect, even though each call walks
             // the whole curve.
-            Graphics dstGraphics = new RenderArgs(dst).Graphics;
+            RenderArgs dstRenderArgs = new RenderArgs(dst);
+            Graphics dstGraphics = dstRenderArgs.Graphics;
 
             if (aa)
                 dstGraphics.SmoothingMode = SmoothingMode.AntiAlias;
@@ -353,6 +358,7 @@ namespace RosacesEffect
             x = (float)(vX + (vXMax + vCordX[i] * ratioX));
             y = (float)(vY + (vYMax + vCordY[i] * ratioY));
             dstGraphics.DrawLine(pen1, lastX, lastY, x, y);
+            dstRenderArgs.Dispose();
         }
     }
 }

@@ -37,10 +37,10 @@ namespace PaintDotNet.Effects
             int i, j, di, dj;
             ColorBgra color;
 
-            // Blocks start at the rectangle's own top-left corner, so the grid lines up with the
-            // pixelate blocks only when the rectangle does.
-            for (int y = rect.Top; y < rect.Bottom; y += size) {
-                for (int x = rect.Left; x < rect.Right; x += size) {
+            // Blocks start at multiples of size from the image origin, so the grid lines up with
+            // the pixelate blocks whatever the rectangle's position.
+            for (int y = rect.Top - rect.Top % size; y < rect.Bottom; y += size) {
+                for (int x = rect.Left - rect.Left % size; x < rect.Right; x += size) {
                     // Only the block's top-left pixel is sampled, which suffices when the pixelate
                     // step has already made the block one colour.
                     color = src[x, y];
@@ -50,8 +50,8 @@ namespace PaintDotNet.Effects
                         for (j = 0; j < size/3; ++j) {
                             di = x + j;
                             dj = y + i;
-                            // Clips blocks that overrun the rectangle's right or bottom edge.
-                            if ((di < rect.Right) && (dj < rect.Bottom)) {
+                            // Clips blocks that overrun any edge of the rectangle.
+                            if ((di >= rect.Left) && (di < rect.Right) && (dj >= rect.Top) && (dj < rect.Bottom)) {
                                 dst[di,dj] = color;
                             }
                         }
@@ -63,7 +63,7 @@ namespace PaintDotNet.Effects
                         for (j = size/3; j < 2*(size/3); ++j) {
                             di = x + j;
                             dj = y + i;
-                            if ((di < rect.Right) && (dj < rect.Bottom)) {
+                            if ((di >= rect.Left) && (di < rect.Right) && (dj >= rect.Top) && (dj < rect.Bottom)) {
                                 dst[di,dj] = color;
                             }
                         }
@@ -76,7 +76,7 @@ namespace PaintDotNet.Effects
                         for (j = 2*(size/3); j < size; ++j) {
                             di = x + j;
                             dj = y + i;
-                            if ((di < rect.Right) && (dj < rect.Bottom)) {
+                            if ((di >= rect.Left) && (di < rect.Right) && (dj >= rect.Top) && (dj < rect.Bottom)) {
                                 dst[di,dj] = color;
                             }
                         }

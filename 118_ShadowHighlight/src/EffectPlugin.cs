@@ -25,6 +25,8 @@ namespace ShadowHighlight
 		/// Blurred copy of the source, rebuilt only when Radius changes; freed in OnDispose.
 		/// </summary>
 		private Surface tempSurface = null; 
+
+		private readonly object blurLock = new object();
 		
 		public static string StaticName
 		{
@@ -93,6 +95,9 @@ namespace ShadowHighlight
 
 			int rad = token.Radius;
 
+			Surface blurSurface;
+			lock (blurLock)
+			{
 			// A new radius invalidates the cached blur, so it is freed before the rebuild below.
 			if (Xrad != rad && tempSurface != null)
 			{
@@ -108,6 +113,8 @@ namespace ShadowHighlight
 				Fastblur BlurEffect = new Fastblur();
 				BlurEffect.Blur(rad, tempSurface, surface2);
 				Xrad = rad;
+			}
+			blurSurface = tempSurface;
 			}
 			
 			
@@ -159,7 +166,7 @@ namespace ShadowHighlight
 				for (int y = rect.Top; y < rect.Bottom; ++y)
 				{
 					ColorBgra* srcRowPointer = surface2.GetPointAddressUnchecked(rect.Left, y);
-					ColorBgra* blurRowPointer = tempSurface.GetPointAddressUnchecked(rect.Left, y);
+					ColorBgra* blurRowPointer = blurSurface.GetPointAddressUnchecked(rect.Left, y);
 					ColorBgra* dstRowPointer = surface.GetPointAddressUnchecked(rect.Left, y);
 
 					for (int x = rect.Left; x < rect.Right; ++x)

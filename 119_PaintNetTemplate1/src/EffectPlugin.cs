@@ -229,8 +229,8 @@ namespace PaintNetTemplate1
         public override void Render(EffectConfigToken parameters, RenderArgs dstArgs, RenderArgs srcArgs, Rectangle[] rois, int startIndex, int length)
         {/*start rendering graphics*/
             EffectPluginConfigToken token = (EffectPluginConfigToken)parameters;
-	    // A new drawing helper and a fresh random generator on each call mean jittered strokes can
-	    // differ between rectangles, so seams may show where the slices meet.
+	    // A new drawing helper is made on each call; the random generator is reseeded the same way
+	    // for every rectangle, so jittered strokes drawn here match where the slices meet.
 	    var Sets = new PaintNetTemplate1.paintnet(); 
 
 	    ColorBgra c2d = EnvironmentParameters.PrimaryColor;
@@ -281,6 +281,7 @@ namespace PaintNetTemplate1
             {
 
 	        Rectangle roi = rois[i];
+                randomPt = new System.Random(0);
                 for (int y = roi.Top; y < roi.Bottom; y++)
                 {
                     // Copies the source slice into the destination first, so the shape is drawn

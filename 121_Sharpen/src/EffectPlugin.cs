@@ -30,6 +30,7 @@ namespace Sharpen_ {
         /// </summary>
         Surface tempSurface;
         int Xrad;
+        readonly object cacheLock = new object();
 
         public EffectPlugin() : base(StaticName, StaticImage, StaticSubMenuName, EffectFlags.Configurable) {
         }
@@ -57,19 +58,24 @@ namespace Sharpen_ {
 
             // Xrad starts at 0, so the first call always builds the cache unless tempSurface was
             // already set. A change of source image with the same radius reuses the old blur.
-            if(Xrad != Radius) {
-                if(tempSurface != null) {
-                    tempSurface.Dispose();
-                    tempSurface = null;
+            Surface blur;
+            lock(cacheLock) {
+                if(Xrad != Radius) {
+                    if(tempSurface != null) {
+                        tempSurface.Dispose();
+                        tempSurface = null;
+                    }
                 }
-            }
-            if(tempSurface == null) {
-                // The blur covers the full image, not only the rois, because neighboring pixels
-                // outside a region still feed the blur.
-                tempSurface = new Surface(srcArgs.Size);
-                Fastblur BlurToken = new Fastblur();
-                BlurToken.Blur(Radius, tempSurface, src);
-                Xrad = Radius;
+                if(tempSurface == null) {
+                    // The blur covers the full image, not only the rois, because neighboring pixels
+                    // outside a region still feed the blur.
+                    Surface built = new Surface(srcArgs.Size);
+                    Fastblur BlurToken = new Fastblur();
+                    BlurToken.Blur(Radius, built, src);
+                    Xrad = Radius;
+                    tempSurface = built;
+                }
+                blur = tempSurface;
             }
             int redval = token.Redvalue;
             int greenval = token.Greenvalue;
@@ -106,7 +112,7 @@ namespace Sharpen_ {
                 Rectangle rect = rois[ri];
                 for(int y = rect.Top; y < rect.Bottom; y++) {
                     ColorBgra* srcPtr = src.GetPointAddressUnchecked(rect.Left, y);
-                    ColorBgra* srcPtr1 = tempSurface.GetPointAddressUnchecked(rect.Left, y);
+                    ColorBgra* srcPtr1 = blur.GetPointAddressUnchecked(rect.Left, y);
                     ColorBgra* dstPtr = dst.GetPointAddressUnchecked(rect.Left, y);
 
                     for(int x = rect.Left; x < rect.Right; x++) {

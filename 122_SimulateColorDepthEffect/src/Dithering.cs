@@ -110,9 +110,9 @@ namespace SimulateColorDepthEffect
         }
         internal static ColorBgra bit7(ColorBgra c)
         {
-            // The grey sum reaches 765/5 = 153, and 153*2.007875 is about 307, beyond a byte, so
-            // this mode clamps instead of casting.
-            byte G = Int32Util.ClampToByte((int)(Math.Floor((double)((c.R + c.G + c.B) / 5)) * 2.007875));
+            // The grey sum reaches 765/6 = 127, and 127*2.007875 is about 255; this mode clamps
+            // instead of casting.
+            byte G = Int32Util.ClampToByte((int)(Math.Floor((double)((c.R + c.G + c.B) / 6)) * 2.007875));
             return ColorBgra.FromBgr(G, G, G);
         }
         internal static ColorBgra bit6rgb(ColorBgra c)

@@ -150,19 +150,19 @@ namespace SimulateColorDepthEffect
         }
 
         /// <summary>
-        /// The built-in set is used only when the list holds exactly one entry and that entry is
-        /// Invalid: no folder, no files, or a single unusable file. A folder with one usable file
-        /// therefore shows only that file. Every Invalid entry is then removed.
+        /// The built-in set is used only when every entry is Invalid: no folder, no files, or only
+        /// unusable files. A folder with one usable file therefore shows only that file. Every
+        /// Invalid entry is then removed.
         /// </summary>
         private void CheckValids()
         {
-            if (type.Length == 1 && type[0] == DitherType.Invalid)
+            if (Array.TrueForAll(type, t => t == DitherType.Invalid))
             {
                 Maps = new int[3][][];
                 // Floyd-Steinberg: 7 goes to the pixel on the right, and 3, 5, 1 go to the row
                 // below starting one column left (offset -1). All weights are over 16.
                 Maps[0] = new int[2][] { new int[1] { 7 }, new int[] { 3, 5, 1 } };
-                Maps[1] = new int[3][] { new int[] { 7, 2 }, new int[] { 1, 3, 5, 3, 1 }, new int[] { 1, 3, 5, 3, 1 } };
+                Maps[1] = new int[3][] { new int[] { 8, 4 }, new int[] { 2, 4, 8, 4, 2 }, new int[] { 1, 2, 4, 2, 1 } };
                 // Bayer 8x8 holds thresholds 1..64. With divisor 65, OrderedDithering uses d = 64,
                 // so every threshold lies within one step.
                 Maps[2] = new int[8][] { new int[] { 1, 49, 13, 61, 4, 52, 16, 64 }, new int[] { 33, 17, 45, 29, 36, 20, 48, 32 }, new int[] { 9, 57, 5, 53, 12, 60, 8, 56 }, new int[] { 41, 25, 37, 21, 44, 28, 40, 24 }, new int[] { 3, 51, 15, 63, 2, 50, 14, 62 }, new int[] { 35, 19, 47, 31, 34, 18, 46, 30 }, new int[] { 11, 59, 7, 55, 10, 58, 6, 54 }, new int[] { 43, 27, 39, 23, 42, 26, 38, 22 } };
@@ -172,7 +172,7 @@ namespace SimulateColorDepthEffect
                 offsets[1] = new int[3] { 0, -2, -2 };
                 offsets[2] = new int[1] { 0 };
 
-                divisor = new int[3] { 16, 48, 65 };
+                divisor = new int[3] { 16, 42, 65 };
 
                 display = new string[3] { "Floyd-Steinberg", "Stucki", "Bayer Ordered 8x8" };
                 type = new DitherType[3] { DitherType.ErrorDiffusion, DitherType.ErrorDiffusion, DitherType.OrderedDither };

@@ -95,21 +95,23 @@ namespace SpongeEffect {
         /// src.
         /// </summary>
         private void Render(Surface dst, Surface src, Rectangle rect) {
-            // A fresh property set is built for each rectangle, so no clouds settings carry over
-            // from one call to the next.
-            this.cloudsProps = this.cloudsEffect.CreatePropertyCollection();
-            PropertyBasedEffectConfigToken parameters = new PropertyBasedEffectConfigToken(this.cloudsProps);
+            lock (this.cloudsEffect) {
+                // A fresh property set is built for each rectangle, so no clouds settings carry over
+                // from one call to the next.
+                this.cloudsProps = this.cloudsEffect.CreatePropertyCollection();
+                PropertyBasedEffectConfigToken parameters = new PropertyBasedEffectConfigToken(this.cloudsProps);
 
-            // Brush Size 0..10 gives a clouds scale of 22..32.
-            parameters.SetPropertyValue(CloudsEffect.PropertyNames.Scale, this.Amount1 + 22);
-            // Roughness 0..10 maps to a power of 1.0 down to 0.0, for example 7 gives 0.3.
-            parameters.SetPropertyValue(CloudsEffect.PropertyNames.Power, 1 - (this.Amount2 / 10.0));
-            // The fixed seed gives every rectangle and every run the same noise, so tiles join
-            // without seams.
-            parameters.SetPropertyValue(CloudsEffect.PropertyNames.Seed, 255);
-            this.cloudsEffect.SetRenderInfo(parameters, new RenderArgs(dst), new RenderArgs(src));
+                // Brush Size 0..10 gives a clouds scale of 22..32.
+                parameters.SetPropertyValue(CloudsEffect.PropertyNames.Scale, this.Amount1 + 22);
+                // Roughness 0..10 maps to a power of 1.0 down to 0.0, for example 7 gives 0.3.
+                parameters.SetPropertyValue(CloudsEffect.PropertyNames.Power, 1 - (this.Amount2 / 10.0));
+                // The fixed seed gives every rectangle and every run the same noise, so tiles join
+                // without seams.
+                parameters.SetPropertyValue(CloudsEffect.PropertyNames.Seed, 255);
+                this.cloudsEffect.SetRenderInfo(parameters, new RenderArgs(dst), new RenderArgs(src));
 
-            this.cloudsEffect.Render(new Rectangle[] { rect }, 0, 1);
+                this.cloudsEffect.Render(new Rectangle[] { rect }, 0, 1);
+            }
 
             for (int y = rect.Top; y < rect.Bottom; y++) {
                 // Checked once per row; on cancel the rest of the rectangle keeps the raw clouds.

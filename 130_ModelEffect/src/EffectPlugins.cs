@@ -168,7 +168,7 @@ namespace ModelEffect
 
                                 case 6:
                                     // Random.Next(255) returns a value from 0 to 254.
-                                    vv = ran.Next(255);
+                                    lock (ran) { vv = ran.Next(255); }
                                     break;
 
                                 case 7:
@@ -235,7 +235,7 @@ namespace ModelEffect
                                     break;
 
                                 case 6:
-                                    vr = ran.Next(255);
+                                    lock (ran) { vr = ran.Next(255); }
                                     break;
 
                                 case 7:

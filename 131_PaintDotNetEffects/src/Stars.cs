@@ -154,8 +154,10 @@ namespace PaintDotNet.Effects
                         dstArgs.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
                     }
 
-                    // The star is drawn once for every rectangle in rois, not clipped to it, so
-                    // the same lines are redrawn over every band that is rendered.
+                    // The star is drawn once for every rectangle in rois, clipped to it, so
+                    // each band only receives its own part of the lines.
+                    Region savedClip = dstArgs.Graphics.Clip;
+                    dstArgs.Graphics.SetClip(rect, System.Drawing.Drawing2D.CombineMode.Intersect);
                     for (int i2 = 1; i2 < starVertex + 1; i2++)
                     {
                         // displayOption 1 skips the spokes from centre to tips. Option 3 skips the
@@ -191,6 +193,8 @@ namespace PaintDotNet.Effects
                         p = x_center + x;
                         m = y_center + y;
                     }
+                    dstArgs.Graphics.Clip = savedClip;
+                    savedClip.Dispose();
                 }
             }
         }

@@ -255,6 +255,10 @@ namespace trail3dEffect
                             dst[x,y] = src[x,y];
                         }
                     }
+                    else
+                    {
+                        dst[x,y] = u;
+                    }
                 }
             }
         }

@@ -200,11 +200,13 @@ namespace LansaLia
 
             // Source is copied first so areas with no puffs keep the original pixels.
             dst.CopySurface(src, rect.Location, rect);
-            Graphics g = new RenderArgs(dst).Graphics;
+            RenderArgs ra = new RenderArgs(dst);
+            Graphics g = ra.Graphics;
 
             // Each call paints every puff but clips to its own tile, so parallel tiles write only
             // inside their rectangle.
-            g.Clip = new Region(rect);
+            Region clip = new Region(rect);
+            g.Clip = clip;
             g.SmoothingMode = SmoothingMode.AntiAlias;
 
             if (alpha)
@@ -233,6 +235,14 @@ namespace LansaLia
                     (int)maxCloudSize2
                 );
 
+                if (cloudRect2.Width < 1)
+                {
+                    // A puff under a pixel across has no gradient to draw; its alpha draw is still
+                    // taken so the puffs after it stay the same.
+                    rand.NextDouble();
+                    path2.Dispose();
+                    continue;
+                }
                 path2.AddEllipse(cloudRect2);
                 using (var pgb = new PathGradientBrush(path2))
                 {
@@ -247,6 +257,9 @@ namespace LansaLia
                 }
                 path2.Dispose();
             }
+            clip.Dispose();
+            g.Dispose();
+            ra.Dispose();
         }
     }
 

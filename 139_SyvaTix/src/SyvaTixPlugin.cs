@@ -148,7 +148,7 @@ namespace SyvaTix
                 // The peeling loop below runs about Amount1 times. For example, 30 gives a step of
                 // 1/30 ≈ 0.033 and intensities 0, 0.033, ... up to about 0.967.
                 double SliceInterval = (1 / Amount1);
-                BitmapData data = bitmap.LockBits(rect, ImageLockMode.ReadOnly, bitmap.PixelFormat);
+                BitmapData data = bitmap.LockBits(rect, ImageLockMode.ReadWrite, bitmap.PixelFormat);
                 byte* Pixel = (byte*)(void*)data.Scan0;
                 for (int j = rect.Top; j < rect.Bottom; ++j)
                 {
@@ -195,10 +195,10 @@ namespace SyvaTix
                                     if (Amount4 != 0)
                                     {
                                         // Quantises the intensity into Amount4 bands. The inner
-                                        // 300 / Amount4 is integer division. For Amount4 = 4:
+                                        // 300.0 / Amount4 is floating-point division. For Amount4 = 4:
                                         // 300/4 = 75. At fill 0.3, 90/75 truncates to 1, giving
                                         // 0.25. At fill 0.5, 150/75 = 2, giving 0.5.
-                                        intensity = Math.Truncate((fillPercentage) * 300 / (300 / Amount4)) / Amount4;
+                                        intensity = Math.Truncate((fillPercentage) * 300 / (300.0 / Amount4)) / Amount4;
                                     }
                                     else
                                     {

@@ -369,6 +369,9 @@ namespace MeldaTor
             ShapeVal.Enabled = setval;
             DensityVal.Enabled = setval;
             zoom2.Enabled = setval;
+            Render.Enabled = setval;
+            ClrButton.Enabled = setval;
+            buttonOK.Enabled = setval;
         }
 
         unsafe private void Render_Flames()

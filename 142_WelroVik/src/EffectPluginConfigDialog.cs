@@ -27,6 +27,7 @@ namespace WelroVik
         private RadioButton rbRectangle;
         private RadioButton rbSelection;
         private string FileName = string.Empty;
+        private bool loadingToken;
 
         protected override void InitialInitToken()
         {
@@ -37,6 +38,10 @@ namespace WelroVik
 
         protected override void InitTokenFromDialog()
         {
+            // While the controls are being filled from a token they are only partly set, so
+            // nothing is read back until that is done.
+            if (loadingToken)
+                return;
             EffectPluginConfigToken token1 = (EffectPluginConfigToken)EffectToken;
             token1.Border = (int)BorderSz.Value;
             token1.Clip = Clip;
@@ -49,6 +54,7 @@ namespace WelroVik
         protected override void InitDialogFromToken(EffectConfigToken effectToken)
         {
             EffectPluginConfigToken token = (EffectPluginConfigToken)effectToken;
+            loadingToken = true;
 
             // NumericUpDown.Value throws outside Minimum..Maximum, and the designer leaves these
             // boxes at 0..100. The limits are therefore copied from the scroll bars before any
@@ -69,6 +75,8 @@ namespace WelroVik
             // checked.
             rbRectangle.Checked = !token.SelectionMode;
             Squeeze.Value = token.Squeeze;
+            loadingToken = false;
+            FinishTokenUpdate();
         }
         
         public EffectPluginConfigDialog()

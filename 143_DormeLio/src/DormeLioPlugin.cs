@@ -76,6 +76,8 @@ namespace DormeLio
         /// </summary>
         private Surface CS;
 
+        private readonly object csLock = new object();
+
         private PropertyCollection cloudsProps;
 
         private CloudsEffect cloudsEffect = new CloudsEffect();
@@ -271,21 +273,24 @@ namespace DormeLio
             // tiles join without seams.
             System.Drawing.Rectangle boundsInt = base.EnvironmentParameters.GetSelection(src.Bounds).GetBoundsInt();
             // Only the first Render call after settings change builds the clouds. It sets Amount12
-            // to make later tiles reuse CS; a checked lock box skips this step entirely.
-            if (!Amount12)
+            // to make later tiles reuse CS; a checked lock box skips this step once CS exists.
+            lock (csLock)
             {
-                Amount12 = true;
-                // The clone gives CS the source's size; the clouds effect then draws into it,
-                // using src as its source.
-                CS = src.Clone();
-                cloudsProps = cloudsEffect.CreatePropertyCollection();
-                PropertyBasedEffectConfigToken propertyBasedEffectConfigToken = new PropertyBasedEffectConfigToken(cloudsProps);
-                propertyBasedEffectConfigToken.SetPropertyValue(CloudsEffect.PropertyNames.Scale, Amount1);
-                propertyBasedEffectConfigToken.SetPropertyValue(CloudsEffect.PropertyNames.Power, Amount2);
-                propertyBasedEffectConfigToken.SetPropertyValue(CloudsEffect.PropertyNames.Seed, (int)Amount3);
-                cloudsEffect.SetRenderInfo(propertyBasedEffectConfigToken, new RenderArgs(CS), new RenderArgs(src));
-                // The clouds effect's own render must finish before the loops below read CS.
-                cloudsEffect.Render(new System.Drawing.Rectangle[1] { boundsInt }, 0, 1);
+                if (!Amount12 || CS == null)
+                {
+                    Amount12 = true;
+                    // The clone gives CS the source's size; the clouds effect then draws into it,
+                    // using src as its source.
+                    CS = src.Clone();
+                    cloudsProps = cloudsEffect.CreatePropertyCollection();
+                    PropertyBasedEffectConfigToken propertyBasedEffectConfigToken = new PropertyBasedEffectConfigToken(cloudsProps);
+                    propertyBasedEffectConfigToken.SetPropertyValue(CloudsEffect.PropertyNames.Scale, Amount1);
+                    propertyBasedEffectConfigToken.SetPropertyValue(CloudsEffect.PropertyNames.Power, Amount2);
+                    propertyBasedEffectConfigToken.SetPropertyValue(CloudsEffect.PropertyNames.Seed, (int)Amount3);
+                    cloudsEffect.SetRenderInfo(propertyBasedEffectConfigToken, new RenderArgs(CS), new RenderArgs(src));
+                    // The clouds effect's own render must finish before the loops below read CS.
+                    cloudsEffect.Render(new System.Drawing.Rectangle[1] { boundsInt }, 0, 1);
+                }
             }
             for (int i = rect.Top; i < rect.Bottom; i++)
             {

@@ -1454,8 +1454,11 @@ namespace MelneMex
                     // transparent.
                     if (OverLay.Checked)
                     {
-                        Bitmap originalBmp = new RenderArgs(EffectSourceSurface).Bitmap;
-                        g.DrawImage(originalBmp, 0, 0);
+                        using (RenderArgs originalArgs = new RenderArgs(EffectSourceSurface))
+                        using (Bitmap originalBmp = originalArgs.Bitmap)
+                        {
+                            g.DrawImage(originalBmp, 0, 0);
+                        }
                     }
                     g.DrawImage(LargeBmp, 0, 0);
                     if (passImage)
@@ -1633,10 +1636,11 @@ namespace MelneMex
             string path = GetFileName();
             if (path != string.Empty)
             {
+                Bitmap tempMap = null;
                 try
                 {
-                    PreMap = new Bitmap(path);
-                    string pxStr = PreMap.PixelFormat.ToString();
+                    tempMap = new Bitmap(path);
+                    string pxStr = tempMap.PixelFormat.ToString();
                     // Indexed pixel formats are rejected by looking for "Indexed" in the format
                     // name. Images smaller than 10 pixels on either side are rejected too. The
                     // catch also covers files that fail to load.
@@ -1645,7 +1649,7 @@ namespace MelneMex
                         MessageBox.Show("Bad File Format - Indexed Images not allowed!!");
                         return;
                     }
-                    if (PreMap.Width < 10 | PreMap.Height < 10)
+                    if (tempMap.Width < 10 | tempMap.Height < 10)
                     {
                         MessageBox.Show("Images less 10 pixels not allowed!!");
                         return;
@@ -1656,6 +1660,7 @@ namespace MelneMex
                     MessageBox.Show("Bad File Format - Indexed Images not allowed!!");
                     return;
                 }
+                PreMap = tempMap;
                 LockOut(true, "LockOut");
                 MapLED.BackColor = Color.Lime;
                 PreTexture = new Bitmap(PreMap.Width, PreMap.Height);

@@ -199,38 +199,40 @@ namespace TubeObliqueEffect
                 float mult = 2;
                 for (int y = roi.Top; y < roi.Bottom; ++y)
                 {
-                    // Asin argument is 2*(y-cy)/h, so for rows inside the selection it spans about
-                    // -1..1 and cos(z) is 1 at the centre row, falling toward 0 at the top and
+                    // Asin argument is 2*(y-top-cy)/h, so for rows inside the selection it spans
+                    // about -1..1 and cos(z) is 1 at the centre row, falling toward 0 at the top and
                     // bottom edges. Example: h=200, cy=100, y=150 gives asin(0.5), cos≈0.866.
-                    float z = (float)(Math.Asin(mult * (y - cy) / h));
+                    float z = (float)(Math.Asin(mult * (y - selection.Top - cy) / h));
                     // With centering=1 the factor (cos(z)-1) is zero on the centre row, so that
                     // row stays put and the shift grows toward the edges; with 0 the centre row
                     // gets the full shift and the edges almost none.
                     float vertshift = (float)((Math.Cos(z) - centering) * svert);
                     // Mirroring negates the shift only past the centre row, so the two halves bend
                     // in opposite directions.
-                    if (fliph && y > cy)
+                    if (fliph && y - selection.Top > cy)
                     {
                         vertshift = -vertshift;
                     }
                     for (int x = roi.Left; x < roi.Right; ++x)
                     {
                         // Acos argument is 2*(x-cx)/w, so sin(a) is 1 at the centre column and
-                        // near 0 at the left and right edges. Coordinates are not shifted by
-                        // selection.Left/Top, so a selection away from the origin feeds arguments
-                        // outside -1..1 and Math.Acos/Asin return NaN.
-                        float a = (float)(Math.Acos(mult * (x - cx) / w));
+                        // near 0 at the left and right edges. Coordinates are taken relative to
+                        // selection.Left/Top, so the arguments stay within -1..1 wherever the
+                        // selection lies.
+                        float a = (float)(Math.Acos(mult * (x - selection.Left - cx) / w));
                         float horijhift = (float)(Math.Sin(a) * shori - centering * shori);
-                        if (flipv && x > cx)
+                        if (flipv && x - selection.Left > cx)
                         {
                             horijhift = -horijhift;
                         }
 
                         // IEEERemainder returns a value in about [-w/2, w/2] rather than [0, w),
-                        // so the sample coordinate can be negative; the wrapped bilinear sampler
-                        // handles that by wrapping around the surface.
-                        float rx = (float)(Math.IEEERemainder(vertshift + x, w));
-                        float ry = (float)(Math.IEEERemainder(horijhift + y, h));
+                        // so a negative one is moved up by w; the sample then wraps within the
+                        // selection, taken relative to its left and top.
+                        float rx = (float)(Math.IEEERemainder(vertshift + x - selection.Left, w));
+                        float ry = (float)(Math.IEEERemainder(horijhift + y - selection.Top, h));
+                        rx = selection.Left + (rx < 0 ? rx + w : rx);
+                        ry = selection.Top + (ry < 0 ? ry + h : ry);
 
 
                         for (int j = 0; j < aaSampleCount; j++)

@@ -327,11 +327,15 @@ namespace Tweaktrans2Effect
                             realthresh = threshdiff / relthresh;
                             break;
                         case (byte)Amount12Options.Amount12Option3: // metallic
-                            // This is integer division before conversion to double, so zzzz moves
-                            // in whole steps; when Amount1 is 0 and Amount10 is above -1 the
-                            // divisor is zero and an int division by zero throws, and Amount10 of
-                            // exactly -1 also makes the divisor zero.
-                            double zzzz = (origline-origglow)/(Amount1*(1+Amount10));
+                            // Amount10 is a double, so this is floating division; when Amount1 is
+                            // 0 or Amount10 is exactly -1 the divisor is zero and the smooth blend
+                            // computed above is kept.
+                            double metaldiv = Amount1*(1+Amount10);
+                            if (metaldiv == 0)
+                            {
+                                break;
+                            }
+                            double zzzz = (origline-origglow)/metaldiv;
                             double yyyy = relthresh/128.0;
                             // The sine of this phase swings between -1 and 1 as the alpha
                             // difference grows, so realthresh repeats and gives bands of edge and

@@ -198,8 +198,8 @@ namespace VibratoEffect
                         // Coordinates are normalised so the selection centre maps to 0 and its
                         // left and top edges map to -1. Example: a selection from 0 to 200 gives
                         // px = 100, so x = 150 gives kx = 0.5.
-                        double kx = ((double)x - px) / px;
-                        double ky = ((double)y - py) / py;
+                        double kx = ((double)x - px) / (px - (double)selection.Left);
+                        double ky = ((double)y - py) / (py - (double)selection.Top);
 
                         // The weight is zero on the diagonal kx == ky and on the lines kx = ±vRX
                         // and ky = ±vRY, so the zoom values set where a channel stays unchanged.

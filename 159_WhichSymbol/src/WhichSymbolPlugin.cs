@@ -117,7 +117,7 @@ namespace WhichSymbol
             g.SmoothingMode = SmoothingMode.AntiAlias;
             // Without this clip, DrawString could paint outside the rectangle given to this call
             // and overwrite pixels that another call is handling.
-            g.Clip = new Region(rect);
+            g.SetClip(rect);
 
             ColorBgra c = EnvironmentParameters.PrimaryColor;
             SolidBrush sbBrush = new SolidBrush(Color.FromArgb((int)c.A, (int)c.R, (int)c.G, (int)c.B));
@@ -216,6 +216,12 @@ namespace WhichSymbol
                 }
 
             }
+
+            sbBrush.Dispose();
+            f1.Dispose(); f2.Dispose(); f3.Dispose(); f4.Dispose(); f5.Dispose();
+            f6.Dispose(); f7.Dispose(); f8.Dispose(); f9.Dispose();
+            g.Dispose();
+            raRenderArgs.Dispose();
         }
 
     }

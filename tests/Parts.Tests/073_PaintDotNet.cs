@@ -24,6 +24,18 @@ namespace Parts.Tests
         }
 
         [Fact]
+        public void TranslucentRaysAreBlendedOnceInEveryBand()
+        {
+            // The host renders in bands; a ray at the top and one at the bottom get the same blend.
+            StartOptions options = new StartOptions { PrimaryColor = ColorBgra.Red, SecondaryColor = ColorBgra.FromBgra(255, 0, 0, 128) };
+            using (Surface src = Host.Filled(100, 100, ColorBgra.White))
+            using (Surface dst = Host.Render("073_PaintDotNet", null, src, options, "amount1=4"))
+            {
+                Assert.Equal(dst[50, 85], dst[50, 15]);
+            }
+        }
+
+        [Fact]
         public void TheDialogStartsFromTheDefaultTokenAndOkRendersIt()
         {
             // 50 rays by default: the last (even, primary) is centred on 0 degrees, ray 25 (odd,

@@ -1,5 +1,6 @@
 using System.Drawing;
 using PaintDotNet;
+using PaintDotNet.Effects;
 using Xunit;
 
 namespace Parts.Tests
@@ -27,6 +28,22 @@ namespace Parts.Tests
                         }
                     }
                     Assert.True(nearChanged);
+                }
+            }
+        }
+
+        [Fact]
+        public void TheFinalRenderRepeatsThePreview()
+        {
+            // One effect instance renders the preview and then the final image with the same seed.
+            using (Surface src = Host.Filled(20, 20, ColorBgra.White))
+            using (Effect effect = Start.CreateEffect("075_LocalNoiseEffect"))
+            {
+                src.Clear(new Rectangle(10, 0, 1, 20), ColorBgra.Red);
+                using (Surface a = Start.RenderEffect(effect, src, new StartOptions()))
+                using (Surface b = Start.RenderEffect(effect, src, new StartOptions()))
+                {
+                    for (int y = 0; y < 20; y++) for (int x = 0; x < 20; x++) Assert.Equal(a[x, y], b[x, y]);
                 }
             }
         }

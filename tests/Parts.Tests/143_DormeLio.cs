@@ -37,5 +37,18 @@ namespace Parts.Tests
                 Assert.Equal(ColorBgra.Red, dst[56, 39]);
             }
         }
+
+        [Fact]
+        public void WithTheLockBoxCheckedTheFirstRenderBuildsTheCloudsToo()
+        {
+            // Repeating the effect with saved settings can start with Lock Image checked.
+            using (Surface src = Host.Filled(32, 32, ColorBgra.Red))
+            using (Surface locked = Host.Render("143_DormeLio", src, "Amount12=true"))
+            using (Surface unlocked = Host.Render("143_DormeLio", src))
+            {
+                Assert.Equal(unlocked[10, 20], locked[10, 20]);
+                Assert.NotEqual(ColorBgra.Red, locked[10, 20]);
+            }
+        }
     }
 }

@@ -23,5 +23,20 @@ namespace Parts.Tests
                 }
             }
         }
+
+        [Fact]
+        public void LateSlicesStayWithinTheCentreColour()
+        {
+            // Mix 31 peels 31 rings of a 61x61 square; with 28 slices the last ring (the middle
+            // pixel, fill 30/31) is slice 27 of 28, so its grey is 245, not past white.
+            using (Surface src = Host.Filled(63, 63, ColorBgra.TransparentBlack))
+            {
+                src.Clear(new Rectangle(1, 1, 61, 61), ColorBgra.Red);
+                using (Surface dst = Host.Render("139_SyvaTix", src, "Amount1=31", "Amount2=#FFFFFF", "Amount3=#000000", "Amount4=28", "Amount5=0"))
+                {
+                    Assert.Equal(ColorBgra.FromBgr(245, 245, 245), dst[31, 31]);
+                }
+            }
+        }
     }
 }

@@ -21,5 +21,21 @@ namespace Parts.Tests
                 }
             }
         }
+
+        [Fact]
+        public void ASelectionAwayFromTheOriginKeepsItsOwnPixels()
+        {
+            // Offset 0 shifts nothing, so the selection in the middle is left as it was.
+            using (Surface src = new Surface(60, 60))
+            {
+                for (int y = 0; y < 60; y++)
+                    for (int x = 0; x < 60; x++) src[x, y] = ColorBgra.FromBgr((byte)(4 * y), 0, (byte)(4 * x));
+                using (Surface dst = Host.Render("148_TubeOblique", null, src, new StartOptions { Selection = new System.Drawing.Rectangle(20, 20, 20, 20) }, "AALevel=1"))
+                {
+                    Assert.Equal(src[25, 35], dst[25, 35]);
+                    Assert.Equal(src[38, 22], dst[38, 22]);
+                }
+            }
+        }
     }
 }

@@ -22,5 +22,16 @@ namespace Parts.Tests
                 }
             }
         }
+
+        [Fact]
+        public void MetallicModeWithBlurRadiusZeroGivesTheMiddleColour()
+        {
+            // No blur leaves no glow, so every pixel takes the middle colour (orange by default).
+            using (Surface src = Host.Filled(4, 2, ColorBgra.Red))
+            using (Surface dst = Host.Render("150_Tweaktrans2Effect", src, "Amount1=0", "Amount12=Amount12Option3"))
+            {
+                Assert.Equal(ColorBgra.FromBgr(100, 200, 255), dst[1, 1]);
+            }
+        }
     }
 }

@@ -18,5 +18,17 @@ namespace Parts.Tests
                 Assert.Equal(ColorBgra.FromBgr(10, 20, 30), dst[150, 150]);
             }
         }
+
+        [Fact]
+        public void ASelectionAwayFromTheOriginIsScaledByItsOwnHalfWidth()
+        {
+            // The right half selected: centre (150, 50), half-width 50, so (175, 50) gets the
+            // same 75 as (150, 100) above.
+            using (Surface src = Host.Filled(200, 100, ColorBgra.FromBgr(10, 20, 30)))
+            using (Surface dst = Host.Render("154_VibratoEffect", null, src, new StartOptions { Selection = new System.Drawing.Rectangle(100, 0, 100, 100) }))
+            {
+                Assert.Equal(ColorBgra.FromBgr(85, 95, 105), dst[175, 50]);
+            }
+        }
     }
 }

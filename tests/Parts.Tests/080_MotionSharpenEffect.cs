@@ -26,5 +26,17 @@ namespace Parts.Tests
                 }
             }
         }
+
+        [Fact]
+        public void DarkenKeepsLightTranslucentPixels()
+        {
+            // Translucent white scores above opaque white; the first sample is still taken.
+            using (Surface src = Host.Filled(10, 10, ColorBgra.FromBgra(255, 255, 255, 200)))
+            using (Surface dst = Host.Render("080_MotionSharpenEffect", src, "Mode=Darken"))
+            {
+                Assert.Equal(200, dst[5, 5].A);
+                Assert.InRange(dst[5, 5].R, 250, 255);
+            }
+        }
     }
 }

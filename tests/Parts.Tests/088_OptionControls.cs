@@ -55,5 +55,12 @@ namespace Parts.Tests
             // Without a translation file the item shows its key.
             Assert.Equal("ColorWheel.Select.Secondary", result[1]);
         }
+
+        [Fact]
+        public void VectorBoxesWithARangeBelowZeroGiveTheRatioOfAPositiveY()
+        {
+            Assert.Equal(2.0, WithControl("OptionControls.OptionInt32VectorEditBox", box => (double)box.Ratio, 6, 3));
+            Assert.Equal(2.0, WithControl("OptionControls.OptionDoubleVectorEditBox", box => (double)box.Ratio, 6.0, -9.0, 9.0, 3.0, -9.0, 9.0));
+        }
     }
 }

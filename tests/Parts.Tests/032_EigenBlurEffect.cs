@@ -27,5 +27,15 @@ namespace Parts.Tests
                 }
             }
         }
+
+        [Fact]
+        public void SigmaZeroLeavesTheImageUnchanged()
+        {
+            using (Surface src = Host.Filled(5, 5, ColorBgra.FromBgra(10, 20, 30, 200)))
+            using (Surface dst = Host.Render("032_EigenBlurEffect", src, "Amount1=0", "Amount2=true"))
+            {
+                Assert.Equal(src[2, 2], dst[2, 2]);
+            }
+        }
     }
 }

@@ -165,5 +165,38 @@ namespace Parts.Tests
             object center = sphere.GetType().GetProperty("Center").GetValue(sphere, null);
             Assert.Equal(0f, (float)center.GetType().GetField("Y").GetValue(center));
         }
+
+        [Fact]
+        public void MirrorOverLineDialogOpensOnAVeryWideImage()
+        {
+            // 600x2 scales to a 256x0 thumbnail unless its height is kept at one pixel.
+            using (Surface src = Host.Filled(600, 2, ColorBgra.Red))
+            using (Surface dst = Host.Render(Part, "MirrorOverLineEffect", src, Dialog()))
+            {
+                Assert.Equal(ColorBgra.Red, dst[500, 1]);
+            }
+        }
+
+        [Fact]
+        public void PolygonalTransparencyCoversASliverWithinOneColumn()
+        {
+            // A polygon from x 5.25 to 5.75 on a 16 px wide image covers half of column 5.
+            using (Surface src = Host.Filled(16, 4, ColorBgra.Red))
+            using (Effect effect = Start.CreateEffect(Part, "EOPolygonalTransparency"))
+            using (Surface dst = new Surface(16, 4))
+            using (RenderArgs dstArgs = new RenderArgs(dst))
+            using (RenderArgs srcArgs = new RenderArgs(src))
+            {
+                EffectConfigToken token = Start.CreateToken(effect, src, new PdnRegion(src.Bounds), new StartOptions());
+                PointF[] vertices = (PointF[])token.GetType().GetProperty("Vertices").GetValue(token, null);
+                vertices[0] = new PointF(23 / 64f, 0);
+                vertices[1] = new PointF(23 / 64f, 1);
+                vertices[2] = new PointF(21 / 64f, 1);
+                vertices[3] = new PointF(21 / 64f, 0);
+                effect.Render(token, dstArgs, srcArgs, new[] { src.Bounds });
+                Assert.Equal(128, dst[5, 2].A);
+                Assert.Equal(0, dst[6, 2].A);
+            }
+        }
     }
 }

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Drawing;
 using PaintDotNet;
+using PaintDotNet.Effects;
 using Xunit;
 
 namespace Parts.Tests
@@ -20,6 +22,24 @@ namespace Parts.Tests
                     Assert.Equal(0, dst[10, 50].A);
                     Assert.Equal(255, dst[80, 50].A);
                     Assert.True(dst[80, 45].B > 150 && dst[80, 52].B < 100);
+                }
+            }
+        }
+
+        [Fact]
+        public void TheSameSettingsGiveTheSameLayoutAgain()
+        {
+            // Cells at random places: a second render by the same effect draws them again there.
+            StartOptions options = new StartOptions();
+            options.Values.Add(new KeyValuePair<string, string>("PosRand", "100"));
+            using (Surface src = Host.Filled(60, 60, ColorBgra.Gray))
+            using (Effect effect = Start.CreateEffect("038_FacetEffect"))
+            using (Surface first = Start.RenderEffect(effect, src, options))
+            using (Surface again = Start.RenderEffect(effect, src, options))
+            {
+                for (int y = 0; y < 60; y++)
+                {
+                    for (int x = 0; x < 60; x++) Assert.Equal(first[x, y], again[x, y]);
                 }
             }
         }

@@ -107,5 +107,18 @@ namespace Parts.Tests
             }
             return sum;
         }
+
+        [Fact]
+        public void DialogKeepsATwoDecimalCrossHatch()
+        {
+            StartOptions options = new StartOptions { Dialog = true, Accept = true };
+            options.Values.Add(new KeyValuePair<string, string>("CrossHatch", "0.57"));
+            using (Effect effect = Start.CreateEffect(Part))
+            using (Surface src = Host.Filled(4, 4, ColorBgra.White))
+            {
+                EffectConfigToken token = Start.CreateToken(effect, src, new PdnRegion(src.Bounds), options);
+                Assert.Equal(0.57, (double)token.GetType().GetProperty("CrossHatch").GetValue(token, null), 6);
+            }
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System.Drawing;
 using PaintDotNet;
+using PaintDotNet.Effects;
 using Xunit;
 
 namespace Parts.Tests
@@ -27,6 +28,23 @@ namespace Parts.Tests
                     Assert.Equal(ColorBgra.White, dst[5, 4]);
                     Assert.Equal(ColorBgra.White, dst[6, 3]);
                 }
+            }
+        }
+
+        [Fact]
+        public void CopiesTheSourceAroundTheDot()
+        {
+            // The host's destination may hold anything (here black) before the render.
+            using (Surface src = Host.Filled(6, 6, ColorBgra.White))
+            using (Surface dst = Host.Filled(6, 6, ColorBgra.Black))
+            using (RenderArgs dstArgs = new RenderArgs(dst))
+            using (RenderArgs srcArgs = new RenderArgs(src))
+            using (Effect effect = Start.CreateEffect("043_PaintDotNetEffects"))
+            {
+                effect.EnvironmentParameters = new EffectEnvironmentParameters(ColorBgra.Red, ColorBgra.White, 2, new PdnRegion(src.Bounds), src);
+                effect.Render(null, dstArgs, srcArgs, new[] { src.Bounds }, 0, 1);
+                Assert.Equal(ColorBgra.Red, dst[3, 3]);
+                Assert.Equal(ColorBgra.White, dst[0, 0]);
             }
         }
     }

@@ -46,6 +46,8 @@ namespace PaintNetTemplate1
                 X2 = token.FX;
                 Y2 = token.FY;
                 rnd = token.Rnd;
+                // Reseeded for every shape call, so each rectangle draws the same jitter.
+                myrand = new Random(0);
         }
         public void chkdirt(bool tokendrt)
         {

@@ -24,5 +24,19 @@ namespace Parts.Tests
                 }
             }
         }
+
+        [Fact]
+        public void ScalesByTheSelectionsHalfHeightWhenItStartsLower()
+        {
+            // Selection rows 10-30, centre (10,20): (20,14) reads x = 10 + 0.8 * 10 = 18, as above.
+            using (Surface src = new Surface(21, 31))
+            {
+                for (int y = 0; y < 31; y++) for (int x = 0; x < 21; x++) src[x, y] = ColorBgra.FromBgr(0, 0, (byte)(10 * x));
+                using (Surface dst = Host.Render("109_ReverseFisheyeEffect", null, src, new StartOptions { Selection = new System.Drawing.Rectangle(0, 10, 21, 21) }, "Amount1=1"))
+                {
+                    Assert.InRange(dst[20, 14].R, 179, 181);
+                }
+            }
+        }
     }
 }

@@ -30,5 +30,16 @@ namespace Parts.Tests
                 Assert.Equal(ColorBgra.FromBgra(0, 60, 0, 255), dst[4, 0]);
             }
         }
+
+        [Fact]
+        public void StripesKeepTheImagesGridInASelectionOffTheGrid()
+        {
+            // Blocks of 6 from the image's left edge: column 2 is green even where the selection starts.
+            using (Surface src = Host.Filled(12, 6, Source))
+            using (Surface dst = Host.Render("113_PaintDotNetEffects", null, src, new StartOptions { Selection = new System.Drawing.Rectangle(2, 0, 10, 6) }, "Amount=2"))
+            {
+                Assert.Equal(ColorBgra.FromBgra(0, 60, 0, 255), dst[2, 3]);
+            }
+        }
     }
 }

@@ -118,5 +118,34 @@ namespace Parts.Tests
             }
             Assert.Equal("", previews.ToString());
         }
+
+        [Fact]
+        public void AFolderOfOnlyUnusablePatternsFallsBackToTheBuiltInOnes()
+        {
+            // Two patterns with an empty row are both unusable; the start renders Floyd-Steinberg.
+            string home = Path.Combine(Path.GetTempPath(), "scd-home2");
+            string folder = DitherFolder(home);
+            string input = Path.Combine(Path.GetTempPath(), "scd-in2.png"), output = Path.Combine(Path.GetTempPath(), "scd-out2.png");
+            Directory.CreateDirectory(folder);
+            try
+            {
+                foreach (string name in new[] { "a.xml", "b.xml" }) File.WriteAllText(Path.Combine(folder, name), "<pattern><row/></pattern>");
+                using (Surface src = Host.Filled(8, 4, Grey)) Start.SaveImage(src, input);
+                ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + typeof(Start).Assembly.Location + "\" " + Part + " \"" + input + "\" \"" + output + "\"") { UseShellExecute = false };
+                info.EnvironmentVariables["HOME"] = home;
+                info.EnvironmentVariables["MONO_IOMAP"] = "all";
+                using (Process start = Process.Start(info))
+                {
+                    if (!start.WaitForExit(60000)) start.Kill();
+                    Assert.True(start.HasExited && start.ExitCode == 0);
+                }
+                using (Surface dst = Start.LoadImage(output)) Assert.Equal(ColorBgra.White, dst[1, 0]);
+            }
+            finally
+            {
+                Directory.Delete(home, true);
+                File.Delete(output);
+            }
+        }
     }
 }

@@ -32,5 +32,17 @@ namespace Parts.Tests
                 Assert.Equal(ColorBgra.White, dst[70, 30]);
             }
         }
+
+        [Fact]
+        public void EachBandGetsTheStarOnce()
+        {
+            // Half-opaque black over white gives 127 once; the up spoke at (50, 12) lies in the first band.
+            StartOptions options = new StartOptions { PrimaryColor = ColorBgra.FromBgra(0, 0, 0, 128) };
+            using (Surface src = Host.Filled(100, 100, ColorBgra.White))
+            using (Surface dst = Start.RunOnStaThread(() => Host.Render("131_PaintDotNetEffects", null, src, options, Spokes)))
+            {
+                Assert.InRange(dst[50, 12].R, 120, 135);
+            }
+        }
     }
 }

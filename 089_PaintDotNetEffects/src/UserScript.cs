@@ -81,7 +81,10 @@ namespace PaintDotNet.Effects {
 			
 			graphicsPath.AddEllipse(boundsRect);
 			
-			graphics.Clip = new Region(graphicsPath);
+			Region clip = new Region(graphicsPath);
+			graphics.Clip = clip;
+			clip.Dispose();
+			graphicsPath.Dispose();
 			
 			return graphics;
 		}

@@ -123,7 +123,8 @@ namespace ControlZ
                 // informacion invalida, tope minimo mucho mas grande que el maximo, colocar valor por defecto
                 topMin = value;
                 // A minimum above the maximum falls back to 0. Only the stored default and value
-                // are re-clamped here; the text box is left as it is and no event is raised.
+                // are re-clamped and the arrows re-synched here; the text box is left as it is and
+                // no event is raised.
                 topMin = topMin > topMax ? 0 : topMin;
                 defaultTop = defaultTop > topMax ? topMax :
                              defaultTop < topMin ? topMin :
@@ -131,6 +132,7 @@ namespace ControlZ
                 topValue = topValue > topMax ? topMax :
                            topValue < topMin ? topMin :
                            topValue;
+                SynchControl();
             }
         }
 
@@ -151,6 +153,7 @@ namespace ControlZ
                 defaultBot = defaultBot > bottomMax ? bottomMax :
                              defaultBot < bottomMin ? bottomMin :
                              defaultBot;
+                SynchControl();
             }
         }
 

@@ -248,7 +248,9 @@ namespace PolygonesEffect
 			}
 			// The clip keeps drawing inside this call's rectangle. Parts of a line that fall in
 			// other rectangles are drawn by their own calls.
-			g.Clip = new Region(rect);
+			Region clipRegion = new Region(rect);
+			g.Clip = clipRegion;
+			clipRegion.Dispose();
 
 			double ca=0;
 			// This is the colour phase step per line, in radians. For example, Qt=6, St=1 and CV=1
@@ -269,6 +271,8 @@ namespace PolygonesEffect
 
 			}
 			ra.Dispose();
+			DrawPen.Dispose();
+			SolidPen.Dispose();
 		}
 
 	}

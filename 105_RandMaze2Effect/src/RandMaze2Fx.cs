@@ -289,7 +289,8 @@ namespace RandMaze2Effect
                 }
             }
 
-            System.Drawing.Graphics dc = (new RenderArgs(dst)).Graphics;
+            RenderArgs ra = new RenderArgs(dst);
+            System.Drawing.Graphics dc = ra.Graphics;
             if (AA)
             {
                 dc.SmoothingMode = SmoothingMode.AntiAlias;
@@ -300,7 +301,9 @@ namespace RandMaze2Effect
             }
             // The clip keeps GDI+ drawing inside this call's rectangle, because each call owns
             // only its own rect of dst.
-            dc.Clip = new Region(rect);
+            Region clipRegion = new Region(rect);
+            dc.Clip = clipRegion;
+            clipRegion.Dispose();
             for (y = -1; y < sh; y++)
             {
                 for (x = -1; x < sw; x++)
@@ -327,6 +330,9 @@ namespace RandMaze2Effect
                     }
                 }
             }
+            ra.Dispose();
+            pen1.Dispose();
+            brush.Dispose();
         }
     }
 }

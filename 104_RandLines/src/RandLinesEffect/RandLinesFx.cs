@@ -580,6 +580,8 @@ namespace RandLinesEffect
                 if (Cu) g1.DrawBezier(LPen, (float)x1, (float)y1, (float)x2, (float)y2, (float)x02, (float)y02, (float)x22, (float)y22);
                 else
                     g1.DrawLine(LPen, x1, y1, x2, y2);
+                LPen.Dispose();
+                LBrush.Dispose();
 
 
             }//EndFor

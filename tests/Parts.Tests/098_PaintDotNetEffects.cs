@@ -42,5 +42,19 @@ namespace Parts.Tests
                 Assert.Equal(ColorBgra.Yellow, dst[15, 10]);
             }
         }
+
+        [Fact]
+        public void RectangularToPolarWrapsTheTurnedAngleAndClampsColumnsPastTheEdge()
+        {
+            // Turned a half turn, below the centre reads column 0 (red); a centre moved right reads
+            // the last column (yellow) past the edge, not the pixel before's sample.
+            using (Surface src = Bands())
+            using (Surface turned = Host.Render("098_PaintDotNetEffects", src, "Quality=1", "Choice=R2P", "Angle=180"))
+            using (Surface moved = Host.Render("098_PaintDotNetEffects", src, "Quality=1", "Choice=R2P", "Offset=0.5,0"))
+            {
+                Assert.Equal(ColorBgra.Red, turned[15, 15]);
+                Assert.Equal(ColorBgra.Yellow, moved[19, 0]);
+            }
+        }
     }
 }

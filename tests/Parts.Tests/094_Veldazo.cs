@@ -115,6 +115,22 @@ namespace Parts.Tests
             }
         }
 
+        [Fact]
+        public void AFrameDraggedDownLandsAtTheInsertionLine()
+        {
+            // Frame 0 dropped on the line above row 2 goes between frames 1 and 2.
+            Assembly part = Start.CreateEffect("094_Veldazo").GetType().Assembly;
+            using (Control list = (Control)Activator.CreateInstance(part.GetType("Veldazo.FrameControl"), true))
+            {
+                MethodInfo item = list.GetType().GetMethod("get_Item");
+                for (int i = 0; i < 3; i++) list.GetType().GetMethod("Append").Invoke(list, new[] { Activator.CreateInstance(part.GetType("Veldazo.Frame"), i, 0, 0) });
+                list.GetType().GetField("selFrameInx", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(list, 0);
+                list.GetType().GetField("insFrameInx", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(list, 2);
+                Call(list, "OnDragDrop", new DragEventArgs((IDataObject)item.Invoke(list, new object[] { 0 }), 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move));
+                Assert.Equal("1,0,2", string.Join(",", Enumerable.Range(0, 3).Select(i => Get(item.Invoke(list, new object[] { i }), "Index"))));
+            }
+        }
+
         private static Control Find(Form form, string name)
         {
             return Start.AllControls(form).First(c => c.Name == name);

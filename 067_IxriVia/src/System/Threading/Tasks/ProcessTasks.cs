@@ -8,14 +8,21 @@ namespace System.Threading.Tasks
     {
         private Thread _thread = null;
         private TResult _result;
+        private Exception _error;
 
         public ProcessTask<TResult> StartNew(Func<TResult> func)
         {
             _thread = new Thread(delegate()
             {
-                // If func throws, the exception stays on this thread and is not passed to the
-                // caller of Result.
-                _result = func();
+                // If func throws, the exception is kept and rethrown to the caller of Result.
+                try
+                {
+                    _result = func();
+                }
+                catch (Exception ex)
+                {
+                    _error = ex;
+                }
             });
             _thread.Start();
             return this;
@@ -28,6 +35,7 @@ namespace System.Threading.Tasks
                 // Join blocks until the worker ends, which also makes the write to _result visible
                 // to the caller.
                 _thread.Join();                
+                if (_error != null) throw _error;
                 return _result;
             }
         }

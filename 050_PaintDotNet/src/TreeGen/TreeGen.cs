@@ -426,6 +426,7 @@ namespace TreeGen
 				LinearGradientBrush Brush;
 				Brush = new LinearGradientBrush(p34new, p12new, Color.FromArgb((int)PrimColor.A, (int)PrimColor.R, (int)PrimColor.G, (int)PrimColor.B), Color.FromArgb((int)BackColor.A, (int)BackColor.R, (int)BackColor.G, (int)BackColor.B));
 				ra.Graphics.FillPolygon(Brush, points);
+				Brush.Dispose();
 			}
 			// Edge lines: a dark line down one side and a light line down the other.
 			if(tkb3)

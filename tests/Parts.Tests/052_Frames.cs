@@ -23,5 +23,19 @@ namespace Parts.Tests
                 Assert.Equal(ColorBgra.Gray, dst[5, 5]);
             }
         }
+
+        [Fact]
+        public void TheCornerSplitsRunAlongTheSelectionsOwnDiagonals()
+        {
+            // FR1 on (30, 10, 40, 40): the left band is secondary below the diagonal from the
+            // selection's corner, not the image's; the top band is primary away from its corners.
+            StartOptions options = new StartOptions { Selection = new Rectangle(30, 10, 40, 40) };
+            using (Surface src = Host.Filled(80, 60, ColorBgra.Gray))
+            using (Surface dst = Host.Render("052_Frames", null, src, options, "Choice=FR1"))
+            {
+                Assert.Equal(ColorBgra.White, dst[31, 20]);
+                Assert.Equal(ColorBgra.Black, dst[45, 12]);
+            }
+        }
     }
 }

@@ -24,5 +24,22 @@ namespace Parts.Tests
                 }
             }
         }
+
+        [Fact]
+        public void ASelectionInTheLowerHalfGetsItsDetails()
+        {
+            // As above, but only the bottom row is selected: its details are still written.
+            using (Surface src = Host.Filled(2, 2, ColorBgra.Black))
+            {
+                src[0, 0] = ColorBgra.White;
+                src[1, 0] = ColorBgra.White;
+                StartOptions options = new StartOptions { Selection = new System.Drawing.Rectangle(0, 1, 2, 1) };
+                using (Surface dst = Host.Render("056_HaarTransformEffect", null, src, options))
+                {
+                    Assert.Equal(ColorBgra.White, dst[0, 1]);
+                    Assert.Equal(ColorBgra.FromBgr(127, 127, 127), dst[1, 1]);
+                }
+            }
+        }
     }
 }

@@ -174,6 +174,20 @@ namespace Parts.Tests
         }
 
         [Fact]
+        public void ThePerPlaneModesMapTheLogDomainBack()
+        {
+            // IIRMin in the log domain still gives the plane's minimum, not its log-mapped 0.73.
+            dynamic bitmap = Bitmap(5, 4, 1, (p, x, y) => 0.05f * x + 0.1f * y + 0.2f);
+            dynamic op = New("Operations.IncreaseLocalContrastOperation");
+            op.DstBitmap = bitmap;
+            op.Operation = (dynamic)Enum.Parse(Part.GetType("IxriVia.ImageProcessing.Operations.IncreaseLocalContrastOperation+OperationType"), "IIRMin");
+            op.LocalMinMaxFilterSize = float.PositiveInfinity;
+            op.LogDomain = true;
+            op.Apply();
+            Assert.Equal(0.2f, (float)bitmap[0][4, 3], 4);
+        }
+
+        [Fact]
         public void TheDomainTransformFilterSmoothsAcrossWeakEdgesOnly()
         {
             // A step 0 | 1: a tiny SigmaR makes it an edge nothing crosses, a huge one lets it blur.

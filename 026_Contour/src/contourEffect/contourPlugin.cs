@@ -326,7 +326,7 @@ void Render(Surface dst, Surface src, Rectangle rect)
 
             
             // r, g, b, a and dst[x, y] persist across passes of n. Styles that read them (case 7
-            // here, 8 and 10 below) see what the previous pass left. This matters most for
+            // here, 8 below) see what the previous pass left. This matters most for
             // pixels outside the thresholds, which match on every pass.
             if (d >= LinePos && d <= BandHigh) switch (Amount7)
                 {
@@ -410,7 +410,7 @@ void Render(Surface dst, Surface src, Rectangle rect)
                     case 7: r = (int)(LineR * w * sinYvalue * 1.5); g = (int)(LineG * w * sinYvalue * 1.5); b = (int)(LineB * w * sinYvalue * 1.5); a = LineA; break;
                     case 8: r = dst[x, y].B; g = dst[x, y].G; b = dst[x, y].R; a = dst[x, y].A; break;                                //blur  
                     case 9: r = 255 - src[x, y].B; g = 255 - src[x, y].G; b = 255 - src[x, y].R; a = src[x, y].A; break;    //inverted source
-                    case 10: r = 255 - dst[x, y].B; g = 255 - dst[x, y].G; b = 255 - dst[x, y].R; a = dst[x, y].A; break;    //inverted blur
+                    case 10: r = 255 - BlurPixel.B; g = 255 - BlurPixel.G; b = 255 - BlurPixel.R; a = BlurPixel.A; break;    //inverted blur
                     case 11: r = (int)(LineR * bandHighSin0Pos + GapR * bandHighSin0Neg); g = (int)(LineG * bandHighSin0Pos + GapG * bandHighSin0Neg); b = (int)(LineB * bandHighSin0Pos + GapB * bandHighSin0Neg); a = LineA; break;
                     case 12: r = (int)(LineR * bandHighSin0Pos + src[x, y].B * bandHighSin0Neg); g = (int)(LineG * bandHighSin0Pos + src[x, y].G * bandHighSin0Neg); b = (int)(LineB * bandHighSin0Pos + src[x, y].R * bandHighSin0Neg); a = LineA; break;
                     case 13:

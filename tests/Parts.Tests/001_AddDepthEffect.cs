@@ -36,5 +36,16 @@ namespace Parts.Tests
             Assert.Contains("Amount2 \"Angle\" AngleChooser default 45 range -180..180", text);
             Assert.Contains("Amount3 \"\" CheckBox default False", text);
         }
+
+        [Fact]
+        public void KeepsTheOpaquePixelsOfTheLeftColumnAndTopRow()
+        {
+            using (Surface src = Host.Filled(10, 10, ColorBgra.Red))
+            using (Surface dst = Host.Render("001_AddDepthEffect", src, "Amount1=5", "Amount2=0"))
+            {
+                Assert.Equal(ColorBgra.Red, dst[0, 5]);
+                Assert.Equal(ColorBgra.Red, dst[5, 0]);
+            }
+        }
     }
 }

@@ -200,5 +200,21 @@ namespace Parts.Tests
                 Assert.Equal(color, Layer(back, 0)[0, 0]);
             }
         }
+
+        [Fact]
+        public void AFailedSaveIsPassedOnToTheHost()
+        {
+            // An AmigaOS 3.5 icon is at most 256 pixels wide: the message is shown (OK is pressed)
+            // and the save fails rather than leaving an empty file as if saved.
+            FileType type = IconType();
+            Document document = new Document(300, 2);
+            document.Layers.Add(new BitmapLayer(Host.Filled(300, 2, ColorBgra.Black)));
+            Exception ex = Assert.ThrowsAny<Exception>(() => Start.RunWithMainForm(() =>
+            {
+                Start.SaveDocument(type, document, TempPath(), Token(type, "IsAmigaOS35=true"));
+                return 0;
+            }, true));
+            Assert.IsType<ArgumentException>(ex.InnerException);
+        }
     }
 }

@@ -23,5 +23,15 @@ namespace Parts.Tests
                 }
             }
         }
+
+        [Fact]
+        public void BrightnessWithANegativeBlackLevelAndContrastKeepsBrightPixelsBright()
+        {
+            using (Surface src = Host.Filled(4, 4, ColorBgra.FromBgr(250, 250, 250)))
+            using (Surface dst = Host.Render("010_BasicPhotoAdjustmentsEffect", src, "Amount5=50", "Amount6=-50", "Amount8=30"))
+            {
+                Assert.Equal(ColorBgra.White, dst[1, 1]);
+            }
+        }
     }
 }

@@ -34,5 +34,15 @@ namespace Parts.Tests
                 }
             }
         }
+
+        [Fact]
+        public void RendersASelectionOnePixelWide()
+        {
+            using (Surface src = Host.Filled(10, 100, ColorBgra.Gray))
+            using (Surface dst = Host.Render("022_CobwebEffect", null, src, new StartOptions { Selection = new System.Drawing.Rectangle(5, 0, 1, 100) }))
+            {
+                Assert.Equal(ColorBgra.Gray, dst[5, 50]);
+            }
+        }
     }
 }

@@ -29,5 +29,21 @@ namespace Parts.Tests
                 }
             }
         }
+
+        [Fact]
+        public void InvertedBlurStylesInvertPixelsThatMatchOnEveryPassOnce()
+        {
+            // With the dark threshold at 600, grey 50 (tone 405) is in the gap on both passes and
+            // grey 115 (tone 600) in the gap and the contour on both.
+            using (Surface src = Host.Filled(8, 4, ColorBgra.FromBgr(50, 50, 50)))
+            {
+                src.Clear(new System.Drawing.Rectangle(4, 0, 4, 4), ColorBgra.FromBgr(115, 115, 115));
+                using (Surface dst = Host.Render("026_Contour", src, "Amount1=0", "Amount2=1", "Amount5=600", "Amount7=Amount7Option10", "Amount9=Amount9Option11"))
+                {
+                    Assert.Equal(ColorBgra.FromBgr(205, 205, 205), dst[1, 1]);
+                    Assert.Equal(ColorBgra.FromBgr(140, 140, 140), dst[6, 1]);
+                }
+            }
+        }
     }
 }

@@ -27,5 +27,18 @@ namespace Parts.Tests
                 }
             }
         }
+
+        [Fact]
+        public void At135DegreesTheFringeBlendsWithoutWrapping()
+        {
+            // Red on white with anti-alias 3: the fringe pixel just before the stripe at (4, 5)
+            // takes the red rather than a wrapped blend.
+            using (Surface src = Host.Filled(30, 30, ColorBgra.White))
+            using (Surface dst = Host.Render("027_DiagonalLinesEffect", null, src, new StartOptions { PrimaryColor = ColorBgra.Red },
+                "Amount1=10", "Amount2=2", "Amount3=3", "Amount4=135"))
+            {
+                Assert.Equal(ColorBgra.Red, dst[3, 5]);
+            }
+        }
     }
 }

@@ -17,5 +17,16 @@ namespace Parts.Tests
                 Assert.Equal(0, dst[2, 98].A);
             }
         }
+
+        [Fact]
+        public void ALengthChangeRatioOfMinus100DrawsNoStrayShape()
+        {
+            // Each limb is the one before times 0, so only a dot at the trunk's base is drawn.
+            using (Surface src = Host.Filled(100, 100, ColorBgra.Gray))
+            using (Surface dst = Host.Render("030_DryTreeBetaEffect", src, "LenCratio=-100"))
+            {
+                Assert.Equal(0, dst[25, 50].A);
+            }
+        }
     }
 }

@@ -494,11 +494,9 @@ namespace FacetEffect
         void Render(Surface dest, Surface src, Rectangle rect)
         {
             // The generator is rebuilt on every render, so the same settings give the same layout.
-            {
-                // The seed mixes the instance ticks, the reseed count shifted into bits 16..23,
-                // and the selection origin.
-                RandomNumber = new Random(instanceSeed ^ (randomSeed << 16) ^ (rect.X << 8) ^ rect.Y);
-            }
+            // The seed mixes the instance ticks, the reseed count shifted into bits 16..23, and the
+            // selection origin.
+            RandomNumber = new Random(instanceSeed ^ (randomSeed << 16) ^ (rect.X << 8) ^ rect.Y);
 
             Rectangle sel = this.EnvironmentParameters.GetSelection(src.Bounds).GetBoundsInt();
             int top = sel.Top;

@@ -390,10 +390,12 @@ namespace slinkyEffect
   	    float endCentreX = (float)(selectionLeft + ((endXx + 1) * halfWidth));
 	    float endCentreY = (float)(selectionTop + ((endXy + 1) * halfHeight));
 	  
-	    Graphics g  = new RenderArgs(dst).Graphics;
+	    RenderArgs ra = new RenderArgs(dst);
+	    Graphics g  = ra.Graphics;
 	    // The clip keeps drawing inside this tile, so concurrent renders of other tiles are not
 	    // overwritten.
-	    g.Clip = new Region(rect);
+	    Region clip = new Region(rect);
+	    g.Clip = clip;
     	    g.SmoothingMode = SmoothingMode.AntiAlias; 
 	    // This primary-colour pen is also the colour for mode 3, which has no case below and keeps
 	    // whatever pen is current.
@@ -526,6 +528,8 @@ namespace slinkyEffect
 	    }
 	    pen.Dispose();     
 	    pen3.Dispose();
+	    clip.Dispose();
+	    ra.Dispose();
         } 
 
     } 

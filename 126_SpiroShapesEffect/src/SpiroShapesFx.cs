@@ -277,7 +277,8 @@ namespace SpiroShapesEffect
                 }
             }
 
-            Graphics g = new RenderArgs(dst).Graphics;
+            RenderArgs args = new RenderArgs(dst);
+            Graphics g = args.Graphics;
 
             // Without anti-aliasing, width 1 still gets smoothing. Only wider pens are drawn
             // aliased.
@@ -289,7 +290,8 @@ namespace SpiroShapesEffect
 
             // Drawing is clipped to this tile, so each tile draws the whole curve but changes only
             // its own pixels.
-            g.Clip = new Region(rect);
+            Region clip = new Region(rect);
+            g.Clip = clip;
             int vcounter = 0;
             double t = vcounter;
             // Colour phase advance per segment: pi / (stepa * rang * pi), i.e. verticies / (pi *
@@ -349,6 +351,8 @@ namespace SpiroShapesEffect
                 // pen width and round caps.
                 if (drawd) g.DrawLine(surfacePen, xp - 0.05f, yp - 0.05f, xp + 0.05f, yp + 0.05f);
             }
+            clip.Dispose();
+            args.Dispose();
         }
     }
 }

@@ -284,7 +284,8 @@ namespace StringAndPinColourEffect
 
             // The clip keeps each tile's drawing inside its own rect, because pixels outside it
             // belong to other tiles.
-            Graphics graphics = args.Graphics; graphics.Clip = new Region(rect);
+            Region clip = new Region(rect);
+            Graphics graphics = args.Graphics; graphics.Clip = clip;
             graphics.SmoothingMode = SmoothingMode.AntiAlias;
             // Alpha comes from the primary colour. This pen is used as it stands only by the
             // Primary option.
@@ -363,6 +364,8 @@ namespace StringAndPinColourEffect
 
             pen.Dispose();
             graphics.Dispose();
+            clip.Dispose();
+            args.Dispose();
         }
     }
 }

@@ -157,6 +157,8 @@ private unsafe void Render(Surface dst, Surface src, Rectangle rect)
     // 36 hue steps of 10 degrees each.
     double SortingValue = Convert.ToDouble(360) / aVal;
 
+    lock (oilPaintEffect)
+    {
     //simple oil painting filter
     oilPaintProps = oilPaintEffect.CreatePropertyCollection();
     PropertyBasedEffectConfigToken oilToken = new PropertyBasedEffectConfigToken(oilPaintProps);
@@ -164,9 +166,11 @@ private unsafe void Render(Surface dst, Surface src, Rectangle rect)
     oilToken.SetPropertyValue(OilPaintingEffect.PropertyNames.Coarseness, Amount2);
 
     // The oil-paint pass writes its result into dst for this rectangle. The loop below then reads
-    // and rewrites dst in place, so the paint must run first.
+    // and rewrites dst in place, so the paint must run first. The shared oil-paint effect is held
+    // by one rectangle at a time.
     oilPaintEffect.SetRenderInfo(oilToken, new RenderArgs(dst), new RenderArgs(src));
     oilPaintEffect.Render(new Rectangle[] { rect }, 0, 1);
+    }
     for (int y = rect.Top; y < rect.Bottom; ++y)
     {
         // Cancellation is checked once per row, so a partly processed row is never left behind.

@@ -223,10 +223,13 @@ namespace AutoChromeEffect
             Pen pen3 = new Pen((Color)Tpurplecol, lb1);
             Pen penb = new Pen(Color.FromArgb(80, 80, 80, 80));
 
-            Graphics gfx = new RenderArgs(dst).Graphics;
+            RenderArgs ra = new RenderArgs(dst);
+            Graphics gfx = ra.Graphics;
             // Clipping to the selection bounds keeps grains near the edge from painting outside
             // it.
-            gfx.Clip = new Region(selection);
+            Region clip = new Region(selection);
+            gfx.Clip = clip;
+            clip.Dispose();
             gfx.SmoothingMode = SmoothingMode.AntiAlias;
             double sarea, sarea2, sarea3, sarea4;
             sarea = 0.0;
@@ -359,6 +362,7 @@ namespace AutoChromeEffect
                     }
                 }
             }
+            ra.Dispose();
         }
     }
 }

@@ -644,7 +644,9 @@ return shapeF;
                     RenderArgs arg = new RenderArgs(dest);
                     Graphics g = arg.Graphics;
                      // Keeps the warning text inside the selection bounds.
-                     g.Clip = new Region(rect);
+                     Region clip = new Region(rect);
+                     g.Clip = clip;
+                     clip.Dispose();
                     g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SystemDefault;
                     Font aFont = new System.Drawing.Font("Arial", 16);
                     String Arker = "Bevel object not completed!!!";
@@ -667,6 +669,7 @@ return shapeF;
                     g.DrawString(Arker, aFont, aBrush, selection.Left, selection.Top + 220);
                     aBrush.Dispose();
                     g.Dispose();
+                    arg.Dispose();
                 }
             }
 

@@ -437,7 +437,9 @@ namespace Bezncurve
 
            Graphics g = DstArgs.Graphics;
            // Limits drawing to this rectangle so this call leaves pixels outside it alone.
-           g.Clip = new Region(rect);
+           Region clip = new Region(rect);
+           g.Clip = clip;
+           clip.Dispose();
            if(antiAlias == true)
            {
                g.SmoothingMode = SmoothingMode.AntiAlias;

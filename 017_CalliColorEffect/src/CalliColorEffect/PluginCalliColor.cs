@@ -365,7 +365,9 @@ namespace CalliColorEffect
             Graphics g = fromRend.Graphics;
             // Each call redraws the whole fan but clips to this tile. The same inputs give the
             // same curves for every tile, so the tiles join without seams.
-            g.Clip = new Region(rect);
+            Region clip = new Region(rect);
+            g.Clip = clip;
+            clip.Dispose();
             g.SmoothingMode = SmoothingMode.AntiAlias;
 
             Pen pen1 = new Pen(Color.Orange);  // Pens for control lines, not used in main drawing
@@ -500,6 +502,7 @@ namespace CalliColorEffect
             pen6.Dispose();
             myPen.Dispose();
             g.Dispose();
+            fromRend.Dispose();
         }
     }
     #endregion

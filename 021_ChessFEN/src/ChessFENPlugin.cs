@@ -151,11 +151,14 @@ namespace ChessFEN
 
             Graphics Graphics;
 
-            Graphics = new RenderArgs(dst).Graphics;
+            RenderArgs ra = new RenderArgs(dst);
+            Graphics = ra.Graphics;
             Graphics.SmoothingMode = SmoothingMode.AntiAlias;
             // Clipping to the region keeps this call from drawing outside the rectangle it owns
             // while other calls handle other regions.
-            Graphics.Clip = new Region(rect);
+            Region clip = new Region(rect);
+            Graphics.Clip = clip;
+            clip.Dispose();
             ColorBgra CurrentPixel = this.EnvironmentParameters.PrimaryColor;
 
             SolidBrush color = new SolidBrush(Color.FromArgb(CurrentPixel.A, CurrentPixel.R, CurrentPixel.G, CurrentPixel.B));  //Color for pieces, related text, and borders.
@@ -568,6 +571,10 @@ namespace ChessFEN
             {
                 drawing = "Error parsing FEN String!";
                 Graphics.DrawString(drawing, font_small, errorcolor, (float)(0), (float)(0));
+            }
+            finally
+            {
+                ra.Dispose();
             }
         }
     }

@@ -375,8 +375,11 @@ namespace DryTreeBetaEffect
 
             PointF firstpoint = new PointF(circlecenterx, circlecentery);
             // Clipped to the rect cleared above so nothing is drawn outside it.
-            Graphics g = new RenderArgs(dest).Graphics;
-            g.Clip = new Region(rect);
+            RenderArgs ra = new RenderArgs(dest);
+            Graphics g = ra.Graphics;
+            Region clip = new Region(rect);
+            g.Clip = clip;
+            clip.Dispose();
             g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
 
             Pen penOut = new Pen(System.Drawing.Color.FromArgb(forecol.A, forecol.R, forecol.G, forecol.B), outwidth);
@@ -793,6 +796,7 @@ namespace DryTreeBetaEffect
             penIn.Dispose();
             backBrush.Dispose();
             g.Dispose();
+            ra.Dispose();
             gp1.Dispose();
             gp2.Dispose();
 

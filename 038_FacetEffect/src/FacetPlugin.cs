@@ -666,10 +666,13 @@ namespace FacetEffect
             #region Painting time
 
             //Create drawing area on the destination surface, clipped to the selection bounds
-            Graphics pictime = new RenderArgs(dest).Graphics;
+            RenderArgs ra = new RenderArgs(dest);
+            Graphics pictime = ra.Graphics;
             // Clipping to the selection bounds trims cells even when "Stay within selection" is
             // off.
-            pictime.Clip = new Region(rect);
+            Region clip = new Region(rect);
+            pictime.Clip = clip;
+            clip.Dispose();
             pictime.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
 
             // Colors sampled from the source and the gradient colors of each face
@@ -736,7 +739,7 @@ namespace FacetEffect
             for (int dist = condensedmin; dist > condensedmax - 1; dist--)
             {
                 // Cancellation is checked once per band, not once per cell.
-                if (IsCancelRequested) return;
+                if (IsCancelRequested) { ra.Dispose(); return; }
 
                 for (memo = 0; memo < uncount; memo++)
                 {
@@ -1161,6 +1164,7 @@ namespace FacetEffect
             // Disposes the Graphics created for the destination surface at the end of a completed
             // render.
             pictime.Dispose();
+            ra.Dispose();
             #endregion
         }
         #endregion

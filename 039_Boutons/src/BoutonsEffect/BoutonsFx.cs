@@ -283,7 +283,8 @@ namespace BoutonsEffect
 			float wbrush = TailleBord;
 			float x1,y1,x2,y2,w1,w2,h1,h2,x3,y3,w3,h3;
 
-			Graphics g =  new RenderArgs(DstArgs.Surface).Graphics;
+			RenderArgs ra = new RenderArgs(DstArgs.Surface);
+			Graphics g =  ra.Graphics;
             g.CompositingQuality = CompositingQuality.Default;
             g.SmoothingMode = SmoothingMode.AntiAlias;
 			
@@ -341,7 +342,9 @@ namespace BoutonsEffect
 					// All drawing is clipped to the current rectangle, so each rectangle receives
 					// only its own share of the button even though the whole shape is drawn each
 					// time.
-					g.Clip=new Region(rect);
+					Region clip = new Region(rect);
+					g.Clip=clip;
+					clip.Dispose();
 					
 					for (int iy = rect.Top; iy < rect.Bottom; iy++)
 					{
@@ -495,6 +498,7 @@ namespace BoutonsEffect
 				
 				}
 			}
+			ra.Dispose();
 		}
 	}
 

@@ -514,11 +514,13 @@ namespace HelixEffect
             float ym1 = (float)(y0 + ((yEnd + 1) * halfHeight));
 
 //==============================================
-		    Graphics gphx = new RenderArgs(dst).Graphics;
+		    RenderArgs ra = new RenderArgs(dst);
+		    Graphics gphx = ra.Graphics;
 
             // The Graphics covers the whole destination and each ROI recomputes the complete
             // helix, so the clip confines this call to its own rectangle.
-            gphx.Clip = new Region(rect); 
+            Region clip = new Region(rect);
+            gphx.Clip = clip;
             
             gphx.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;  
 
@@ -975,6 +977,8 @@ namespace HelixEffect
 		        pen.Dispose();
                 path.Dispose();
                 path2.Dispose();
+                clip.Dispose();
+                ra.Dispose();
         } // End of render
     } // End of HelixEffectPlugin
 } // End of namespace

@@ -389,7 +389,8 @@ namespace KaleidoGen
             var args = new RenderArgs(dst);
             var g = args.Graphics;
             g.SmoothingMode = tkb1 ? SmoothingMode.AntiAlias : SmoothingMode.None;
-            g.Clip = new Region(rect);
+            var clip = new Region(rect);
+            g.Clip = clip;
 
             Point p1;
             Point p2;
@@ -510,6 +511,8 @@ namespace KaleidoGen
                 g.FillPolygon(b, points7);
             }
             if (tkb3) { g.DrawPolygon(pen, points7); }
+            clip.Dispose();
+            args.Dispose();
         }
     /// <summary>
     /// Draws an axis-aligned rectangle whose opposite corners are (x2,y2) and (x3,y3), in the same
@@ -523,7 +526,8 @@ namespace KaleidoGen
         var args = new RenderArgs(dst);
         var g = args.Graphics;
         g.SmoothingMode = tkb1 ? SmoothingMode.AntiAlias : SmoothingMode.None;
-        g.Clip = new Region(rect);
+        var clip = new Region(rect);
+        g.Clip = clip;
 
         Point p1;
             Point p2;
@@ -662,6 +666,8 @@ namespace KaleidoGen
                 g.FillPolygon(b, points7);
             }
             if (tkb3) { g.DrawPolygon(pen, points7); }
+            clip.Dispose();
+            args.Dispose();
         }
     /// <summary>
     /// Draws one cubic Bezier stroke in eight mirrored copies. Points 2 and 3 are control points.
@@ -674,7 +680,8 @@ namespace KaleidoGen
         var args = new RenderArgs(dst);
         var g = args.Graphics;
         g.SmoothingMode = tkb1 ? SmoothingMode.AntiAlias : SmoothingMode.None;
-        g.Clip = new Region(rect);
+        var clip = new Region(rect);
+        g.Clip = clip;
 
         Point p1;
         Point p2;
@@ -721,6 +728,8 @@ namespace KaleidoGen
             p3 = new Point(CenterX + x3, CenterY - y3);
             p4 = new Point(CenterX + x4, CenterY - y4);
             g.DrawBezier(pen, p1, p2, p3, p4);
+            clip.Dispose();
+            args.Dispose();
         }
     /// <summary>
     /// Draws the ellipse that fits inside the same rectangle as DrawRec, in eight mirrored copies.
@@ -733,7 +742,8 @@ namespace KaleidoGen
         var args = new RenderArgs(dst);
         var g = args.Graphics;
         g.SmoothingMode = tkb1 ? SmoothingMode.AntiAlias : SmoothingMode.None;
-        g.Clip = new Region(rect);
+        var clip = new Region(rect);
+        g.Clip = clip;
 
         int X = 0;
             int Y = 0;
@@ -906,6 +916,8 @@ namespace KaleidoGen
                 g.FillEllipse(b, new Rectangle(X, Y, W, H));
             }
             if (tkb3) { g.DrawEllipse(pen, new Rectangle(X, Y, W, H)); }
+            clip.Dispose();
+            args.Dispose();
         }
     }
 }

@@ -285,7 +285,8 @@ namespace LightningC
                 // The surface is sized to the whole source rather than the selection, so Render
                 // indexes it in canvas coordinates.
                 gradient = new Surface(srcArgs.Surface.Bounds.Size);
-                Graphics gfx = new RenderArgs(gradient).Graphics;
+                RenderArgs gradientArgs = new RenderArgs(gradient);
+                Graphics gfx = gradientArgs.Graphics;
 
                 Rectangle surroundingRect = new Rectangle(rect.Left - 1, rect.Top - 1, rect.Width + 2, rect.Height + 2);
 
@@ -457,6 +458,7 @@ namespace LightningC
                         gfx.FillRectangle(gradB, polyGon);
                     }
                 }
+                gradientArgs.Dispose();
             }
         }
         

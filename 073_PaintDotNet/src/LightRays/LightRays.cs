@@ -368,7 +368,8 @@ namespace LightRays {
 
                 // A separate Graphics is made on the destination surface for drawing. The lock
                 // above is taken on dstArgs.Graphics.
-                Graphics graphics = new RenderArgs(dstArgs.Surface).Graphics;
+                RenderArgs ra = new RenderArgs(dstArgs.Surface);
+                Graphics graphics = ra.Graphics;
 
                 // Copying source pixels first, so rays are drawn over the original image rather
                 // than over a previous result.
@@ -522,8 +523,11 @@ namespace LightRays {
                                 graphics.DrawPolygon(forPen, polys);
                             }
                         }
+                        clip.Dispose();
+                        own.Dispose();
                     }
                 }
+                ra.Dispose();
             }
         }
     }

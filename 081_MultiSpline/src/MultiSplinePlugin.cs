@@ -473,11 +473,13 @@ namespace MultiSpline
 			// Reused for every horizontal line. Each pass overwrites all vpoints entries.
 			PointF[] thesepoints = new PointF[vpoints];
 
-			using (Graphics ga = new RenderArgs(dest).Graphics)
+			using (RenderArgs ra = new RenderArgs(dest))
+			using (Graphics ga = ra.Graphics)
 			{
 				// Displaced or indented points can land outside the selection bounds; the clip
 				// keeps strokes inside them.
-				ga.Clip = new Region(rect);
+				Region clip = new Region(rect);
+				ga.Clip = clip;
 				ga.SmoothingMode = SmoothingMode.AntiAlias;
 
 				// lines in the H direction are spline-joined across horizontal sweeps
@@ -630,6 +632,7 @@ namespace MultiSpline
 						}
 					}
 				}
+				clip.Dispose();
 			}
 		}
 	}

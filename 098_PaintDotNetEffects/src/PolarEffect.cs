@@ -247,13 +247,13 @@ namespace PaintDotNet.Effects
             Rectangle selectionBounds = EnvironmentParameters.GetSelection(src.Bounds).GetBoundsInt();
             Rectangle selection = EnvironmentParameters.GetSelection(src.Bounds).GetBoundsInt();
             
-            // Despite the names, these hold the centre coordinates, computed with integer division
-            // before the conversion to double.
-            double width = ((dst.Bounds.Left + dst.Bounds.Right) / 2);
-            double height = ((dst.Bounds.Top + dst.Bounds.Bottom) / 2);
+            // The centre coordinates, computed with integer division before the conversion to
+            // double.
+            double centerX = ((dst.Bounds.Left + dst.Bounds.Right) / 2);
+            double centerY = ((dst.Bounds.Top + dst.Bounds.Bottom) / 2);
 
-            double xcc = width * (1.0 + offset.First);
-            double ycc = height * (1.0 + offset.Second);
+            double xcc = centerX * (1.0 + offset.First);
+            double ycc = centerY * (1.0 + offset.Second);
 
             double ratio;
 

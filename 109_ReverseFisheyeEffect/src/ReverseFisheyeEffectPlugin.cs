@@ -97,14 +97,14 @@ namespace ReverseFisheyeEffect
         void Render(Surface dst, Surface src, Rectangle rect)
         {
             Rectangle selection = this.EnvironmentParameters.GetSelection(src.Bounds).GetBoundsInt();
-            // Despite the name, this is the absolute x of the selection centre, not a half width.
-            // The division is integer, so a selection from 10 to 111 gives 50 + 10 = 60.
-            double radius = ((selection.Right - selection.Left) / 2) + selection.Left;
+            // The absolute x of the selection centre. The division is integer, so a selection from
+            // 10 to 111 gives 50 + 10 = 60.
+            double centerX = ((selection.Right - selection.Left) / 2) + selection.Left;
             // The absolute y of the selection centre, found the same way as the x centre.
-            double radius2 = ((selection.Bottom - selection.Top) / 2) + selection.Top;
+            double centerY = ((selection.Bottom - selection.Top) / 2) + selection.Top;
             // Half width and half height of the selection, used for normalising and scaling.
-            double halfWidth = radius - selection.Left;
-            double halfHeight = radius2 - selection.Top;
+            double halfWidth = centerX - selection.Left;
+            double halfHeight = centerY - selection.Top;
 
             double dx, dy, xd, yd;
             ColorBgra sample;
@@ -119,15 +119,15 @@ namespace ReverseFisheyeEffect
                     {
                         // Normalised by the half width and half height, so these reach -1..1
                         // across the selection.
-                        xd = (x - radius) / halfWidth;
-                        yd = (y - radius2) / halfHeight;
+                        xd = (x - centerX) / halfWidth;
+                        yd = (y - centerY) / halfHeight;
                         // Once |yd| passes 1 the square root is NaN, and the bilinear sample is
                         // then taken at a NaN x.
                         double R_u = Math.Sqrt(1.0 - yd * yd);
 
                         R_u = R_u * xd * halfWidth;
 
-                        dx = R_u + radius;
+                        dx = R_u + centerX;
                         dy = y;
 
                         sample = src.GetBilinearSample((float)dx, (float)dy);
@@ -143,8 +143,8 @@ namespace ReverseFisheyeEffect
                     // cast. The second write wins.
                     for (float x = rect.Left; x < rect.Right; x+=0.5f)
                     {
-                        double X = x - radius;
-                        double Y = y - radius2;
+                        double X = x - centerX;
+                        double Y = y - centerY;
 
                         double R_d = Math.Sqrt((X * X) + (Y * Y));
                         double theta = Math.Atan2(Y, X);
@@ -156,8 +156,8 @@ namespace ReverseFisheyeEffect
                         // itself.
                         double ratio = R_d / R_u;
 
-                        dx = (float)(radius + Math.Cos(theta) * halfWidth * ratio);
-                        dy = (float)(radius2 + Math.Sin(theta) * halfHeight * ratio);
+                        dx = (float)(centerX + Math.Cos(theta) * halfWidth * ratio);
+                        dy = (float)(centerY + Math.Sin(theta) * halfHeight * ratio);
 
                         sample = src.GetBilinearSample((float)dx, (float)dy);
                         dst[(int)x, (int)y] = sample;

@@ -33,14 +33,13 @@ namespace IxriVia.ImageProcessing
             BitmapPlane result = new BitmapPlane(size, size);
 
             var center = size / 2;
-            // Despite the name this is spread squared, used as a divisor; a spread of 0 divides by
-            // zero.
-            var invSpread = spread * spread;
+            // Used as a divisor; a spread of 0 divides by zero.
+            var spreadSquared = spread * spread;
             for (var y = 0; y < size; y++)
             {
                 for (var x = 0; x < size; x++)
                 {
-                    result[y, x] = (float)Math.Exp((-(RealMath.Sqr(y - center) + RealMath.Sqr(x - center))) / invSpread);
+                    result[y, x] = (float)Math.Exp((-(RealMath.Sqr(y - center) + RealMath.Sqr(x - center))) / spreadSquared);
                 }
             }
             return result;

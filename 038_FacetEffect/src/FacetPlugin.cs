@@ -504,16 +504,14 @@ namespace FacetEffect
             int left = sel.Left;
             int right = sel.Right;
 
-            // wid is the vertical extent and hei the horizontal one; the code below uses them that
-            // way consistently.
-            int wid = bot - top;
-            int hei = right - left;
-            // hei / 2 is integer division before the conversion to double, so an odd extent of 401
+            int hei = bot - top;
+            int wid = right - left;
+            // wid / 2 is integer division before the conversion to double, so an odd extent of 401
             // gives 200.
-            double halwid = hei / 2;
-            double halhei = wid / 2;
+            double halwid = wid / 2;
+            double halhei = hei / 2;
 
-            double selarea = wid * hei;
+            double selarea = hei * wid;
             // shadaba is |shad| as a 0..1 weight and shadabb is its complement. Both blend helpers
             // take this pair.
             double shadaba = Math.Abs(shad / 100);
@@ -543,8 +541,8 @@ namespace FacetEffect
 
             // Continuing the example: (int)(400/9.80 + 1) = 41 across and (int)(300/9.80 + 1) = 31
             // down, so uncount becomes 1271 rather than 1250.
-            int boxnumw = (int)(hei / gwidth + 1);  // boxnumw is number of cells across
-            int boxnumh = (int)(wid / gwidth + 1);  // boxnumh is number of cells down
+            int boxnumw = (int)(wid / gwidth + 1);  // boxnumw is number of cells across
+            int boxnumh = (int)(hei / gwidth + 1);  // boxnumh is number of cells down
             uncount = boxnumw * boxnumh; // This now is the adjusted number of cells
 
             // This shadows the field. At the default of 100 it is half the unrounded pitch, so
@@ -613,10 +611,10 @@ namespace FacetEffect
             int rm;
             for (rm = 0; rm < uncount; rm++)
             {
-                // Column 0 lies in 0..wid-1 and is used as a Y offset; column 1 lies in 0..hei-1
+                // Column 0 lies in 0..hei-1 and is used as a Y offset; column 1 lies in 0..wid-1
                 // and is used as an X offset.
-                randmap[rm, 0] = RandomNumber.Next(wid); // Random Y movement
-                randmap[rm, 1] = RandomNumber.Next(hei); // Random X movement
+                randmap[rm, 0] = RandomNumber.Next(hei); // Random Y movement
+                randmap[rm, 1] = RandomNumber.Next(wid); // Random X movement
                 randmap[rm, 2] = RandomNumber.Next(1000); // Random size value
                 randmap[rm, 3] = RandomNumber.Next(1000); // Random apex height value
             }

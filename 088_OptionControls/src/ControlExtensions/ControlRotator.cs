@@ -57,12 +57,12 @@ namespace ControlExtensions
 
         private static double Deg2Rad(double deg)
         {
-            return deg * 3.14159265358979323846 / 180.0;
+            return deg * Math.PI / 180.0;
         }
 
         private static double Rad2Deg(double rad)
         {
-            return rad * 180.0 / 3.14159265358979323846;
+            return rad * 180.0 / Math.PI;
         }
 
         private void OnValueChanged()

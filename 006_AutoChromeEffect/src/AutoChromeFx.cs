@@ -227,9 +227,7 @@ namespace AutoChromeEffect
             Graphics gfx = ra.Graphics;
             // Clipping to the selection bounds keeps grains near the edge from painting outside
             // it.
-            Region clip = new Region(selection);
-            gfx.Clip = clip;
-            clip.Dispose();
+            gfx.SetClip(selection);
             gfx.SmoothingMode = SmoothingMode.AntiAlias;
             double sarea, sarea2, sarea3, sarea4;
             sarea = 0.0;

@@ -644,9 +644,7 @@ return shapeF;
                     RenderArgs arg = new RenderArgs(dest);
                     Graphics g = arg.Graphics;
                      // Keeps the warning text inside the selection bounds.
-                     Region clip = new Region(rect);
-                     g.Clip = clip;
-                     clip.Dispose();
+                     g.SetClip(rect);
                     g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SystemDefault;
                     Font aFont = new System.Drawing.Font("Arial", 16);
                     String Arker = "Bevel object not completed!!!";

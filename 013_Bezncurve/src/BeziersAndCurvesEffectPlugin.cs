@@ -437,9 +437,7 @@ namespace Bezncurve
 
            Graphics g = DstArgs.Graphics;
            // Limits drawing to this rectangle so this call leaves pixels outside it alone.
-           Region clip = new Region(rect);
-           g.Clip = clip;
-           clip.Dispose();
+           g.SetClip(rect);
            if(antiAlias == true)
            {
                g.SmoothingMode = SmoothingMode.AntiAlias;

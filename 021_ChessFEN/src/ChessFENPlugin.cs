@@ -156,9 +156,7 @@ namespace ChessFEN
             Graphics.SmoothingMode = SmoothingMode.AntiAlias;
             // Clipping to the region keeps this call from drawing outside the rectangle it owns
             // while other calls handle other regions.
-            Region clip = new Region(rect);
-            Graphics.Clip = clip;
-            clip.Dispose();
+            Graphics.SetClip(rect);
             ColorBgra CurrentPixel = this.EnvironmentParameters.PrimaryColor;
 
             SolidBrush color = new SolidBrush(Color.FromArgb(CurrentPixel.A, CurrentPixel.R, CurrentPixel.G, CurrentPixel.B));  //Color for pieces, related text, and borders.

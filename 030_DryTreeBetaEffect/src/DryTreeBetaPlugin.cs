@@ -377,9 +377,7 @@ namespace DryTreeBetaEffect
             // Clipped to the rect cleared above so nothing is drawn outside it.
             RenderArgs ra = new RenderArgs(dest);
             Graphics g = ra.Graphics;
-            Region clip = new Region(rect);
-            g.Clip = clip;
-            clip.Dispose();
+            g.SetClip(rect);
             g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
 
             Pen penOut = new Pen(System.Drawing.Color.FromArgb(forecol.A, forecol.R, forecol.G, forecol.B), outwidth);

@@ -668,9 +668,7 @@ namespace FacetEffect
             Graphics pictime = ra.Graphics;
             // Clipping to the selection bounds trims cells even when "Stay within selection" is
             // off.
-            Region clip = new Region(rect);
-            pictime.Clip = clip;
-            clip.Dispose();
+            pictime.SetClip(rect);
             pictime.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
 
             // Colors sampled from the source and the gradient colors of each face

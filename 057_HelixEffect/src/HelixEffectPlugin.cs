@@ -519,8 +519,7 @@ namespace HelixEffect
 
             // The Graphics covers the whole destination and each ROI recomputes the complete
             // helix, so the clip confines this call to its own rectangle.
-            Region clip = new Region(rect);
-            gphx.Clip = clip;
+            gphx.SetClip(rect);
             
             gphx.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;  
 
@@ -977,7 +976,6 @@ namespace HelixEffect
 		        pen.Dispose();
                 path.Dispose();
                 path2.Dispose();
-                clip.Dispose();
                 ra.Dispose();
         } // End of render
     } // End of HelixEffectPlugin

@@ -478,8 +478,7 @@ namespace MultiSpline
 			{
 				// Displaced or indented points can land outside the selection bounds; the clip
 				// keeps strokes inside them.
-				Region clip = new Region(rect);
-				ga.Clip = clip;
+				ga.SetClip(rect);
 				ga.SmoothingMode = SmoothingMode.AntiAlias;
 
 				// lines in the H direction are spline-joined across horizontal sweeps
@@ -632,7 +631,6 @@ namespace MultiSpline
 						}
 					}
 				}
-				clip.Dispose();
 			}
 		}
 	}

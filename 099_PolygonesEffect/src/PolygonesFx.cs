@@ -248,9 +248,7 @@ namespace PolygonesEffect
 			}
 			// The clip keeps drawing inside this call's rectangle. Parts of a line that fall in
 			// other rectangles are drawn by their own calls.
-			Region clipRegion = new Region(rect);
-			g.Clip = clipRegion;
-			clipRegion.Dispose();
+			g.SetClip(rect);
 
 			double ca=0;
 			// This is the colour phase step per line, in radians. For example, Qt=6, St=1 and CV=1

@@ -203,10 +203,7 @@ namespace RandDotsEffect
             Graphics FG = Graphics.FromImage(aliasedBmp);
 
             FG.SmoothingMode = SmoothingMode.AntiAlias;
-            using (Region clipRegion = new Region(rect))
-            {
-                FG.Clip = clipRegion;
-            }
+            FG.SetClip(rect);
 
             ColorBgra PCol = EnvironmentParameters.PrimaryColor;
             ColorBgra SCol = EnvironmentParameters.SecondaryColor;

@@ -301,9 +301,7 @@ namespace RandMaze2Effect
             }
             // The clip keeps GDI+ drawing inside this call's rectangle, because each call owns
             // only its own rect of dst.
-            Region clipRegion = new Region(rect);
-            dc.Clip = clipRegion;
-            clipRegion.Dispose();
+            dc.SetClip(rect);
             for (y = -1; y < sh; y++)
             {
                 for (x = -1; x < sw; x++)

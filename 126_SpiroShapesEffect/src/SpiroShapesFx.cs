@@ -290,8 +290,7 @@ namespace SpiroShapesEffect
 
             // Drawing is clipped to this tile, so each tile draws the whole curve but changes only
             // its own pixels.
-            Region clip = new Region(rect);
-            g.Clip = clip;
+            g.SetClip(rect);
             int vcounter = 0;
             double t = vcounter;
             // Colour phase advance per segment: pi / (stepa * rang * pi), i.e. verticies / (pi *
@@ -351,7 +350,6 @@ namespace SpiroShapesEffect
                 // pen width and round caps.
                 if (drawd) g.DrawLine(surfacePen, xp - 0.05f, yp - 0.05f, xp + 0.05f, yp + 0.05f);
             }
-            clip.Dispose();
             args.Dispose();
         }
     }

@@ -205,8 +205,7 @@ namespace LansaLia
 
             // Each call paints every puff but clips to its own tile, so parallel tiles write only
             // inside their rectangle.
-            Region clip = new Region(rect);
-            g.Clip = clip;
+            g.SetClip(rect);
             g.SmoothingMode = SmoothingMode.AntiAlias;
 
             if (alpha)
@@ -257,7 +256,6 @@ namespace LansaLia
                 }
                 path2.Dispose();
             }
-            clip.Dispose();
             g.Dispose();
             ra.Dispose();
         }

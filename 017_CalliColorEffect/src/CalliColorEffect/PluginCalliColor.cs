@@ -365,9 +365,7 @@ namespace CalliColorEffect
             Graphics g = fromRend.Graphics;
             // Each call redraws the whole fan but clips to this tile. The same inputs give the
             // same curves for every tile, so the tiles join without seams.
-            Region clip = new Region(rect);
-            g.Clip = clip;
-            clip.Dispose();
+            g.SetClip(rect);
             g.SmoothingMode = SmoothingMode.AntiAlias;
 
             Pen pen1 = new Pen(Color.Orange);  // Pens for control lines, not used in main drawing

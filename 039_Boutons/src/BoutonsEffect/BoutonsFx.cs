@@ -342,9 +342,7 @@ namespace BoutonsEffect
 					// All drawing is clipped to the current rectangle, so each rectangle receives
 					// only its own share of the button even though the whole shape is drawn each
 					// time.
-					Region clip = new Region(rect);
-					g.Clip=clip;
-					clip.Dispose();
+					g.SetClip(rect);
 					
 					for (int iy = rect.Top; iy < rect.Bottom; iy++)
 					{

@@ -379,8 +379,7 @@ namespace TreeGen
 
 					RenderArgs ra = new RenderArgs(dst);
 					ra.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
-					Region clip = new Region(rect);
-					ra.Graphics.Clip = clip;
+					ra.Graphics.SetClip(rect);
 					Point p1new = new Point((int)(margin + x1 - ddaltY), (int)(margin + y1 + ddaltX));
 					Point p3new = new Point((int)(margin + x2 - dxaltY), (int)(margin + y2 + dxaltX));
 					Point p4new = new Point((int)(margin + x2 + dxaltY), (int)(margin + y2 - dxaltX));
@@ -434,7 +433,6 @@ namespace TreeGen
 			ra.Graphics.DrawLine(myPen1, p1new, p3new);
 			ra.Graphics.DrawLine(myPen2, p4new, p2new);
 			}
-			clip.Dispose();
 			ra.Dispose();
 		}
 	}

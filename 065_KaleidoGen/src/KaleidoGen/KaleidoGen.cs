@@ -389,8 +389,7 @@ namespace KaleidoGen
             var args = new RenderArgs(dst);
             var g = args.Graphics;
             g.SmoothingMode = tkb1 ? SmoothingMode.AntiAlias : SmoothingMode.None;
-            var clip = new Region(rect);
-            g.Clip = clip;
+            g.SetClip(rect);
 
             Point p1;
             Point p2;
@@ -511,7 +510,6 @@ namespace KaleidoGen
                 g.FillPolygon(b, points7);
             }
             if (tkb3) { g.DrawPolygon(pen, points7); }
-            clip.Dispose();
             args.Dispose();
         }
     /// <summary>
@@ -526,8 +524,7 @@ namespace KaleidoGen
         var args = new RenderArgs(dst);
         var g = args.Graphics;
         g.SmoothingMode = tkb1 ? SmoothingMode.AntiAlias : SmoothingMode.None;
-        var clip = new Region(rect);
-        g.Clip = clip;
+        g.SetClip(rect);
 
         Point p1;
             Point p2;
@@ -666,7 +663,6 @@ namespace KaleidoGen
                 g.FillPolygon(b, points7);
             }
             if (tkb3) { g.DrawPolygon(pen, points7); }
-            clip.Dispose();
             args.Dispose();
         }
     /// <summary>
@@ -680,8 +676,7 @@ namespace KaleidoGen
         var args = new RenderArgs(dst);
         var g = args.Graphics;
         g.SmoothingMode = tkb1 ? SmoothingMode.AntiAlias : SmoothingMode.None;
-        var clip = new Region(rect);
-        g.Clip = clip;
+        g.SetClip(rect);
 
         Point p1;
         Point p2;
@@ -728,7 +723,6 @@ namespace KaleidoGen
             p3 = new Point(CenterX + x3, CenterY - y3);
             p4 = new Point(CenterX + x4, CenterY - y4);
             g.DrawBezier(pen, p1, p2, p3, p4);
-            clip.Dispose();
             args.Dispose();
         }
     /// <summary>
@@ -742,8 +736,7 @@ namespace KaleidoGen
         var args = new RenderArgs(dst);
         var g = args.Graphics;
         g.SmoothingMode = tkb1 ? SmoothingMode.AntiAlias : SmoothingMode.None;
-        var clip = new Region(rect);
-        g.Clip = clip;
+        g.SetClip(rect);
 
         int X = 0;
             int Y = 0;
@@ -916,7 +909,6 @@ namespace KaleidoGen
                 g.FillEllipse(b, new Rectangle(X, Y, W, H));
             }
             if (tkb3) { g.DrawEllipse(pen, new Rectangle(X, Y, W, H)); }
-            clip.Dispose();
             args.Dispose();
         }
     }

@@ -518,9 +518,7 @@ namespace RandLinesEffect
             }
             // Clipping to the ROI keeps this call from writing pixels that belong to another
             // thread's rect.
-            Region clipRegion = new Region(rect);
-            g1.Clip = clipRegion;
-            clipRegion.Dispose();
+            g1.SetClip(rect);
             // Only the first Qt entries are drawn; the upper half holds control points when Cu is
             // set.
             Qt2 = Qt;

@@ -58,7 +58,7 @@ namespace ShapesEffect
             {
                 Graphics g = args.Graphics;
                 g.SmoothingMode = SmoothingMode.AntiAlias;
-                using (Region clip = new Region(rect)) g.Clip = clip;
+                g.SetClip(rect);
                 for (int i = 0; i < aSteps; i++)
                 {
                     int j = aReverse ? aSteps - 1 - i : i;

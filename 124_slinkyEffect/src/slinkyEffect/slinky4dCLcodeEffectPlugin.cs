@@ -394,8 +394,7 @@ namespace slinkyEffect
 	    Graphics g  = ra.Graphics;
 	    // The clip keeps drawing inside this tile, so concurrent renders of other tiles are not
 	    // overwritten.
-	    Region clip = new Region(rect);
-	    g.Clip = clip;
+	    g.SetClip(rect);
     	    g.SmoothingMode = SmoothingMode.AntiAlias; 
 	    // This primary-colour pen is also the colour for mode 3, which has no case below and keeps
 	    // whatever pen is current.
@@ -528,7 +527,6 @@ namespace slinkyEffect
 	    }
 	    pen.Dispose();     
 	    pen3.Dispose();
-	    clip.Dispose();
 	    ra.Dispose();
         } 
 

@@ -284,8 +284,7 @@ namespace StringAndPinColourEffect
 
             // The clip keeps each tile's drawing inside its own rect, because pixels outside it
             // belong to other tiles.
-            Region clip = new Region(rect);
-            Graphics graphics = args.Graphics; graphics.Clip = clip;
+            Graphics graphics = args.Graphics; graphics.SetClip(rect);
             graphics.SmoothingMode = SmoothingMode.AntiAlias;
             // Alpha comes from the primary colour. This pen is used as it stands only by the
             // Primary option.
@@ -364,7 +363,6 @@ namespace StringAndPinColourEffect
 
             pen.Dispose();
             graphics.Dispose();
-            clip.Dispose();
             args.Dispose();
         }
     }

@@ -391,13 +391,11 @@ namespace LightRays {
                         } else {
                             graphics.SmoothingMode = SmoothingMode.Default;
                         }
-                        Region clip = new Region(sel);
-                        Region own = new Region(Rectangle.Empty);
+                        graphics.SetClip(Rectangle.Empty);
                         for (int k = startIndex; k < startIndex + length; k++) {
-                            own.Union(rois[k]);
+                            graphics.SetClip(rois[k], CombineMode.Union);
                         }
-                        clip.Intersect(own);
-                        graphics.Clip = clip;
+                        graphics.SetClip(sel, CombineMode.Intersect);
                         for (int _i = 1; _i <= amtRay; _i++) {
                             sens = (_i % 2 == 0) ? true : false;
                             // Even and odd rays swap the two colours to give the alternating
@@ -523,8 +521,6 @@ namespace LightRays {
                                 graphics.DrawPolygon(forPen, polys);
                             }
                         }
-                        clip.Dispose();
-                        own.Dispose();
                     }
                 }
                 ra.Dispose();

@@ -422,26 +422,5 @@ namespace LocalNoiseEffect
             xpos = xp;
             ypos = yp;
         }
-
-
-        // gets a random number generator, created once per thread
-        private Random GetRandom(Rectangle rect)
-        {
-            if(threadRandom == null)
-            {
-                // The seed mixes the position of the first tile this thread renders with the current Ticks.
-                int seed = rect.Left ^ (rect.Top * 2797) ^ (int)DateTime.Now.Ticks;
-                threadRandom = new Random(seed);
-            }
-
-            return threadRandom;
-        }
-
-        /// <summary>
-        /// Thread-static fields skip their initialiser on every thread but the first, which is why
-        /// GetRandom checks for null.
-        /// </summary>
-        [ThreadStatic()]
-        private static Random threadRandom = null;
 	}
 }

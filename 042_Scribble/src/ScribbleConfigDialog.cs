@@ -529,11 +529,7 @@ namespace Scribble
                         mySerializer.Serialize(myFileStream, ((ScribbleConfigToken)this.theEffectToken));
                     }
                 }
-                catch (IOException ex)
-                {
-                    MessageBox.Show(this, ex.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                }
-                catch (UnauthorizedAccessException ex)
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
                 {
                     MessageBox.Show(this, ex.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }

@@ -234,18 +234,18 @@ namespace ColourDistort2Effect
                     // the original pixel and its position, never on pixels already processed.
                     ColorBgra current = src[x, y];
 
-                    // The stored choice selects the pattern: 1 subtracts (x + y), 2 subtracts (x -
-                    // y), and any other value, including 0, subtracts x * y. Each pattern is
+                    // The stored choice selects the pattern: 0 subtracts (x + y), 1 subtracts (x -
+                    // y), and any other value, including 2, subtracts x * y. Each pattern is
                     // divided by the channel's divisor before subtracting. Only the low 8 bits of
                     // the quotient are kept, and the difference wraps modulo 256 rather than
                     // clamping. For example, with x = 300, y = 2 and divisor 1, x * y = 600
                     // becomes 88, so R = 50 ends up as 218.
                     switch (Amount1)
                         {
-                            case 1:
+                            case 0:
                                 current.R = (byte)(current.R - (byte)((x + y) / Amount2));
                                 break;
-                            case 2:
+                            case 1:
                                 // x - y is negative below the diagonal. Integer division truncates
                                 // toward zero, so x = 2, y = 5 with divisor 2 gives -1, which
                                 // becomes 255 as a byte. Subtracting 255 then acts like adding 1
@@ -263,10 +263,10 @@ namespace ColourDistort2Effect
                     // and Amount4 as its divisor.
                     switch (Amount3)
                         {
-                            case 1:
+                            case 0:
                                 current.B = (byte)(current.B - (byte)((x + y) / Amount4));
                                 break;
-                            case 2:
+                            case 1:
                                 current.B = (byte)(current.B - (byte)((x - y) / Amount4));
                                 break;
                             default:
@@ -277,10 +277,10 @@ namespace ColourDistort2Effect
                     // pattern and Amount6 as its divisor.
                     switch (Amount5)
                         {
-                            case 1:
+                            case 0:
                                 current.G = (byte)(current.G - (byte)((x + y) / Amount6));
                                 break;
-                            case 2:
+                            case 1:
                                 current.G = (byte)(current.G - (byte)((x - y) / Amount6));
                                 break;
                             default:

@@ -180,7 +180,7 @@ namespace EdgeFaderEffect {
 
 //find smallest
           alpha = Math.Min(Math.Min(left, right), Math.Min(top, bottom));
-          pix.A = (byte)alpha;
+          pix.A = (byte)(alpha * pix.A / 255);
 
 //write data out
           dst[x, y] = pix; 

@@ -24,6 +24,24 @@ namespace Parts.Tests
         }
 
         [Fact]
+        public void ScalesEachPixelsOwnAlphaByTheFade()
+        {
+            // A gray square (5..14) on transparent, with a half-transparent middle: the middle,
+            // beyond the fade of 4, keeps its 128, and a transparent pixel just below the square
+            // stays transparent.
+            using (Surface src = Host.Filled(20, 20, ColorBgra.TransparentBlack))
+            {
+                for (int y = 5; y < 15; y++) for (int x = 5; x < 15; x++) src[x, y] = ColorBgra.Gray;
+                src[10, 10] = ColorBgra.Gray.NewAlpha(128);
+                using (Surface dst = Host.Render("031_EdgeFaderEffect", src, "Amount1=4"))
+                {
+                    Assert.Equal(128, dst[10, 10].A);
+                    Assert.Equal(0, dst[10, 16].A);
+                }
+            }
+        }
+
+        [Fact]
         public void GivesTheSameFadeHoweverTheSelectionIsSplit()
         {
             // The start's horizontal bands against four quadrant tiles, on an opaque square

@@ -184,6 +184,9 @@ namespace WaterReflectionEffect
           }else{
             Bord = DYN;
           }
+          // A shore on row 0 (distance 0, or a column transparent up to the top) is nudged off
+          // zero because the wave and transparent-water terms below divide by it.
+          if (Bord == 0.0) Bord = 0.00001;
           // Only pixels below the shore are rippled, unless FullH distorts every row.
           if(iFullH || y > Bord){
             int LBlur = x - iBlur;

@@ -23,6 +23,21 @@ namespace Parts.Tests
         }
 
         [Fact]
+        public void ADistanceOfZeroMirrorsTheWholeImage()
+        {
+            // Red = 5y on 20x40, shore at row 0: row 30 shows row -30, wrapped to 40 - 30 = 10.
+            using (Surface src = new Surface(20, 40))
+            {
+                for (int y = 0; y < 40; y++)
+                    for (int x = 0; x < 20; x++) src[x, y] = ColorBgra.FromBgr(0, 0, (byte)(5 * y));
+                using (Surface dst = Host.Render("156_WaterReflectionEffect", src, "Distance=0", "DistortX=-2"))
+                {
+                    Assert.Equal(ColorBgra.FromBgr(0, 0, 50), dst[10, 30]);
+                }
+            }
+        }
+
+        [Fact]
         public void RippleFlipsOnlyPastTheRightEdgeAndAlphaIsAveraged()
         {
             // Red = x on 200x40, shore row 20, period 1: at (57, 30) the wave is

@@ -151,9 +151,9 @@ namespace WhitepointEffect
                     // after the channels are rebalanced.
                     float pixE = 0.299f * r + 0.587f * g + 0.114f * b;
 
-                    // Pixels with zero luminance are skipped, so the division by pixE's ratio
-                    // below never starts from zero brightness.
-                    if (pixE <= 0) continue;
+                    // Pixels with zero luminance are written as opaque black and skip the rest, so
+                    // the division by pixE's ratio below never starts from zero brightness.
+                    if (pixE <= 0) { dst[x, y] = ColorBgra.Black; continue; }
 
                     float pixRC  = (r + g) * 0.5f;
                     float pixGC  = (g + b) * 0.5f;

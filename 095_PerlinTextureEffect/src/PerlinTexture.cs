@@ -442,9 +442,9 @@ namespace PerlinTextureEffect
             else
             { vvv = vec[1]; }
 
-            // q is the fractional part of the coordinate, so (int)q is 0 and bx0 is 0, bx1 is 1.
+            // q is the fractional part of the coordinate and (int)vvv its lattice cell.
             q = vvv - (int)(vvv);
-            bx0 = (int)MClamp((int)q, B);
+            bx0 = (int)MClamp((int)vvv, B);
             bx1 = MClamp(bx0 + 1, B);
             v = q;
             sy = v - 1;
@@ -458,7 +458,7 @@ namespace PerlinTextureEffect
 
 
             q = vvv - (int)(vvv);
-            by0 = (int)MClamp((int)q, B);
+            by0 = (int)MClamp((int)vvv, B);
             by1 = MClamp(by0 + 1, B);
             u = q;
             sx = u - 1;

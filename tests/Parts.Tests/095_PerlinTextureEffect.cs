@@ -34,5 +34,18 @@ namespace Parts.Tests
                 Assert.InRange(System.Math.Abs(dst[0, 5].R - 128) + System.Math.Abs(dst[0, 5].B - 128), 16, 512);
             }
         }
+
+        [Fact]
+        public void EachLatticeCellTakesItsOwnGradients()
+        {
+            // The second harmonic samples (0.5, 0.2) at pixel (5, 2) and (1.5, 0.2) at pixel (15, 2):
+            // the same place in two cells, whose corners take other gradients.
+            using (Surface src = Host.Filled(20, 20, ColorBgra.Black))
+            using (Surface dst = Host.Render("095_PerlinTextureEffect", src, "Amount3=2", "Amount2=1000", "Amount1=10"))
+            {
+                Assert.NotEqual(dst[5, 2], dst[15, 2]);
+                Assert.NotEqual(dst[2, 5], dst[2, 15]);
+            }
+        }
     }
 }

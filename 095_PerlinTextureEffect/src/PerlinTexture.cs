@@ -417,6 +417,10 @@ namespace PerlinTextureEffect
 
         double noise2(double[] vec)
         {
+            // Render threads check and rebuild the tables one at a time, so none reads them half
+            // built.
+            lock (this)
+            {
             // Any change to a setting since the last init() forces start = 2, so the permutation
             // and gradient tables are rebuilt before this sample is taken.
             if ((sa1 != Amount1) || (sa2 != Amount2) || (sa3 != Amount3) || (sa4 != Amount4) || (sa5 != Amount5) || (sa6 != Amount6) || (sa7 != Amount7) || (sa8 != Amount8) || (sa9 != Amount9) || (sa10 != Amount10))
@@ -430,6 +434,7 @@ namespace PerlinTextureEffect
             {
                 start = 0;
                 init();
+            }
             }
 
             int bx0, bx1, by0, by1, b00, b10, b01, b11;

@@ -239,7 +239,7 @@ namespace StarGlowEffect
 
             // rgbComp is the divisor for the channel average. When no channel is ticked it stays 0
             // and the whole test block is skipped, leaving adj at 0 so the pixel is copied
-            // unchanged apart from alpha.
+            // unchanged.
             if (Amount4)
                 rgbComp++;
              if (Amount5)
@@ -840,13 +840,13 @@ namespace StarGlowEffect
                     if (Amount15)
                         adj = -adj;
 
-                    // Alpha is not carried over: FromBgr builds an opaque pixel, so transparent
-                    // source pixels come out opaque. Each channel is clamped to 0..255, so a large
-                    // adj saturates to white (or black when inverted) rather than wrapping.
-                    dst[x, y] = ColorBgra.FromBgr(
+                    // Alpha is carried over from the source pixel. Each channel is clamped to
+                    // 0..255, so a large adj saturates to white (or black when inverted) rather
+                    // than wrapping.
+                    dst[x, y] = ColorBgra.FromBgra(
                         Int32Util.ClampToByte(pt.B + adj),
                         Int32Util.ClampToByte(pt.G + adj),
-                        Int32Util.ClampToByte(pt.R + adj));
+                        Int32Util.ClampToByte(pt.R + adj), pt.A);
                 }
             }
         }

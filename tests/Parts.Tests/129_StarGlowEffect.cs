@@ -23,5 +23,15 @@ namespace Parts.Tests
                 }
             }
         }
+
+        [Fact]
+        public void KeepsTheSourceAlpha()
+        {
+            using (Surface src = Host.Filled(4, 4, ColorBgra.FromBgra(10, 20, 30, 100)))
+            using (Surface dst = Host.Render("129_StarGlowEffect", src))
+            {
+                Assert.Equal(ColorBgra.FromBgra(10, 20, 30, 100), dst[1, 1]);
+            }
+        }
     }
 }

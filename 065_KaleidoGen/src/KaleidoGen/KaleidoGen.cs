@@ -230,6 +230,9 @@ namespace KaleidoGen
 
 
 
+            // Rebuilt under the lock the drawing below takes, so no thread draws from tbTri or the
+            // shared fields while another fills them.
+            lock (dstArgs.Graphics)
             if (!Init) //Init
             {
                 Init = true;

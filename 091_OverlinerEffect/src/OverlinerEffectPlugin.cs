@@ -255,10 +255,12 @@ namespace OverlinerEffect
 		protected override void OnRender(Rectangle[] rois, int startIndex, int length)
 		{
 			// The framework may pass an empty range. Each rectangle in the range is rendered
-			// independently.
+			// independently, one at a time across threads, since Render resets and swaps the
+			// shared colour fields.
 			if (length == 0) return;
 			for (int i = startIndex; i < startIndex + length; ++i)
 			{
+				lock (this)
 				Render(DstArgs.Surface, SrcArgs.Surface, rois[i]);
 			}
 		}

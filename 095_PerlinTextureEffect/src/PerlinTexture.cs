@@ -450,7 +450,7 @@ namespace PerlinTextureEffect
             // q is the fractional part of the coordinate and (int)vvv its lattice cell.
             q = vvv - (int)(vvv);
             bx0 = (int)MClamp((int)vvv, B);
-            bx1 = MClamp(bx0 + 1, B);
+            bx1 = MClamp((int)vvv + 1, B);
             v = q;
             sy = v - 1;
 
@@ -464,7 +464,7 @@ namespace PerlinTextureEffect
 
             q = vvv - (int)(vvv);
             by0 = (int)MClamp((int)vvv, B);
-            by1 = MClamp(by0 + 1, B);
+            by1 = MClamp((int)vvv + 1, B);
             u = q;
             sx = u - 1;
 
@@ -488,12 +488,14 @@ namespace PerlinTextureEffect
             sy1 = s_curve(sy);
             sx1 = s_curve(sx);
 
-            qq0 = g2[b00, 0]; qq1 = g2[b00, 1]; rx0 = at2(sy, sx, qq0, qq1);
-            qq0 = g2[b10, 0]; qq1 = g2[b10, 1]; rx1 = at2(v, sx, qq0, qq1);
+            // Each corner's gradient meets its own offset: b00 at (v, u), b10 at (v - 1, u), b01
+            // at (v, u - 1) and b11 at (v - 1, u - 1), so neighbouring cells agree on their edges.
+            qq0 = g2[b11, 0]; qq1 = g2[b11, 1]; rx0 = at2(sy, sx, qq0, qq1);
+            qq0 = g2[b01, 0]; qq1 = g2[b01, 1]; rx1 = at2(v, sx, qq0, qq1);
             a = lerp(sy1, rx0, rx1);
 
-            qq0 = g2[b01, 0]; qq1 = g2[b01, 1]; ry0 = at2(sy, u, qq0, qq1);
-            qq0 = g2[b11, 0]; qq1 = g2[b11, 1]; ry1 = at2(v, u, qq0, qq1);
+            qq0 = g2[b10, 0]; qq1 = g2[b10, 1]; ry0 = at2(sy, u, qq0, qq1);
+            qq0 = g2[b00, 0]; qq1 = g2[b00, 1]; ry1 = at2(v, u, qq0, qq1);
             b = lerp(sy1, ry0, ry1);
             return (lerp(sx1, a, b));
 

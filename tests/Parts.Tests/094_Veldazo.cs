@@ -116,6 +116,30 @@ namespace Parts.Tests
         }
 
         [Fact]
+        public void ASequenceLoadedFromFileLeavesOutFramesPastTheGrid()
+        {
+            // 70x34 cuts into two 32x32 frames with the double border, so stored frame 5 is left out.
+            string seqFile = Path.Combine(Path.GetTempPath(), "veldazo-past.txt");
+            File.WriteAllText(seqFile, "//SEQ FILE - V1.0\n3, 1, 5, 0, Walk\n");
+            int count = -1;
+            Exception error = null;
+            using (Surface src = Host.Filled(70, 34, ColorBgra.Red))
+            using (OwnDialog.Render("094_Veldazo", src, null, form =>
+            {
+                try
+                {
+                    ((FileDialog)Get(form, "ofdSeq")).FileName = seqFile;
+                    Call(form, "ofdSeq_FileOk", null, new CancelEventArgs());
+                    count = (int)Get(Find(form, "fcSequence"), "Count");
+                }
+                catch (Exception ex) { error = ex; }
+                Start.PressOk(form);
+            })) { }
+            if (error != null) throw error;
+            Assert.Equal(2, count);
+        }
+
+        [Fact]
         public void AFrameDraggedDownLandsAtTheInsertionLine()
         {
             // Frame 0 dropped on the line above row 2 goes between frames 1 and 2.

@@ -941,13 +941,15 @@ namespace Veldazo.AniEffect
         /// <summary>
         /// s[index] is an index into fcAllFrames. Frames already in the strip are overwritten in
         /// place, and only the extra ones are appended as clones. An out-of-range inx leaves the
-        /// strip unchanged but still becomes prevSeqInx.
+        /// strip unchanged but still becomes prevSeqInx. Indices past the current grid are
+        /// dropped from the sequence, as RebuildFrames drops them from the strip.
         /// </summary>
         private void LoadSeq(int inx)
         {
             if(inx >= 0 && inx < this.sequences.Count)
             {
                 Sequence s = this.sequences[inx];
+                s.RemoveAll(frameInx => frameInx >= this.fcAllFrames.Count);
 
                 this.fcSequence.TrimToCount(s.Count);
 

@@ -57,6 +57,24 @@ namespace Parts.Tests
         }
 
         [Fact]
+        public void ColorWheelRestoresAColorSavedWithAnyWhilePrimaryIsSelected()
+        {
+            Type select = Part.GetType("OptionControls.ColorSelect");
+            int color = WithControl("OptionControls.OptionInt32ColorWheel", wheel =>
+            {
+                wheel.ColorSelectSet = (dynamic)Enum.Parse(select, "Any, Primary");
+                wheel.Primary = unchecked((int)0xff0000ff);
+                wheel.ColorSelect = (dynamic)Enum.Parse(select, "Primary");
+                dynamic values = Activator.CreateInstance(Part.GetType("OptionControls.OptionDictionary"));
+                values["First.Color"] = unchecked((int)0xff123456);
+                values["First.ColorSelect"] = Enum.Parse(select, "Any");
+                wheel.ValuesToOption(values);
+                return (int)wheel.Argb;
+            });
+            Assert.Equal(unchecked((int)0xff123456), color);
+        }
+
+        [Fact]
         public void VectorBoxesWithARangeBelowZeroGiveTheRatioOfAPositiveY()
         {
             Assert.Equal(2.0, WithControl("OptionControls.OptionInt32VectorEditBox", box => (double)box.Ratio, 6, 3));

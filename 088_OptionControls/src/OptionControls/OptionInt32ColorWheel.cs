@@ -1004,8 +1004,13 @@ namespace OptionControls
         public override void ValuesToOption(OptionDictionary values)
         {
             // The color is restored before the selection. Setting the selection fires the combo
-            // box handler, which replaces Value with the stored primary, secondary or any color.
+            // box handler, which replaces Value with the stored primary, secondary or any color;
+            // a color saved with Any is stored as the any color first, so it is the one kept.
             Value = Color.FromArgb((int) values[Id + ".Color"]);
+            if ((ColorSelect)values[Id + ".ColorSelect"] == ColorSelect.Any)
+            {
+                _anyValue = _value;
+            }
             ColorSelect = (ColorSelect)values[Id + ".ColorSelect"];
         }
 

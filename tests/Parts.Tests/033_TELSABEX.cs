@@ -132,6 +132,29 @@ namespace Parts.Tests
         }
 
         [Fact]
+        public void ConditionalHueDialogKeepsTheSaturationRangeOfItsTokenWhenASliderMoves()
+        {
+            // Red (saturation 1) is shifted by 90; pale red (saturation 0.5) lies below 0.6.
+            using (Surface src = Host.Filled(2, 1, ColorBgra.Red))
+            {
+                src[1, 0] = ColorBgra.FromBgra(128, 128, 255, 255);
+                using (Surface dst = Start.RunWithMainForm(() =>
+                {
+                    OwnDialog.WhenShown(dialog =>
+                    {
+                        OwnDialog.Call(dialog, "tbSaturation_Scroll", OwnDialog.Field<object>(dialog, "tbUpperSat"), EventArgs.Empty);
+                        Start.PressOk(dialog);
+                    });
+                    return Host.Render(Part, "CondHSAdjustment", src, new StartOptions { Dialog = true }, "LSatRange=0.6");
+                }))
+                {
+                    Assert.Equal(ColorBgra.FromBgra(0, 255, 127, 255), dst[0, 0]);
+                    Assert.Equal(src[1, 0], dst[1, 0]);
+                }
+            }
+        }
+
+        [Fact]
         public void ConditionalHueRendersOnlyTheGivenRectangles()
         {
             using (Surface src = Host.Filled(2, 2, ColorBgra.Red))

@@ -128,6 +128,11 @@ namespace PaintDotNet.Effects
                 " to " +
                 System.Convert.ToString(token.USatRange) +
                 ")";
+            // Token fractions 0.01..1.0 become slider percentages 1..100, e.g. 0.35 becomes 35; a
+            // fraction of 0 shows as the slider's lowest, 1.
+            this.tbLowerSat.Value = System.Math.Max(1, (int)System.Math.Round(token.LSatRange * 100));
+            this.tbUpperSat.Value = System.Math.Max(1, (int)System.Math.Round(token.USatRange * 100));
+            this.hueWheelControl1.SetSaturations((float)token.LSatRange, (float)token.USatRange);
 
             // Unknown action values fall back to None so the radio buttons always have one
             // selection.

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -72,6 +73,20 @@ namespace Parts.Tests
                 return (int)wheel.Argb;
             });
             Assert.Equal(unchecked((int)0xff123456), color);
+        }
+
+        [Fact]
+        public void ContextWithADlcNameReadsItsTextsFromThatFile()
+        {
+            string dlc = Path.Combine(Path.GetDirectoryName(Part.Location), "OptionTexts.dlc");
+            File.WriteAllText(dlc, "[Greeting]\nen=Hello\n");
+            try
+            {
+                dynamic context = Part.GetType("OptionControls.OptionContext").GetMethod("GetContext", new[] { typeof(string), typeof(Assembly), typeof(string) })
+                    .Invoke(null, new object[] { "DlcTests", Part, "OptionTexts" });
+                Assert.Equal("Hello", (string)context.GetTranslatedText("Greeting"));
+            }
+            finally { File.Delete(dlc); }
         }
 
         [Fact]

@@ -26,10 +26,10 @@ namespace OptionControls
             
             string path = assembly.Location;
             // Without DlcName, the assembly path gets a .dlc extension, so Foo.dll gives Foo.dlc.
-            // With DlcName set, the file name comes from Id, not from DlcName, in the same folder.
+            // With DlcName set, the file is DlcName + ".dlc", in the same folder.
             string dlcName = (string.IsNullOrEmpty(DlcName)) ?
                 Path.ChangeExtension(path, ".dlc") :
-                Path.Combine(Path.GetDirectoryName(path), Id + ".dlc");
+                Path.Combine(Path.GetDirectoryName(path), DlcName + ".dlc");
             
             return Ui.ReadDictionary(language, path, dlcName);
         }

@@ -78,8 +78,8 @@ namespace MultiSpline
 
 
 		/// <summary>
-		/// Each thread gets its own generator. It is seeded only when that thread's instance is
-		/// still null, so later renders on the same thread carry on its sequence.
+		/// Each thread gets its own generator. Render seeds it afresh on every call, so the same
+		/// settings and Reseed value give the same sequence.
 		/// </summary>
 		[ThreadStatic]
 		static Random RandomNumber;
@@ -354,12 +354,9 @@ namespace MultiSpline
 					break;
 			}
 
-			//restablish random seed if required
-			if (RandomNumber == null)
-			{
-				//make the seed different each time the effect is run
-				RandomNumber = new System.Random(instanceSeed ^ (randomSeed << 16) ^ (rect.X << 8) ^ rect.Y);
-			}
+			//restablish random seed on every render, so the same settings give the same pattern
+			//make the seed different each time the effect is run
+			RandomNumber = new System.Random(instanceSeed ^ (randomSeed << 16) ^ (rect.X << 8) ^ rect.Y);
 
 			// This must run before the spacing and displacement values are derived below.
 			if (linkVH == true)

@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using System.Linq;
 using PaintDotNet;
+using PaintDotNet.Effects;
 using Xunit;
 
 namespace Parts.Tests
@@ -41,6 +44,39 @@ namespace Parts.Tests
                 Assert.Equal(ColorBgra.Black, linked[5, 7]);
                 Assert.True(linked[10, 7].R > 100);
             }
+        }
+
+        [Fact]
+        public void RendersTheSamePatternForTheSameSeedAndAnotherAfterReseed()
+        {
+            // Two renders of one effect with the same settings give the same splines; Reseed
+            // changes them.
+            using (Surface src = Host.Filled(20, 20, ColorBgra.Red))
+            using (Effect effect = Start.CreateEffect("081_MultiSpline"))
+            using (Surface first = Start.RenderEffect(effect, src, Displaced()))
+            using (Surface again = Start.RenderEffect(effect, src, Displaced()))
+            using (Surface reseeded = Start.RenderEffect(effect, src, Displaced("ReSeed=1")))
+            {
+                Assert.True(Same(first, again));
+                Assert.False(Same(first, reseeded));
+            }
+        }
+
+        private static StartOptions Displaced(params string[] more)
+        {
+            StartOptions options = new StartOptions();
+            foreach (string setting in new[] { "Hdisp=50", "Vdisp=50", "Hpoints=5", "BackCol=Black" }.Concat(more))
+            {
+                string[] pair = setting.Split('=');
+                options.Values.Add(new KeyValuePair<string, string>(pair[0], pair[1]));
+            }
+            return options;
+        }
+
+        private static bool Same(Surface a, Surface b)
+        {
+            for (int y = 0; y < a.Height; y++) for (int x = 0; x < a.Width; x++) if (a[x, y] != b[x, y]) return false;
+            return true;
         }
     }
 }

@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using Microsoft.Win32;
 using PaintDotNet;
 using Xunit;
@@ -59,6 +61,32 @@ namespace Parts.Tests
                 if (saved == null) key.DeleteValue("TorreNex");
                 else key.SetValue("TorreNex", saved);
             }
+        }
+
+        [Fact]
+        public void AColourCorrectionBelowFullIsAppliedOnceInTheFinalDrawing()
+        {
+            // A grey picture (100) on a grey canvas (200): half of the correction of 100 gives 150.
+            Assembly part = Start.LoadPart("079_ImageEngine");
+            string file = Path.Combine(Path.GetTempPath(), "collage-" + Guid.NewGuid().ToString("N") + ".png");
+            using (Surface picture = Host.Filled(8, 8, ColorBgra.FromBgr(100, 100, 100))) Start.SaveImage(picture, file);
+            IList thumbs = (IList)Activator.CreateInstance(part.GetType("TorreNex.Thumbs"));
+            thumbs.Add(Activator.CreateInstance(part.GetType("TorreNex.Thumb"), file, "", ""));
+            object settings = Activator.CreateInstance(part.GetType("ImageEngine.BuildParams"), true);
+            settings.GetType().GetField("AdjustHue").SetValue(settings, 50);
+            settings.GetType().GetField("Steps").SetValue(settings, 1);
+            object builder = Activator.CreateInstance(part.GetType("ImageEngine.CollageBuilder"), true);
+            using (Bitmap canvas = new Bitmap(16, 16))
+            {
+                using (Graphics g = Graphics.FromImage(canvas)) g.Clear(Color.FromArgb(200, 200, 200));
+                using (Bitmap result = (Bitmap)canvas.Clone())
+                {
+                    object[] args = { canvas, result, settings, thumbs, Activator.CreateInstance(part.GetType("ImageEngine.ImageMapList"), true), null };
+                    builder.GetType().GetMethod("BuildFilteredImage", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(builder, args);
+                    Assert.InRange(result.GetPixel(8, 8).R, 147, 153);
+                }
+            }
+            File.Delete(file);
         }
     }
 }

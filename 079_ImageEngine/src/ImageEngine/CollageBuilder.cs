@@ -426,13 +426,14 @@ namespace ImageEngine
 				y								-= transform.h/2;
 
 				matchError = ImageMatchError(transform, x, y);
-				// AdjustHue is a percentage of the colour correction. For example, 50 halves it
-				// and 100 keeps it whole.
-				matchError.R = matchError.R * buildParams.AdjustHue/100;
-				matchError.G = matchError.G * buildParams.AdjustHue/100;
-				matchError.B = matchError.B * buildParams.AdjustHue/100;
-
 				matchError.Normalize();
+				// AdjustHue is a percentage of the colour correction. For example, 50 halves it
+				// and 100 keeps it whole. matchError keeps the whole correction, which Redraw
+				// scales again.
+				ColorRGBI error = matchError;
+				error.R = matchError.R * buildParams.AdjustHue/100;
+				error.G = matchError.G * buildParams.AdjustHue/100;
+				error.B = matchError.B * buildParams.AdjustHue/100;
 
 				thumb.pix							= 
 					thumb.bitmap.LockBits(
@@ -447,7 +448,7 @@ namespace ImageEngine
 					transform,
 					x,
 					y,
-					matchError,
+					error,
 					buildParams,
 					gx);
 

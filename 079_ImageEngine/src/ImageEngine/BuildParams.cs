@@ -43,9 +43,11 @@ namespace ImageEngine
         {
             this.Action = node.GetAttribute("Action", string.Empty);
             this.Transparency = 255;
-            // Maps any angle into -360 to -1. Example: 30 becomes 390 % 360 - 360 = -330.
-            if (Int32.TryParse(node.GetAttribute("MinAngle", string.Empty), out this.MinAngle)) this.MinAngle = (this.MinAngle + 360) % 360 - 360;
+            // Both angles are reduced modulo 360, and a minimum above the maximum goes a turn back,
+            // so the span between them stays as set. Example: 330 to 30 becomes -30 to 30.
+            if (Int32.TryParse(node.GetAttribute("MinAngle", string.Empty), out this.MinAngle)) this.MinAngle %= 360;
             if (Int32.TryParse(node.GetAttribute("MaxAngle", string.Empty), out this.MaxAngle)) this.MaxAngle %= 360;
+            if (this.MinAngle > this.MaxAngle) this.MinAngle -= 360;
             // The clamps keep Rotations in 1..36 and Size in 1..100. If parsing fails, the field
             // is set to 0 with no clamp.
             if (Int32.TryParse(node.GetAttribute("Rotations", string.Empty), out this.Rotations)) this.Rotations = Math.Max(1, Math.Min(36, this.Rotations));

@@ -39,8 +39,8 @@ namespace Parts.Tests
             using (Surface again = Start.RenderEffect(effect, src, new StartOptions()))
             using (Surface reseeded = Start.RenderEffect(effect, src, Reseed()))
             {
-                Assert.True(Same(first, again));
-                Assert.False(Same(first, reseeded));
+                Assert.True(Host.Same(first, again));
+                Assert.False(Host.Same(first, reseeded));
             }
         }
 
@@ -49,12 +49,6 @@ namespace Parts.Tests
             StartOptions options = new StartOptions();
             options.Values.Add(new KeyValuePair<string, string>("Amount6", "1"));
             return options;
-        }
-
-        private static bool Same(Surface a, Surface b)
-        {
-            for (int y = 0; y < a.Height; y++) for (int x = 0; x < a.Width; x++) if (a[x, y] != b[x, y]) return false;
-            return true;
         }
     }
 }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using PaintDotNet;
 using PaintDotNet.Effects;
@@ -57,26 +56,14 @@ namespace Parts.Tests
             using (Surface again = Start.RenderEffect(effect, src, Displaced()))
             using (Surface reseeded = Start.RenderEffect(effect, src, Displaced("ReSeed=1")))
             {
-                Assert.True(Same(first, again));
-                Assert.False(Same(first, reseeded));
+                Assert.True(Host.Same(first, again));
+                Assert.False(Host.Same(first, reseeded));
             }
         }
 
         private static StartOptions Displaced(params string[] more)
         {
-            StartOptions options = new StartOptions();
-            foreach (string setting in new[] { "Hdisp=50", "Vdisp=50", "Hpoints=5", "BackCol=Black" }.Concat(more))
-            {
-                string[] pair = setting.Split('=');
-                options.Values.Add(new KeyValuePair<string, string>(pair[0], pair[1]));
-            }
-            return options;
-        }
-
-        private static bool Same(Surface a, Surface b)
-        {
-            for (int y = 0; y < a.Height; y++) for (int x = 0; x < a.Width; x++) if (a[x, y] != b[x, y]) return false;
-            return true;
+            return Host.WithSettings(new StartOptions(), new[] { "Hdisp=50", "Vdisp=50", "Hpoints=5", "BackCol=Black" }.Concat(more).ToArray());
         }
     }
 }

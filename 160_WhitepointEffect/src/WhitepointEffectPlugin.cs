@@ -151,9 +151,9 @@ namespace WhitepointEffect
                     // after the channels are rebalanced.
                     float pixE = 0.299f * r + 0.587f * g + 0.114f * b;
 
-                    // Pixels with zero luminance are written as opaque black and skip the rest, so
-                    // the division by pixE's ratio below never starts from zero brightness.
-                    if (pixE <= 0) { dst[x, y] = ColorBgra.Black; continue; }
+                    // Pixels with zero luminance are written as black with their own alpha and skip
+                    // the rest, so the division by pixE's ratio below never starts from zero brightness.
+                    if (pixE <= 0) { dst[x, y] = ColorBgra.FromBgra(0, 0, 0, pix.A); continue; }
 
                     float pixRC  = (r + g) * 0.5f;
                     float pixGC  = (g + b) * 0.5f;
@@ -179,9 +179,9 @@ namespace WhitepointEffect
                     g *= scale;
                     b *= scale;
 
-                    // FromBgra takes its channels in blue, green, red order, and the alpha is
-                    // always written as opaque.
-                    dst[x, y] = ColorBgra.FromBgra(gamma.FromLinear(b), gamma.FromLinear(g), gamma.FromLinear(r), 255);
+                    // FromBgra takes its channels in blue, green, red order, and the source alpha
+                    // is kept.
+                    dst[x, y] = ColorBgra.FromBgra(gamma.FromLinear(b), gamma.FromLinear(g), gamma.FromLinear(r), pix.A);
                 }
             }
         }
